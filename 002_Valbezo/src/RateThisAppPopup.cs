@@ -1,0 +1,30 @@
+using UnityEngine;
+
+
+public class RateThisAppPopup : AbstractValbezoPopup
+{
+	private void OnClickNo()
+	{
+		OnFinish();
+	}
+
+	private void OnClickYes()
+	{
+		OnFinish();
+		Valbezo.RateThisApp.Instance.LaunchRateThisApp();
+		// The acceptance is stored only on yes.
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.ED_USER, "AcceptedRateThisApp", true);
+	}
+
+	public override void ShowPopup(object[] args)
+	{
+	}
+
+	/// <summary>
+	/// The back action counts as a refusal.
+	/// </summary>
+	public override void OnBackActionCalled()
+	{
+		OnClickNo();
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WaveTemplate : ScriptableObject {
+	public Character.ECharacterClass characterClass;
+	public float timeBetween = 0.5f;
+	public int totalNumberOfUnits = 10;
+	public int numberOfCharInARank = 3;
+}
+
+[Serializable]
+public class WaveConstructor {
+	public WaveTemplate template;
+	public Wave.ELootOverrideType OverrideLootMethod;
+	public CratePattern OverridenLootPattern;
+	public float OverridenLootChance;
+	public Wave.ENextWaveCondition nextWaveCondition;
+	public float waveTimer;
+}
+
+public class WavePattern : ScriptableObject {
+	public List<WaveConstructor> waveList = new List<WaveConstructor>();
+}
+
+#if UNITY_EDITOR
+[UnityEditor.CustomEditor(typeof(WavePattern), true)]
+public class WavePatternEditor : UnityEditor.Editor {
+	public override void OnInspectorGUI() {
+		DrawDefaultInspector();
+
+		UnityEditor.EditorStyles.label.wordWrap = true;
+		GUI.contentColor = Color.yellow;
+		List<WaveConstructor> waveList = ((WavePattern)target).waveList;
+		for(int tweakArrayIndex = 0; tweakArrayIndex < waveList.Count - 1; ++tweakArrayIndex)
+		{
+			WaveConstructor waveConstructor = waveList[tweakArrayIndex];
+			GUILayout.Space(25);
+			GUILayout.Label(string.Format("If wave {0} can't be completed within {1} seconds, wave {2} will occur", tweakArrayIndex, waveConstructor.waveTimer, tweakArrayIndex + 1));
+		}
+	}
+}
+#endif

@@ -9,7 +9,7 @@ namespace Valbezo
 /// Main class for interacting with the Chartboost API
 /// </summary>
 /// 
-public class Chartboost : IAdsInterstialProvider
+public class Chartboost : IAdsInterstitialProvider
 {
     // PRIVATE MEMBERS
 	private ChartboostDriver _driver = null;

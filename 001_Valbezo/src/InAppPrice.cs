@@ -12,7 +12,7 @@ public class InAppPrice : Price {
 		// The promo is not passed here, so Spend gives no promo warning.
 		if (!CanBeSpent())
 		{
-			Valbezo.ValbezoDebug.Log("[Shop] Could not buy inapp!");
+			ValbezoDebug.Log("[Shop] Could not buy inapp!");
 			if (PurchaseCompleted != null)
 				PurchaseCompleted(_entryName, Valbezo.PrivateShopInternalFacade.EPurchaseResult.FAILED);
 			
@@ -28,7 +28,7 @@ public class InAppPrice : Price {
 	{
 		if (promo != null)
 		{
-			Valbezo.ValbezoDebug.LogWarning("[Shop] trying to use a price promo on an InAppPrice");
+			ValbezoDebug.LogWarning("[Shop] trying to use a price promo on an InAppPrice");
 		}
 		// Refusing while Buying keeps store purchases one at a time.
 		return Valbezo.PrivateShopInternalFacade.Instance.Enabled && !Valbezo.PrivateShopInternalFacade.Instance.Buying;

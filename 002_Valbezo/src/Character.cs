@@ -264,8 +264,8 @@ public class Character : Hittable {
 		// freeze once the threshold is reached.
 		if( characterType == StaticGameData.achievement04climbers ){
 			int freezeAchievement = 0;
-			UserSettings.Instance.GetStoredValue( EEnvDict.E_CHAR_SCREEN_DESIGN, "ClimbersFreezeAchievement4", out freezeAchievement );
-			UserSettings.Instance.SetStoredValue( EEnvDict.E_CHAR_SCREEN_DESIGN, "ClimbersFreezeAchievement4", freezeAchievement + 1 );
+			UserSettings.Instance.GetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "ClimbersFreezeAchievement4", out freezeAchievement );
+			UserSettings.Instance.SetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "ClimbersFreezeAchievement4", freezeAchievement + 1 );
 			if( freezeAchievement + 1 >= StaticGameData.achievement04freeze ){
 				UserGameCenterYeti.Instance.UnlockAchievements( EAchievementsYeti.E_ACHIEVEMENT_04 );
 			}
@@ -328,9 +328,9 @@ public class Character : Hittable {
 	private void CheckAchievement7(){
 		if( characterType == ECharacterType.E_CHAR_TYPE_TELEPORTER && !_hasEnterInTeleporter ){
 			int _teleporterKills = 0;
-			UserSettings.Instance.GetStoredValue( EEnvDict.E_CHAR_SCREEN_DESIGN, "TeleporterHasEnterAchievement7", out _teleporterKills );
+			UserSettings.Instance.GetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", out _teleporterKills );
 			_teleporterKills ++;
-			UserSettings.Instance.SetStoredValue( EEnvDict.E_CHAR_SCREEN_DESIGN, "TeleporterHasEnterAchievement7", _teleporterKills );
+			UserSettings.Instance.SetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", _teleporterKills );
 			// The count persists across sessions, so the second qualifying kill overall unlocks
 			// the achievement.
 			if( _teleporterKills >= 2 ){
@@ -362,7 +362,7 @@ public class Character : Hittable {
     
     private void HandleCover( DamageProperties info ){
 		
-		if( characterState == ECharacterState.E_CHARACTER_STATE_SHOOTING && shootProperties.shootZoneDestination != null && info.ammoType == AmmoType.E_BASIC ){
+		if( characterState == ECharacterState.E_CHARACTER_STATE_SHOOTING && shootProperties.shootZoneDestination != null && info.ammoType == AmmoType.E_BULLET ){
 			System.Type shootZoneType = shootProperties.shootZoneDestination.GetType();
 			if( shootZoneType.IsDerivedFromType<ShootZone>() ){
 				( (ShootZone)shootProperties.shootZoneDestination ).LaunchCoverFeedback();

@@ -164,7 +164,7 @@ public class CoinsPopupManager : MonoBehaviour
         break;
       // None is shown as an error; any other result value shows nothing.
       case PrivateShopInternalFacade.EPurchaseResult.None:
-      case PrivateShopInternalFacade.EPurchaseResult.Error:
+      case PrivateShopInternalFacade.EPurchaseResult.FAILED:
         DisplayFloatingText(_instance._shopErrorKeyLoc);
         break;
     }

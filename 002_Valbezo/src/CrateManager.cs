@@ -98,7 +98,7 @@ public class CrateManager : MonoBehaviour
 	void CharacterHasDied(GameObject character, Character.ECharacterEventType eEventType)
 	{
 		// Frozen enemies that are shot can drop loot as well as enemies that die normally.
-		if(eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_AFTER_DEATH ||
+		if(eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED ||
 		   eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
 		{
 			Character dyingCharacter = character.GetComponent<Character>(); 

@@ -65,8 +65,8 @@ public class DebugConsoleCheats : MonoBehaviour
         string strLevel = (string)args[0];
         // Throws on non-numeric text; XP is reset so the new grade starts from zero.
         int gradeIndex = Int32.Parse(strLevel);
-        UserSettings.Instance.SetStoredValue(EEnvDict.eEnvDict_Debug, "playerLevelIndex", gradeIndex);
-        UserSettings.Instance.SetStoredValue(EEnvDict.eEnvDict_Debug, "totalXp", 0);
+        UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerLevelIndex", gradeIndex);
+        UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "totalXp", 0);
     }
 
     public void GiveYetiUnleashed(object[] args)

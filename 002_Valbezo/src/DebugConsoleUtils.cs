@@ -81,18 +81,18 @@ public class DebugConsoleUtils : MonoBehaviour {
 	/// the store round-trip.
 	/// </summary>
 	public void SetRandomValues(params object[] args) {
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_USER, "Vect", new Vector3(10.0f, UnityEngine.Random.Range(15.0f, 45.0f), UnityEngine.Random.Range(15.0f, 45.0f)));
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_USER, "booltest", true);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "Vect", new Vector3(10.0f, UnityEngine.Random.Range(15.0f, 45.0f), UnityEngine.Random.Range(15.0f, 45.0f)));
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "booltest", true);
 		Vector3 vec;
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "Vect", out vec);
+		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "Vect", out vec);
 		ValbezoDebug.Log("vec " + vec);
 	}
 	public void DisplayValues(params object[] args) {
 		Vector3 vec;
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "Vect", out vec);
+		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "Vect", out vec);
 		ValbezoDebug.Log("vec " + vec);
 		bool btest;
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "booltest", out btest);
+		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "booltest", out btest);
 		ValbezoDebug.Log("booltest " + btest);
 	}
 
@@ -175,14 +175,14 @@ public class DebugConsoleUtils : MonoBehaviour {
 		} else if (cmd == "LoadFromCloud") {
 
 			int level;
-			UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "playerLevelIndex", out level);
+			UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerLevelIndex", out level);
 			ValbezoDebug.Log("[DebugConsoleUtils] TestClouds/LoadFromCloud. Current lvl:" + level);
 
 			UserSettings.Instance.LoadFromCloud((status) => {
 				ValbezoDebug.Log("[DebugConsoleUtils][LoadFromCloud] Finished with status: " + status);
 				// Runs when the load finishes and reuses the captured level variable, so the log
 				// shows the value after the load.
-				UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "playerLevelIndex", out level);
+				UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerLevelIndex", out level);
 				ValbezoDebug.Log("[DebugConsoleUtils] Current lvl:" + level);
 			}, ConflictManager);
 		}

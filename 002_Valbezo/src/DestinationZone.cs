@@ -132,7 +132,7 @@ public abstract class DestinationZone : MonoBehaviour
 	/// </summary>
 	public void SomethingHappenedToACharacterInTheShootingZone(GameObject character, Character.ECharacterEventType eEventType)
 	{
-		if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_KILLED || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_END_CLIMBING || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
+		if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_END_CLIMBING || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
 		{
 			Character component = character.GetComponent<Character>();
 			component.SomethingHappenToThisCharacter -= SomethingHappenedToACharacterInTheShootingZone;

@@ -69,7 +69,7 @@ public class FacebookPanelYetiScreen : MonoBehaviour
 	#region Callback Methods
 	public void OnExit()
 	{
-		NavigationManager.LaunchSwitchStatic(_facebookPanel,_mainMenuPanel,ETransitionType.Backward);
+		NavigationManager.LaunchSwitchStatic(_facebookPanel,_mainMenuPanel,ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
 	}
 
 	private void Init()
@@ -103,11 +103,11 @@ public class FacebookPanelYetiScreen : MonoBehaviour
 
 		// The flag key is the page id plus "Given"; once stored, that page never pays again, even
 		// after logout.
-		if (!UserSettings.Instance.GetStoredValue(EEnvDict.LydiaStorage, page+"Given", out temp))
+		if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, page+"Given", out temp))
 		{
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give (GivenBonusDollar);
 
-			UserSettings.Instance.SetStoredValue(EEnvDict.LydiaStorage, page+"Given", 1);
+			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, page+"Given", 1);
 		}
 	}
 	#endregion

@@ -14,12 +14,12 @@ public class FinishCollectionPopup : AbstractValbezoPopup
 		int count = 0;
 		
 		// A missing stored value counts as zero finished collections.
-		if(!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.LydiaStorage, "CollectionsFinish", out count))
+		if(!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "CollectionsFinish", out count))
 		{
 			count = 0;
 		}
 		
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.LydiaStorage, "CollectionsFinish", count + 1);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "CollectionsFinish", count + 1);
 		// args[0] must be the collection name as a string.
 		InitCollecion((string)args[0]);
 	}

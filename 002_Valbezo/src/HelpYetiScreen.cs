@@ -15,7 +15,7 @@ public class HelpYetiScreen : MonoBehaviour
 
 	public void Back()
 	{
-		NavigationManager.LaunchSwitchStatic(_panelHelp,_optionsPanel,ETransitionType.Backward);
+		NavigationManager.LaunchSwitchStatic(_panelHelp,_optionsPanel,ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
 	}
 
 	/// <summary>

@@ -111,7 +111,7 @@ public class InGameYetiScreen : MonoBehaviour
 		foreach (CratePattern.ERewardType type in System.Enum.GetValues(typeof(CratePattern.ERewardType)))
 		{
 			int tmp = 0;
-			if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_TYPE_CUSTOM, type.ToString() + "earned", out tmp))
+			if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, type.ToString() + "earned", out tmp))
 			{
 				++nb;
 			}
@@ -127,9 +127,9 @@ public class InGameYetiScreen : MonoBehaviour
 		int value = 0;
 		string key = type.ToString() + "earned";
 		// Only writes when the key is missing, so the flag is set once per reward type.
-		if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_TYPE_CUSTOM, key, out value))
+		if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, key, out value))
 		{
-			Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_TYPE_CUSTOM, key, 1);
+			Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, key, 1);
 		}
 	}
 	
@@ -262,7 +262,7 @@ public class InGameYetiScreen : MonoBehaviour
 		if (MenuYeti.Instance.IsInEasyLevel)
 		{
 			MenuYeti.Instance.GoToMenu();
-			NavigationManager.LaunchSwitchStatic(_panelInGame, _menuScorePanel, ETransitionType.E_TYPE_CENTER_LEFT);
+			NavigationManager.LaunchSwitchStatic(_panelInGame, _menuScorePanel, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
 			if (!bVictory)
 			{
 				WaveManager.Instance.SurrenderMission();
@@ -307,7 +307,7 @@ public class InGameYetiScreen : MonoBehaviour
 		{
 			ValbezoDebug.LogWarning("[InGameYetiSreen][YOFD-74] receiving event : arriving in-game! NavigationManager.IsSwitching? " + NavigationManager.IsSwitching);
 			_hasLost = false;
-			NavigationManager.LaunchSwitchStatic(null, _panelInGame, ETransitionType.E_TYPE_LEFT_CENTER);
+			NavigationManager.LaunchSwitchStatic(null, _panelInGame, ETransitionType.ETT_ANIM_PANEL_PREVIOUS_MIDDLE);
 		}
 		else if (end == MenuYeti.EState.IN_MENU)
 		{
@@ -330,7 +330,7 @@ public class InGameYetiScreen : MonoBehaviour
 		_useSneezeThisGame = false;
 		_useTriangleThisGame = false;
 		// Resets the stored counter back to zero for each new run.
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_TYPE_CUSTOM, "ClimbersFreezeAchievement4", 0);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "ClimbersFreezeAchievement4", 0);
 	}
 
 	private void DisplayNbPower(UILabel label, int nb)

@@ -114,7 +114,7 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 		 delegate(EUserGameCenterResult result)
 		{
 			ValbezoDebug.Log("[LeaderboardsScreen] Tried to load page " + nextPageToLoad +": " + result);
-			if (result == EUserGameCenterResult.E_OK)
+			if (result == EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK)
 			{
 				for (int i = 0; i < iSize; ++i)
 				{
@@ -168,6 +168,6 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	
 	public void OnBack()
 	{
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _profilPanel, ETransitionType.E_TYPE_RIGHT_CENTER);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _profilPanel, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
 	}
 }

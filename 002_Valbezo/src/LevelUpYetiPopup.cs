@@ -40,7 +40,7 @@ public class LevelUpYetiPopup : AbstractValbezoPopup
 		// An empty key means no rating prompt should be shown.
 		if (keyRate != string.Empty)
 		{
-			Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_TYPE_CUSTOM, "ShouldLaunchRaterInMenu", keyRate);
+			Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "ShouldLaunchRaterInMenu", keyRate);
 		}
 
 		// The shop opens on the unlocked item.

@@ -108,7 +108,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
 			bool bSplashScreenActivated;
             // Interstitials are enabled only once a stored false flag is read; on a first start,
             // when nothing is stored, the Google popup is queued instead.
-            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER, "SplashFirstStart", out bSplashScreenActivated) && !bSplashScreenActivated)
+            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "SplashFirstStart", out bSplashScreenActivated) && !bSplashScreenActivated)
             {
 				InterstitialManager.ActivateInterstitials = true;
             }
@@ -118,7 +118,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
                 _bShouldLaunchPopupGoogle = true;
             }
             // Written before the splash shows, so every later launch counts as a repeat start.
-            UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER, "SplashFirstStart", false);
+            UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "SplashFirstStart", false);
 			
 			if(ValbezoGame.IsInitialized)
 			{
@@ -136,10 +136,10 @@ public class MainMenuYetiScreen : MonoBehaviour {
 
             // The stored value names a setting key; it is set to true and the request cleared so
             // the rater opens only once.
-            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER, "ShouldLaunchRaterInMenu", out popupToLaunch) && popupToLaunch != string.Empty)
+            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "ShouldLaunchRaterInMenu", out popupToLaunch) && popupToLaunch != string.Empty)
             {
-                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER, "ShouldLaunchRaterInMenu", string.Empty);
-                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER, popupToLaunch, true);
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "ShouldLaunchRaterInMenu", string.Empty);
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, popupToLaunch, true);
 
                 NotificationsManager.AskForPopup(_rateThisApp); 
             }
@@ -239,12 +239,12 @@ public class MainMenuYetiScreen : MonoBehaviour {
 		// The first time, we give 40 DOLLARS
 		bool alreadyStarted;
 		// A missing key counts as a first start, so the 40 Dollars are set only then.
-		if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER, "alreadyStarted", out alreadyStarted) || !alreadyStarted)
+		if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyStarted", out alreadyStarted) || !alreadyStarted)
         {
             Shop.Instance.GetGameItem("Dollars").SetOwnedCount(40);
 		}
 		
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER, "alreadyStarted", true);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyStarted", true);
 		
         if(BuildConfigVariables.Instance != null &&
            BuildConfigVariables.Instance.GetVariable("valbezo.application.type") == "premium")
@@ -374,7 +374,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
                 
         string Key = WaveManager.EMission.E_MISSION_EASY.ToString()+"HighScore";
         // A missing stored score shows as 0.
-        if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER, Key, out _iHighScoreEasy))
+        if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, Key, out _iHighScoreEasy))
         {
             _iHighScoreEasy = 0;
         }
@@ -589,7 +589,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
     void OnOffers()
     {
         _offersMenu.GetComponent<OffersYetiScreen>().SourcePanel = GetComponent<UIPanel>();
-        NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _offersMenu, ETransitionType.E_LEFT_TO_RIGHT);
+        NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _offersMenu, ETransitionType.ETT_ANIM_PANEL_PREVIOUS_MIDDLE);
     }
 
 	private void FinishTransition()
@@ -600,7 +600,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
 	// Options Menu
     void ShowOptions()
     {
-		NavigationManager.LaunchSwitchStatic(_mainMenu, _options, ETransitionType.E_RIGHT_TO_LEFT);
+		NavigationManager.LaunchSwitchStatic(_mainMenu, _options, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
     }
 	
 	// StopAds Menu
@@ -620,7 +620,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
 
     void OnFacebookClick()
     {
-        NavigationManager.LaunchSwitchStatic(_mainMenu, _facebook, ETransitionType.E_RIGHT_TO_LEFT);
+        NavigationManager.LaunchSwitchStatic(_mainMenu, _facebook, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
     }
 
     void OnMoreGame()

@@ -159,7 +159,7 @@ public class MissionsManager : MonoBehaviour
 			{
 				return ValbezoLocManager.GetLocalisation("Bubbles_MissionInsert");
 			}
-			if (lootParam == CratePattern.ERewardType.REWARD_TYPE_DOLLAR_JACKPOT)
+			if (lootParam == CratePattern.ERewardType.REWARD_TYPE_DOLLARS)
 			{
 				return ValbezoLocManager.GetLocalisation("Treasures_MissionInsert");
 			}
@@ -219,7 +219,7 @@ public class MissionsManager : MonoBehaviour
 			// The stored slot value encodes three states: missing means not achieved, 0 means
 			// achieved but not yet shown, any positive value means achieved and shown; -1 (written
 			// when a set completes) reads as not achieved.
-			if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + MissionIndex(eIndex), out storedValue))
+			if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + MissionIndex(eIndex), out storedValue))
 			{
 				achieved = storedValue >= 0;
 				achievedHasBeenDisplayed = storedValue > 0;
@@ -237,7 +237,7 @@ public class MissionsManager : MonoBehaviour
 			{
 				// Cumulative mission types resume from the stored progress; per-game types always
 				// restart from zero.
-				if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "CurrentMissionObjective" + eIndex, out _currentIntParam))
+				if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "CurrentMissionObjective" + eIndex, out _currentIntParam))
 				{
 					_currentIntParam = 0;
 				}
@@ -357,7 +357,7 @@ public class MissionsManager : MonoBehaviour
 			// survive between sessions.
 			if (MissionsManager.missionTypeInfos[(int)missionType].shouldUseUserSettings)
 			{
-				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "CurrentMissionObjective" + eIndex, _currentIntParam);
+				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "CurrentMissionObjective" + eIndex, _currentIntParam);
 			}
 			if (loaded)
 			{
@@ -450,7 +450,7 @@ public class MissionsManager : MonoBehaviour
 
 		public static void CleanUserSettings(EMissionIndex eIndex)
 		{
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "CurrentMissionObjective" + eIndex, 0);
+			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "CurrentMissionObjective" + eIndex, 0);
 		}
 
 		private void RaiseAchievedEvent()
@@ -483,7 +483,7 @@ public class MissionsManager : MonoBehaviour
 
 		private void CharacterDied(GameObject character, Character.ECharacterEventType eEventType)
 		{
-			if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHILE_CLIMBING || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
+			if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
 			{
 				if (character.GetComponent<Character>().characterType == unitParam)
 				{
@@ -672,7 +672,7 @@ public class MissionsManager : MonoBehaviour
 		get
 		{
 			int storedValue;
-			if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "playerNumberOfMissionSetsAcomplished", out storedValue))
+			if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerNumberOfMissionSetsAcomplished", out storedValue))
 			{
 				return storedValue;
 			}
@@ -680,7 +680,7 @@ public class MissionsManager : MonoBehaviour
 		}
 		private set
 		{
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "playerNumberOfMissionSetsAcomplished", value);
+			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerNumberOfMissionSetsAcomplished", value);
 		}
 	}
 
@@ -798,7 +798,7 @@ public class MissionsManager : MonoBehaviour
 		SaveNbMissionsAchieved();
 		// Stores 0, the achieved but not yet shown state, which RefreshViewIfAny later turns into
 		// 42.
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + MissionIndex(eIndex), 0);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + MissionIndex(eIndex), 0);
 		// The reward item name is one-based on both parts: INDEX_2 in set 0 gives "Mission3Set1".
 		// Only granted if not owned yet.
 		GameItem gameItem = Shop.Instance.GetGameItem("Mission" + (MissionIndex(eIndex) + 1) + "Set" + (CurrentMissionSetIndex + 1));
@@ -827,12 +827,12 @@ public class MissionsManager : MonoBehaviour
 	private void SaveNbMissionsAchieved()
 	{
 		int storedValue = 0;
-		if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "MissionsAchieved", out storedValue))
+		if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "MissionsAchieved", out storedValue))
 		{
 			storedValue = 0;
 		}
 		storedValue++;
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "MissionsAchieved", storedValue);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "MissionsAchieved", storedValue);
 	}
 
 	private void AchieveMissionSet()
@@ -840,9 +840,9 @@ public class MissionsManager : MonoBehaviour
 		// The set index goes up before the slot keys are reset, so GetCurrentMission below already
 		// returns the next set's missions.
 		CurrentMissionSetIndex++;
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + 0, -1);
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + 1, -1);
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + 2, -1);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 0, -1);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 1, -1);
+		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 2, -1);
 		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
 		{
 			MissionInfo.CleanUserSettings(value);
@@ -972,7 +972,7 @@ public class MissionsManager : MonoBehaviour
 				num2++;
 				_currentView.WinMission(value2, (float)num2 / (float)num);
 				currentMission2.achievedHasBeenDisplayed = true;
-				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_DICT_MISSIONS, "missionAtIndex" + MissionIndex(value2), 42);
+				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + MissionIndex(value2), 42);
 			}
 		}
 		// Only views that can switch sets trigger set completion, so a fully achieved set waits

@@ -55,7 +55,7 @@ public class MusicManager : MonoBehaviour
         this._clipQueue = new Queue<ClipEffect>();
         _accessor = InGameScene.GetInGameSceneAccessor();
         _accessor.InGameSceneInstance.MusicManagerInstance = this;
-        bool foundStoredValue = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_WIDE, "MusicVolume", out _volume);
+        bool foundStoredValue = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS, "MusicVolume", out _volume);
         if(!foundStoredValue)
         {
             _volume = 1f;
@@ -136,7 +136,7 @@ public class MusicManager : MonoBehaviour
 
     public void SetVolume(float newVolume)
     {
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_WIDE, "MusicVolume", newVolume);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS, "MusicVolume", newVolume);
         // Also sets the live volume, which cuts short any fade in progress.
         this.audio.volume = newVolume;
         this._volume = newVolume;

@@ -13,7 +13,7 @@ public class RateThisAppPopup : AbstractValbezoPopup
 		OnFinish();
 		Valbezo.RateThisApp.Instance.LaunchRateThisApp();
 		// The acceptance is stored only on yes.
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.ED_USER, "AcceptedRateThisApp", true);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", true);
 	}
 
 	public override void ShowPopup(object[] args)

@@ -327,7 +327,7 @@ public class ScoreManager : MonoBehaviour
     {
         // A hit on a frozen character also counts as a kill, both in the per-type lifetime total
         // and in this mission's count.
-        if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DEAD || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
+        if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
         {
             var currentCharacter = character.GetComponent<Character>();
             int charactersKilledCounter;
@@ -374,7 +374,7 @@ public class ScoreManager : MonoBehaviour
     /// </summary>
     void EarnDollars(Crate sender, CratePattern.ERewardType eRewardType, int amount)
     {
-        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_SMALL_DOLLARS || eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS)
+        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_DOLLARS || eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS)
         {
             GiveMoneyInCrates(amount);
             if (DollarsHaveBeenEarnedEvent != null)

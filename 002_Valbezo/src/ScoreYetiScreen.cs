@@ -413,7 +413,7 @@ public class ScoreYetiScreen : MonoBehaviour
         float volume;
 
         // Volume defaults to 1 when the user has never stored a value.
-        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.USER, "SoundVolume", out volume) == false)
+        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "SoundVolume", out volume) == false)
             volume = 1.0f;
 
         _scoreSoundLoopSource.volume = volume;
@@ -437,7 +437,7 @@ public class ScoreYetiScreen : MonoBehaviour
     {
         float volume;
 
-        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.USER, "SoundVolume", out volume) == false)
+        if (Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "SoundVolume", out volume) == false)
             volume = 1.0f;
 
         _scoreSoundEndSource.volume = volume;
@@ -741,11 +741,11 @@ public class ScoreYetiScreen : MonoBehaviour
         bool hasAccepted = false;
         // A tier applies when rating is enabled, neither this tier's flag nor an acceptance flag
         // has ever been stored, and the score is strictly above the threshold.
-        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.GENERAL, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.GENERAL, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > nb)
+        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > nb)
         {
             if (displayPopup)
             {
-                Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.GENERAL, name, true);
+                Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, true);
                 NotificationsManager.AskForPopup(_rateThisApp);
             }
 

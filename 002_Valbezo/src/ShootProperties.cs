@@ -128,8 +128,8 @@ public class ShootProperties
         }
         set
         {
-            // Only applied while standing; otherwise the assignment is silently ignored.
-            if (_character != null && _character.CharacterState == Character.ECharacterState.E_CHARACTER_STATE_STANDING)
+            // Only applied while shooting; otherwise the assignment is silently ignored.
+            if (_character != null && _character.CharacterState == Character.ECharacterState.E_CHARACTER_STATE_SHOOTING)
             {
                 Animation anim = _character.Child.animation;
                 if (anim.IsPlaying(value))

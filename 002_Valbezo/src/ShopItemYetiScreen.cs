@@ -130,7 +130,7 @@ public class ShopItemYetiScreen : MonoBehaviour
     protected void DisplayAvailability(PromoItem promoItem, ShopEntry shopEntry)
     {
         bool finishTutoShop;
-        finishTutoShop = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.USER, "hasFinishedTutoShop", out finishTutoShop) && finishTutoShop;
+        finishTutoShop = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS, "hasFinishedTutoShop", out finishTutoShop) && finishTutoShop;
 
         // Here true means every gameplay dependency is satisfied; the offer link shows only when
         // this is false and the shop tutorial is finished.

@@ -135,7 +135,7 @@ public class ShopYetiScreen : MonoBehaviour
         // Freezes the current tab's clip tracking so its clip doesn't follow the panel while it
         // slides out.
         shop[_currentPanel].GetComponent<StaticClippingDuringTransitions>().Desactivate = true;
-        NavigationManager.LaunchSwitchStatic( shop[_currentPanel], dest, ETransitionType.BACKWARD );
+        NavigationManager.LaunchSwitchStatic( shop[_currentPanel], dest, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE );
         MovePanelShop( dest );
     }
 
@@ -286,7 +286,7 @@ public class ShopYetiScreen : MonoBehaviour
         _powersPanel.GetComponent<ShopItemYetiScreen>().ItemToOpenFirst = _itemToOpenFirst;
         _itemToOpenFirst = string.Empty;
 
-        NavigationManager.LaunchSwitchStatic( null, _powersPanel, ETransitionType.BACKWARD );
+        NavigationManager.LaunchSwitchStatic( null, _powersPanel, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE );
 
         _buttonNameLabel[0].color = _colorEnableButtons[0];
         _spriteButton[0].enabled = true;
@@ -348,9 +348,9 @@ public class ShopYetiScreen : MonoBehaviour
             // Moving to a higher index plays BACKWARD and to a lower one FORWARD; a switch already
             // running ignores the request.
             if(_currentPanel <= nextPanel)
-                NavigationManager.LaunchSwitchStatic( shop[_currentPanel], shop[nextPanel], ETransitionType.BACKWARD );
+                NavigationManager.LaunchSwitchStatic( shop[_currentPanel], shop[nextPanel], ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE );
             else
-                NavigationManager.LaunchSwitchStatic( shop[_currentPanel], shop[nextPanel], ETransitionType.FORWARD );
+                NavigationManager.LaunchSwitchStatic( shop[_currentPanel], shop[nextPanel], ETransitionType.ETT_ANIM_PANEL_PREVIOUS_MIDDLE );
 
             _currentPanel = nextPanel;
         }

@@ -21,7 +21,7 @@ public class StatistiqueItem : MonoBehaviour
 		else if(name == "ProfilMenu_Stats2")
 		{
 			float time = 0;
-			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_DICT_PLAYER, "BestTime", out time);
+			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "BestTime", out time);
 			// Minutes, then seconds zero-padded to two digits: 125.7 s gives "2'05".
 			labelStat.GetComponent<UILabelValbezo>().text = string.Format( "{0:0}'{1:00}", Mathf.Floor( time / 60 ), Mathf.Floor(time) % 60 );
 		}
@@ -30,7 +30,7 @@ public class StatistiqueItem : MonoBehaviour
 			int nbGamesPlayed = 0;
 			// The key string must match the stored key character for character, or the lookup
 			// finds nothing.
-			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_DICT_PLAYER, "NumberGamedPlayed", out nbGamesPlayed);
+			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "NumberGamedPlayed", out nbGamesPlayed);
 			labelStat.GetComponent<UILabelValbezo>().text = nbGamesPlayed.ToString();
 		}
 		else if(name == "ProfilMenu_Stats4")
@@ -40,13 +40,13 @@ public class StatistiqueItem : MonoBehaviour
 		else if(name == "ProfilMenu_Stats6")
 		{
 			int nbClimbers = -1;				
-			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_DICT_PLAYER, "NumberClimbersKilledMax", out nbClimbers);
+			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "NumberClimbersKilledMax", out nbClimbers);
 			labelStat.GetComponent<UILabelValbezo>().text = nbClimbers.ToString();
 		}
 		else if(name == "ProfilMenu_Stats7")
 		{
 			int nbMissionsAchieved = 0;
-			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_DICT_PLAYER, "MissionsAchieved", out nbMissionsAchieved);
+			UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "MissionsAchieved", out nbMissionsAchieved);
 			labelStat.GetComponent<UILabelValbezo>().text = nbMissionsAchieved.ToString();
 		}
 		else if(name == "ProfilMenu_Stats8")
@@ -54,7 +54,7 @@ public class StatistiqueItem : MonoBehaviour
 			int nbCollections = 0;
 			
 			// A failed lookup shows 0 rather than whatever the out value holds.
-			if(!UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_DICT_PLAYER, "CollectionsFinish", out nbCollections))
+			if(!UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, "CollectionsFinish", out nbCollections))
 			{
 				nbCollections = 0;
 			}

@@ -98,7 +98,7 @@ public class StatistiqueItemYetiScreen : MonoBehaviour
 	public void OnAchievements()
 	{	
 		// The platform's own UI takes precedence; the in-game panel is only the fallback.
-		if(Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_USER_GAMECENTER_UI_ACHIEVEMENTS) == true )
+		if(Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_USER_GAME_CENTER_SYSTEM_UI_ACHIEVEMENTS) == true )
         {
             Valbezo.UserGameCenter.Instance.ShowAchievementsUI();
         }
@@ -110,7 +110,7 @@ public class StatistiqueItemYetiScreen : MonoBehaviour
 	
 	public void OnLeaderboard()
 	{
-		if(Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_USER_GAMECENTER_UI_LEADERBOARDS) == true )
+		if(Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_USER_GAME_CENTER_SYSTEM_UI_LEADERBOARDS) == true )
         {
 			Valbezo.UserGameCenter.Instance.ShowAllLeaderboardsUI();
 		}

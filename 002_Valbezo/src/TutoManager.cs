@@ -105,12 +105,12 @@ public abstract class TutoManager : MonoBehaviour
     public bool ShouldLaunchTuto( string tuto)
     {
         bool b;
-        return ( !TutoDeactivated && (!UserSettings.Instance.GetStoredValue( EEnvDict.NODE, tuto, out b) || !b));
+        return ( !TutoDeactivated && (!UserSettings.Instance.GetStoredValue( EEnvDict.E_SETTINGS, tuto, out b) || !b));
     }
 
     public void FinishTuto( string tuto)
     {
-        UserSettings.Instance.SetStoredValue( EEnvDict.NODE, tuto, true);
+        UserSettings.Instance.SetStoredValue( EEnvDict.E_SETTINGS, tuto, true);
     }
 
     public void DisplayYetiLike()
@@ -230,7 +230,7 @@ public abstract class TutoManager : MonoBehaviour
             this._wasDisplayingNarrative = true;
             this._localNarrativeText = Instantiate(_narrativeTextPrefab) as NarrativeText;
             string loc = info.locId;
-            if (info.useSpecificLocAccordingToInput && InputStateMachine.CurrentInputType == InputType.MOUSE)
+            if (info.useSpecificLocAccordingToInput && InputStateMachine.CurrentInputType == InputStateMachine.EInputType.MOUSE)
             {
                 loc = info.specificMouseLocId;
             }

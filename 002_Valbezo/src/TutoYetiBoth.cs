@@ -80,7 +80,7 @@ public class TutoYetiBoth : MonoBehaviour
     private void LaunchPopupTreasure(CratePattern.ERewardType eRewardType)
     {
         // Only big-dollar crates start the treasure lesson.
-        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS || eRewardType == CratePattern.ERewardType.UNIQUE_BIG_DOLLARS)
+        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS)
         {
             DisplayPopupTreasure();
         }
@@ -188,7 +188,7 @@ public class TutoYetiBoth : MonoBehaviour
     {
         // The lesson only counts once big dollars are actually collected, after which both crate
         // subscriptions are dropped.
-        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS || eRewardType == CratePattern.ERewardType.UNIQUE_BIG_DOLLARS)
+        if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS)
         {
             _tutoManager.FinishTuto("hasFinishedTutoLootTreasure");
             var recordParams = new Dictionary<string, string>();

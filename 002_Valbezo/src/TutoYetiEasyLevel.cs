@@ -163,7 +163,7 @@ public class TutoYetiEasyLevel : TutoManager
         // Weapons are upgraded for every session until the first win is recorded, either because
         // the key was never stored or because it is false. ReallyDisplayPopupWin downgrades them
         // only in the session that records that win.
-        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_TUTO, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst) || !hasFinishedTutoWinFirst)
+        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst) || !hasFinishedTutoWinFirst)
         {
             AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SNOWBALL).Upgrade(AbstractWeapon.EUpgradeType.E_UPGRADE2);
             AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_HUGESNOWBALL).Upgrade(AbstractWeapon.EUpgradeType.E_UPGRADE4);
@@ -322,7 +322,7 @@ public class TutoYetiEasyLevel : TutoManager
     {
         if (hit.GetType().IsDerivedFromType<Character>())
         {
-            if (((Character)hit).characterType == Character.ECharacterType.E_CHAR_TYPE_CLASSIC)
+            if (((Character)hit).characterType == Character.ECharacterType.E_CHAR_TYPE_CLIMBER)
             {
                 DisplayYetiLike();
             }
@@ -337,7 +337,7 @@ public class TutoYetiEasyLevel : TutoManager
     {
         if (hit.GetType().IsDerivedFromType<Character>())
         {
-            if (((Character)hit).characterType == Character.ECharacterType.E_CHAR_TYPE_CLASSIC)
+            if (((Character)hit).characterType == Character.ECharacterType.E_CHAR_TYPE_CLIMBER)
             {
                 _registeredCharacterDied = false;
                 _registeredSnowballHit = false;
@@ -424,7 +424,7 @@ public class TutoYetiEasyLevel : TutoManager
     private void ANewCharacterHasAppeared(Character.ECharacterType eCharacterType)
     {
         string tutoName = string.Empty;
-        if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_CLASSIC)
+        if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_CLIMBER)
         {
             // Each classic character that appears queues another snowball popup chain. The
             // ShouldLaunchTuto check inside stops them once the tuto is done.

@@ -121,7 +121,7 @@ public class TutoYetiMontain2 : TutoManager {
     /// because DisplayPopupBigWaves checks its flag again after the delay.
     /// </summary>
     private void SpecialWaveHasStarted(Wave sender, WaveManager.ELargeWaveType largeWaveType) {
-        if (largeWaveType == WaveManager.ELargeWaveType.E_NORMAL || (largeWaveType == WaveManager.ELargeWaveType.E_GUNNER ||
+        if (largeWaveType == WaveManager.ELargeWaveType.E_CLIMBER || (largeWaveType == WaveManager.ELargeWaveType.E_GUNNER ||
              largeWaveType == WaveManager.ELargeWaveType.E_FAST_CLIMBER ||
              largeWaveType == WaveManager.ELargeWaveType.E_TELEPORTER ||
              largeWaveType == WaveManager.ELargeWaveType.E_MULTICOLORED))
@@ -371,7 +371,7 @@ public class TutoYetiMontain2 : TutoManager {
                 .EnableInput(false);
             AbstractWeapon.GetInstanceByType(AbstractWeapon.EWeaponType.E_LONGPRESS).EnableInput(false);
 
-            DisplayPopup(_stalactitePopup, tranformHUD);
+            DisplayPopup(_stalactitePopup, tranformHUD, null, null);
             Wait(_timeBetweenPopupStalactite, DisplayPopupStalactite);
         }
     }
@@ -383,7 +383,7 @@ public class TutoYetiMontain2 : TutoManager {
     private void LaunchPopupLoot(CratePattern.ERewardType eRewardType) {
         // Big-dollar and plain-drop rewards never count as other loot; only the first qualifying
         // crate unhooks the drop event and starts the hint.
-        if (eRewardType != CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS && eRewardType != CratePattern.ERewardType.REWARD_TYPE_DROP &&
+        if (eRewardType != CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS && eRewardType != CratePattern.ERewardType.REWARD_TYPE_DOLLARS &&
             ShouldLaunchTuto("hasFinishedTutoLootOthers")) {
             CrateManager.ACrateHasBeenDroped -= LaunchPopupLoot;
             _registeredCrateDroped = false;
@@ -418,7 +418,7 @@ public class TutoYetiMontain2 : TutoManager {
     /// </summary>
     private void CrateHasBeenEarned(Crate sender, CratePattern.ERewardType eRewardType, int amount)
     {
-        if (eRewardType != CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS && eRewardType != CratePattern.ERewardType.REWARD_TYPE_DROP &&
+        if (eRewardType != CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS && eRewardType != CratePattern.ERewardType.REWARD_TYPE_DOLLARS &&
             ShouldLaunchTuto("hasFinishedTutoLootOthers")) {
             DisplayYetiLike();
             
@@ -482,7 +482,7 @@ public class TutoYetiMontain2 : TutoManager {
     private void DisplayPopupBigWaves() {
         if (ShouldLaunchTuto("hasFinishedTutoBigWaves")) {
 
-            DisplayPopup(_bigWavesPopup, tranformHUD);
+            DisplayPopup(_bigWavesPopup, tranformHUD, null, null);
             FinishTuto("hasFinishedTutoBigWaves");
 
             Dictionary<string, string> dic = new Dictionary<string, string>();

@@ -48,8 +48,8 @@ public class ValbezoGame : MonoBehaviour {
 		// Keeps the screen from dimming during play.
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-		// True whenever the load result differs from E_SAVE_NOTINITIALIZED.
-		_isFirstLaunch = UserSettings.Instance.ResLoadInfo != ESaveValbezoError.E_SAVE_NOTINITIALIZED;
+		// A first launch is one with no initialised save yet.
+		_isFirstLaunch = UserSettings.Instance.ResLoadInfo == ESaveValbezoError.E_SAVE_NOTINITIALIZED;
 
 		bool bNotifAndroid;
 		bool bHasNotificationAndroid = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", out bNotifAndroid);
@@ -188,11 +188,11 @@ public class ValbezoGame : MonoBehaviour {
 
 			bool alreadyReceivedFirstTimeCoins;
 			// A missing key counts as not yet received.
-			alreadyReceivedFirstTimeCoins = UserSettings.Instance.GetStoredValue(EEnvDict.E_USER, "alreadyHadFreeFirstTimeCoins", out alreadyReceivedFirstTimeCoins) && alreadyReceivedFirstTimeCoins;
+			alreadyReceivedFirstTimeCoins = UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyHadFreeFirstTimeCoins", out alreadyReceivedFirstTimeCoins) && alreadyReceivedFirstTimeCoins;
 
 			if (Shop.Instance != null && !alreadyReceivedFirstTimeCoins) {
 				Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(moneyOnStart);
-				UserSettings.Instance.SetStoredValue(EEnvDict.E_USER, "alreadyHadFreeFirstTimeCoins", true);
+				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyHadFreeFirstTimeCoins", true);
 			} else if (Shop.Instance == null) {
 				ValbezoDebug.Log("[Shop] " + "No shop Instance, can't give money.");
 			} else {

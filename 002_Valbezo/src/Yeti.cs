@@ -48,7 +48,7 @@ public class Yeti : Hittable {
 	{
 		bool hasFinishedTutoWinFirst;
 		UserSettings userSettings = UserSettings.Instance;
-		bool found = userSettings.GetStoredValue (EEnvDict.FTUE, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
+		bool found = userSettings.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
 		
 		// Until the first tutorial win is stored, the old yeti shows and menu state changes check
 		// the setting again.
@@ -66,7 +66,7 @@ public class Yeti : Hittable {
 	{
 		bool hasFinishedTutoWinFirst;
 		UserSettings userSettings = UserSettings.Instance;
-		bool found = userSettings.GetStoredValue (EEnvDict.FTUE, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
+		bool found = userSettings.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
 
 		if (found && hasFinishedTutoWinFirst) {
 			_oldYeti.SetActive(false);

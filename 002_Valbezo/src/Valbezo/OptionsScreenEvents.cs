@@ -163,30 +163,30 @@ namespace Valbezo
             _musicOffSprite.enabled = (MusicSlide.sliderValue == 0.0f);
 
             float volume;
-            bool read = UserSettings.Instance.GetStoredValue(EEnvDict.Settings, "SoundVolume", out volume);
+            bool read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "SoundVolume", out volume);
             if (!read)
                 volume = 0.5f;
             SoundSlide.sliderValue = volume;
             NGUITools.soundVolume = volume;
 
-            read = UserSettings.Instance.GetStoredValue(EEnvDict.Settings, "MusicVolume", out volume);
+            read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "MusicVolume", out volume);
             if (!read)
                 volume = 0.5f;
             MusicSlide.sliderValue = volume;
 
             string value;
-            read = UserSettings.Instance.GetStoredValue(EEnvDict.Settings, "ScreenControl", out value);
+            read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", out value);
             if (!read)
             {
                 value = "Left";
                 // A missing control side is stored as "Left" so the toggle below has a value to
                 // flip.
-                UserSettings.Instance.SetStoredValue(EEnvDict.Settings, "ScreenControl", value);
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", value);
             }
 
             UpdateScreenControlsprite(value);
 
-            read = UserSettings.Instance.GetStoredValue(EEnvDict.Settings, "AndroidNotification", out _androidNotificationState);
+            read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", out _androidNotificationState);
             if (!read)
             {
                 _androidNotificationState = true;
@@ -226,23 +226,23 @@ namespace Valbezo
         void onClickHudControl()
         {
             string value;
-            bool read = UserSettings.Instance.GetStoredValue(EEnvDict.Settings, "ScreenControl", out value);
+            bool read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", out value);
             if (read)
             {
                 if (value == "Left")
                 {
-                    UserSettings.Instance.SetStoredValue(EEnvDict.Settings, "ScreenControl", "Right");
+                    UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Right");
                     UpdateScreenControlsprite("Right");
                 }
                 else
                 {
-                    UserSettings.Instance.SetStoredValue(EEnvDict.Settings, "ScreenControl", "Left");
+                    UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Left");
                     UpdateScreenControlsprite("Left");
                 }
             }
             else
             {
-                UserSettings.Instance.SetStoredValue(EEnvDict.Settings, "ScreenControl", "Left");
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Left");
                 UpdateScreenControlsprite("Left");
             }
         }
@@ -283,7 +283,7 @@ namespace Valbezo
         /// </summary>
         private void UpdateNotificationButton()
         {
-            UserSettings.Instance.SetStoredValue(EEnvDict.Settings, "AndroidNotification", _androidNotificationState);
+            UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", _androidNotificationState);
             _ButtonNotificationOffSprite.gameObject.SetActive(!_androidNotificationState);
             _ButtonNotificationOnSprite.gameObject.SetActive(_androidNotificationState);
         }

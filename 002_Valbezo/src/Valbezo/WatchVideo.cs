@@ -35,7 +35,7 @@ namespace Valbezo
             {
                 if (_tutoFree != null)
                 {
-                    object[] _infos = { NGUIToolsValbezo.GetFullName(this), "OnTutoOkClick" };
+                    object[] _infos = { gameObject.GetFullName(), "OnTutoOkClick" };
 
                     NotificationsManager.AskForPopup(_tutoFree, _infos, true);
                 }
@@ -74,7 +74,7 @@ namespace Valbezo
         /// </summary>
         void OnEnable()
         {
-            bool available = Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.FreeCoin) && MenuYeti.Instance.InMenu;
+            bool available = Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.E_TYPE_WEBVIDEO_FREECOINS) && MenuYeti.Instance.InMenu;
 
             if ((_toBeSetInactiveIfNoFreeCoins != null) && (!available))
             {
@@ -102,7 +102,7 @@ namespace Valbezo
         {
             if (result)
             {
-                Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.FreeCoin, CallbackToSaveCoins);
+                Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.E_TYPE_WEBVIDEO_FREECOINS, CallbackToSaveCoins);
             }
         }
 

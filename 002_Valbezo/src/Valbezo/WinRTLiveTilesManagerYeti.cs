@@ -19,7 +19,7 @@ namespace Valbezo {
         public void Init() {
             // A missing "AndroidNotification" setting means notifications are on, so only a stored
             // value can switch them off.
-            if (!UserSettings.Instance.GetStoredValue(EEnvDict.General, "AndroidNotification", out _enable)) {
+            if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", out _enable)) {
                 _enable = true;
             }
 
@@ -47,12 +47,12 @@ namespace Valbezo {
         private string getHighScoreString()
         {
             int score = 0;
-            UserSettings.Instance.GetStoredValue(EEnvDict.Statistics, "TotalScore", out score);
+            UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TotalScore", out score);
             int highScore = 0;
             // The key is the mission enum's name followed by "HighScore". When no value is stored,
             // the returned text is "0".
             string key = global::WaveManager.EMission.E_MISSION_EASY.ToString() + "HighScore";
-            if (!UserSettings.Instance.GetStoredValue(EEnvDict.Statistics, key, out highScore))
+            if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, key, out highScore))
             {
                 highScore = 0;
             }

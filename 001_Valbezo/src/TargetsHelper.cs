@@ -1,0 +1,6 @@
+// Scene component the in-game scene has a slot for; nothing in play reads it.
+using UnityEngine;
+
+public class TargetsHelper : MonoBehaviour
+{
+}

@@ -1,0 +1,176 @@
+// The host session: sets the engine up, builds the scene, runs frames and carries out the player's commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public class GameOptions
+{
+	public string SaveFolder;
+	public string DataFolder;
+
+	// --save DIR / VALBEZO_SAVE_DIR: where the save file lives (default ./save); --data DIR / VALBEZO_DATA_DIR: a folder
+	// read before the shipped Resources (a file there replaces the shipped one of the same name).
+	public static GameOptions FromArgs(string[] args)
+	{
+		GameOptions options = new GameOptions();
+		options.SaveFolder = Environment.GetEnvironmentVariable("VALBEZO_SAVE_DIR");
+		options.DataFolder = Environment.GetEnvironmentVariable("VALBEZO_DATA_DIR");
+		for (int i = 0; i + 1 < args.Length; i++)
+		{
+			if (args[i] == "--save")
+				options.SaveFolder = args[++i];
+			else if (args[i] == "--data")
+				options.DataFolder = args[++i];
+		}
+		if (string.IsNullOrEmpty(options.SaveFolder))
+			options.SaveFolder = Path.Combine(Directory.GetCurrentDirectory(), "save");
+		return options;
+	}
+}
+
+public class GameHost
+{
+	public const float FrameTime = 1f / 30f;
+
+	private readonly GameOptions _options;
+	private readonly TextWriter _output;
+
+	public bool HasQuit { get; private set; }
+
+	public GameHost(GameOptions options) : this(options, Console.Out)
+	{
+	}
+
+	public GameHost(GameOptions options, TextWriter output)
+	{
+		_options = options;
+		_output = output;
+	}
+
+	// Resets the engine, points it at the save and data folders, builds the scene and lets it start.
+	public void Boot()
+	{
+		Engine.Reset();
+		Engine.LogHandler = _output.WriteLine;
+		Engine.PersistentDataPath = _options.SaveFolder;
+		Directory.CreateDirectory(_options.SaveFolder);
+		if (!string.IsNullOrEmpty(_options.DataFolder))
+			Engine.ResourceFolders.Insert(0, _options.DataFolder);
+		Scene.Build();
+		Wait(1f);
+	}
+
+	public void Execute(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return;
+		try
+		{
+			switch (words[0])
+			{
+				case "click": Click(words[1]); break;
+				case "tap": Tap(Number(words[1]), Number(words[2])); break;
+				case "hold": Hold(Number(words[1]), Number(words[2]), Number(words[3])); break;
+				case "swipe": Swipe(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4])); break;
+				case "wait": Wait(Number(words[1])); break;
+				case "screen": _output.Write(Screen()); break;
+				case "console": ConsoleCommand(words); break;
+				case "quit": Quit(); break;
+				default: _output.WriteLine("? unknown command: " + words[0]); break;
+			}
+		}
+		catch (IndexOutOfRangeException)
+		{
+			_output.WriteLine("? missing argument: " + line);
+		}
+		catch (FormatException)
+		{
+			_output.WriteLine("? not a number: " + line);
+		}
+	}
+
+	private static float Number(string word)
+	{
+		return float.Parse(word, CultureInfo.InvariantCulture);
+	}
+
+	public void Wait(float seconds)
+	{
+		int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameTime));
+		for (int i = 0; i < frames && !HasQuit; i++)
+			Frame();
+	}
+
+	private void Frame()
+	{
+		Engine.Step(FrameTime);
+		if (Engine.QuitRequested)
+			HasQuit = true;
+	}
+
+	// Clicks the active object named name (or Parent/Child): NGUI sends OnClick to the object under the finger.
+	public bool Click(string name)
+	{
+		GameObject target = Scene.FindActive(name);
+		if (target == null || (target.collider != null && !target.collider.enabled))
+		{
+			_output.WriteLine("? nothing to click named " + name);
+			return false;
+		}
+		UICamera.Notify(target, "OnClick", null);
+		Frame();
+		return true;
+	}
+
+	public void Tap(float x, float y)
+	{
+		Touch(new Vector2(x, y), TouchPhase.Began);
+		Touch(new Vector2(x, y), TouchPhase.Ended);
+	}
+
+	public void Hold(float x, float y, float seconds)
+	{
+		Vector2 position = new Vector2(x, y);
+		Touch(position, TouchPhase.Began);
+		for (float t = 0f; t < seconds; t += FrameTime)
+			Touch(position, TouchPhase.Stationary);
+		Touch(position, TouchPhase.Ended);
+	}
+
+	public void Swipe(float x1, float y1, float x2, float y2)
+	{
+		const int steps = 6;
+		Touch(new Vector2(x1, y1), TouchPhase.Began);
+		for (int i = 1; i <= steps; i++)
+			Touch(Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps), TouchPhase.Moved);
+		Touch(new Vector2(x2, y2), TouchPhase.Ended);
+	}
+
+	private void Touch(Vector2 position, TouchPhase phase)
+	{
+		Engine.SetTouch(position, phase);
+		Frame();
+	}
+
+	// Sends a debug-console command to DebugConsoleCheats or DebugConsoleUtils: integer words pass as long, others as text.
+	private void ConsoleCommand(string[] words)
+	{
+		_output.WriteLine("? the debug console is not in this build yet");
+	}
+
+	public void Quit()
+	{
+		Engine.ApplicationQuit();
+		HasQuit = true;
+	}
+
+	// What the player sees: the active panels and popups with their visible labels.
+	public string Screen()
+	{
+		return Scene.Describe();
+	}
+}

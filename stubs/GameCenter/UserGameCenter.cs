@@ -1,0 +1,152 @@
+// Stand-in for the game-centre SDK: initialises, keeps achievements and scores in memory; sign-in is never reached.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Valbezo
+{
+	public class UserGameCenter
+	{
+		private const string LocalUserName = "Player";
+
+		private static UserGameCenter _instance;
+
+		public static event Action<int> onAchievementUnlocked;
+
+		private IUserGameCenterConfig _config;
+		private readonly HashSet<int> _unlocked = new HashSet<int>();
+		private readonly Dictionary<int, int> _bestScores = new Dictionary<int, int>();
+		private readonly Dictionary<int, RankingRow> _lastPage = new Dictionary<int, RankingRow>();
+
+		// Host only: what HasFeature and HasExternalSystemUI answer true for (default: nothing).
+		public readonly HashSet<EUserGameCenterSytemUI> Features = new HashSet<EUserGameCenterSytemUI>();
+		public readonly HashSet<EUserGameCenterSytemUI> ExternalSystemUIs = new HashSet<EUserGameCenterSytemUI>();
+
+		public static UserGameCenter Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = new UserGameCenter();
+				}
+				return _instance;
+			}
+		}
+
+		public void Initialize(IUserGameCenterConfig config, Action<EUserGameCenterResult> completionCallback)
+		{
+			_config = config;
+			Debug.Log("[UserGameCenter] Initialized with " + config.Achievements.Length + " achievements");
+			if (completionCallback != null)
+			{
+				completionCallback(EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK);
+			}
+		}
+
+		public bool IsInitialized()
+		{
+			return _config != null;
+		}
+
+		public void SignIn(Action<EUserGameCenterResult> completionCallback)
+		{
+			Debug.Log("[UserGameCenter] Sign-in service not reachable");
+			if (completionCallback != null)
+			{
+				completionCallback(EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_FAILED);
+			}
+		}
+
+		public bool IsSignedIn()
+		{
+			return false;
+		}
+
+		public bool HasFeature(EUserGameCenterSytemUI feature)
+		{
+			return Features.Contains(feature);
+		}
+
+		public bool HasExternalSystemUI(EUserGameCenterSytemUI ui)
+		{
+			return ExternalSystemUIs.Contains(ui);
+		}
+
+		public void ShowAchievementsUI()
+		{
+			Debug.Log("[UserGameCenter] ShowAchievementsUI");
+		}
+
+		public void ShowLeaderboardsUI()
+		{
+			Debug.Log("[UserGameCenter] ShowLeaderboardsUI");
+		}
+
+		public void ShowAllLeaderboardsUI()
+		{
+			Debug.Log("[UserGameCenter] ShowAllLeaderboardsUI");
+		}
+
+		public void ShowGameCenterUI()
+		{
+			Debug.Log("[UserGameCenter] ShowGameCenterUI");
+		}
+
+		public void UnlockAchievements(int achievementId)
+		{
+			Debug.Log("[UserGameCenter] Achievement unlocked: " + achievementId);
+			_unlocked.Add(achievementId);
+			if (onAchievementUnlocked != null)
+			{
+				onAchievementUnlocked(achievementId);
+			}
+		}
+
+		public bool IsAchievementUnlocked(int achievementId)
+		{
+			return _unlocked.Contains(achievementId);
+		}
+
+		// Keeps the local player's best score on that leaderboard.
+		public void SubmitRanking(uint leaderboard, int score, Action<EUserGameCenterResult> completionCallback)
+		{
+			int best;
+			if (!_bestScores.TryGetValue((int)leaderboard, out best) || score > best)
+			{
+				_bestScores[(int)leaderboard] = score;
+			}
+			Debug.Log("[UserGameCenter] SubmitRanking " + leaderboard + ": " + score);
+			if (completionCallback != null)
+			{
+				completionCallback(EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK);
+			}
+		}
+
+		// Rows of ranks (page-1)*size+1 .. page*size, read back with GetRankingAt(rank); the only player is the local
+		// one, so page 1 holds at most one row. A page with no row fails, which tells the caller there is no more.
+		public void ReadRankingPage(int leaderboard, ERankingPopulationFilter filter, int size, int page, Action<EUserGameCenterResult> completionCallback)
+		{
+			_lastPage.Clear();
+			int best;
+			if (IsInitialized() && page == 1 && _bestScores.TryGetValue(leaderboard, out best))
+			{
+				_lastPage[1] = new RankingRow { username = LocalUserName, rank = 1, rating = best.ToString() };
+			}
+			if (completionCallback != null)
+			{
+				completionCallback(_lastPage.Count > 0 ? EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK : EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_FAILED);
+			}
+		}
+
+		public RankingRow? GetRankingAt(int rank)
+		{
+			RankingRow row;
+			if (_lastPage.TryGetValue(rank, out row))
+			{
+				return row;
+			}
+			return null;
+		}
+	}
+}

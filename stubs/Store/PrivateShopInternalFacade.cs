@@ -1,0 +1,101 @@
+// Stand-in for the app store behind the shop: nobody can pay here, so a purchase ends Cancelled at once (never
+// Success) unless a test's own call set the answer; prices are the shop catalogue's store prices.
+using LitJson;
+using UnityEngine;
+
+namespace Valbezo
+{
+	public class PrivateShopInternalFacade
+	{
+		public enum EPurchaseResult
+		{
+			None,
+			Success,
+			Restored,
+			Cancelled,
+			FAILED,
+		}
+
+		public delegate void PurchaseCompleteEvent(string entryName, EPurchaseResult result);
+
+		private static PrivateShopInternalFacade _instance;
+
+		private bool _hasNextResult;
+		private EPurchaseResult _nextResult;
+
+		public event PurchaseCompleteEvent PurchaseCompleted;
+
+		public static PrivateShopInternalFacade Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = new PrivateShopInternalFacade();
+				}
+				return _instance;
+			}
+		}
+
+		public bool Enabled
+		{
+			get { return true; }
+		}
+
+		// A purchase is answered at once, so none is ever pending.
+		public bool Buying
+		{
+			get { return false; }
+		}
+
+		public bool CanRestore
+		{
+			get { return false; }
+		}
+
+		// Host only: the answer the next BuyItem gives (then back to Cancelled).
+		public void SetNextResult(EPurchaseResult result)
+		{
+			_nextResult = result;
+			_hasNextResult = true;
+		}
+
+		public bool BuyItem(string name)
+		{
+			EPurchaseResult result = _hasNextResult ? _nextResult : EPurchaseResult.Cancelled;
+			_hasNextResult = false;
+			Debug.Log("[Store] Purchase of " + name + ": " + result);
+
+			PurchaseCompleteEvent handler = PurchaseCompleted;
+			if (handler != null)
+			{
+				handler(name, result);
+			}
+			return true;
+		}
+
+		public void RestoreNonConsumable()
+		{
+			Debug.Log("[Store] Nothing to restore.");
+		}
+
+		// The "storePrice" of the catalogue entry of that name; empty when there is none.
+		public string GetItemPriceAsString(string name)
+		{
+			TextAsset catalogue = Resources.Load("ShopCatalogue") as TextAsset;
+			if (catalogue == null)
+			{
+				return string.Empty;
+			}
+			JsonData entries = JsonMapper.ToObject(catalogue.text)["entries"];
+			for (int i = 0; i < entries.Count; i++)
+			{
+				if ((string)entries[i]["name"] == name && entries[i].ContainsKey("storePrice"))
+				{
+					return (string)entries[i]["storePrice"];
+				}
+			}
+			return string.Empty;
+		}
+	}
+}

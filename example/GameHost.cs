@@ -156,10 +156,36 @@ public class GameHost
 		Frame();
 	}
 
-	// Sends a debug-console command to DebugConsoleCheats or DebugConsoleUtils: integer words pass as long, others as text.
+	// Sends a debug-console command to the scene's DebugConsoleCheats or DebugConsoleUtils, as the console does: the
+	// method named by the command gets the other words, integers as long and the rest as text.
 	private void ConsoleCommand(string[] words)
 	{
-		_output.WriteLine("? the debug console is not in this build yet");
+		object[] args = new object[Math.Max(0, words.Length - 2)];
+		for (int i = 0; i < args.Length; i++)
+		{
+			long number;
+			args[i] = long.TryParse(words[i + 2], out number) ? (object)number : words[i + 2];
+		}
+		foreach (MonoBehaviour console in new MonoBehaviour[] {
+			(MonoBehaviour)UnityEngine.Object.FindObjectOfType(typeof(DebugConsoleCheats)),
+			(MonoBehaviour)UnityEngine.Object.FindObjectOfType(typeof(DebugConsoleUtils)) })
+		{
+			System.Reflection.MethodInfo method = console != null ? console.GetType().GetMethod(words[1]) : null;
+			if (method != null)
+			{
+				try
+				{
+					method.Invoke(console, method.GetParameters().Length == 0 ? null : new object[] { args });
+				}
+				catch (System.Reflection.TargetInvocationException e)
+				{
+					_output.WriteLine("Error: " + e.InnerException);
+				}
+				Frame();
+				return;
+			}
+		}
+		_output.WriteLine("? no console command " + words[1]);
 	}
 
 	public void Quit()

@@ -17,7 +17,7 @@ public class AchievementItem : MonoBehaviour
 		
 		ULocalizationTag tag;
 		
-		bool unlocked = Valbezo.UserGameCenter.Instance.IsAchievementUnlocked(num);
+		bool unlocked = Valbezo.UserGameCenter.Instance.IsAchievementUnlocked(num - 1);
 		
 		UILabel[] labels = this.GetComponentsInChildren<UILabel>();
 		foreach(UILabel label in labels)

@@ -145,10 +145,8 @@ public class AudioManager : MonoBehaviour, IAudioManager {
 		UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "SoundVolume", newVal);
 		NGUITools.soundVolume = newVal;
 		if (Instance != null) {
-			Instance.SetVolumeInternal(newVal);
-			// The stored volume is set after the refresh, so live sources get the previous volume
-			// until their next refresh.
 			Instance._soundVolume = newVal;
+			Instance.SetVolumeInternal(newVal);
 		}
 	}
 

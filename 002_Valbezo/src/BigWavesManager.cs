@@ -35,7 +35,7 @@ public class BigWavesManager : MonoBehaviour
     private void MenuYetiSwitchingState(MenuYeti.EState arg1, MenuYeti.EState arg2)
     {
         // Leaving the game for the menu removes every banner still shown.
-        if(arg1 == MenuYeti.EState.IN_GAME && arg2 == MenuYeti.EState.IN_MENU)
+        if(arg1 == MenuYeti.EState.GOING_TO_MENU && arg2 == MenuYeti.EState.IN_MENU)
         {
             if( _currentLargeWaveDisplayed != null )
             {

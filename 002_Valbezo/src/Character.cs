@@ -331,9 +331,8 @@ public class Character : Hittable {
 			UserSettings.Instance.GetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", out _teleporterKills );
 			_teleporterKills ++;
 			UserSettings.Instance.SetStoredValue( EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", _teleporterKills );
-			// The count persists across sessions, so the second qualifying kill overall unlocks
-			// the achievement.
-			if( _teleporterKills >= 2 ){
+			// The count persists across sessions, so the kills add up over every game.
+			if( _teleporterKills >= StaticGameData.achievement07kill ){
 				UserGameCenterYeti.Instance.UnlockAchievements( EAchievementsYeti.E_ACHIEVEMENT_07 );
 			}
 		}

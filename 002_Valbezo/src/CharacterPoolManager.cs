@@ -43,7 +43,8 @@ public class CharacterPoolManager : MonoBehaviour
 			{
 				if (useSpeedOverride)
 				{
-					component.speedProperties = speedPropertiesOverride;
+					component.speedProperties = new SpeedProperties();
+					component.speedProperties.BaseSpeed = speedPropertiesOverride.BaseSpeed;
 				}
 			}
 			else

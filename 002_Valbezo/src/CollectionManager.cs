@@ -238,8 +238,7 @@ public class CollectionManager : MonoBehaviour {
         int nCollectionsBought = 0;
         Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", out nCollectionsBought);
         Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", nCollectionsBought + 1);
-        // The stored counter is incremented on every item given, even when the draw later finds
-        // every collection finished. A missing key counts from 0.
+        // The stored counter is incremented on every item given. A missing key counts from 0.
         if (nCollectionsBought + 1 >= StaticGameData.achievement08boxer) {
             Valbezo.UserGameCenterYeti.Instance.UnlockAchievements(Valbezo.EAchievementsYeti.E_ACHIEVEMENT_08);
         }
@@ -259,11 +258,6 @@ public class CollectionManager : MonoBehaviour {
     }
 
     private CollectionInfo GiveOneCollectionItem() {
-        // The achievement checks run before the draw, so achievement 6 does not yet see the item
-        // being given now.
-        CheckAchievement8();
-        CheckAchievement6();
-
         float totalProba = 0;
         foreach (CollectionInfo item in Collections) {
             totalProba += item.IsFinished ? 0 : item.Probability;
@@ -272,21 +266,24 @@ public class CollectionManager : MonoBehaviour {
             ValbezoDebug.LogError("[CollectionManager] Attempting to give a collection item but all the collections are completed.");
             return null;
         }
-        // Weighted pick: a point is chosen in [0, total) and the cumulative weights are walked
+        // Weighted pick: a point is chosen in [0, total] and the cumulative weights are walked
         // until they pass it. Finished sets add 0, so they can never be chosen. For weights 20 and
         // 4 with the point at 21.5, the second set is picked.
         float probaWon = UnityEngine.Random.Range(0f, totalProba);
 
         int itemIndex = -1;
         float proba = 0;
-        // The total is positive, so some unfinished weight pushes the running sum past the drawn
-        // point before the index leaves the array.
-        while (proba <= probaWon) {
+        // The point may equal the total, so the walk also stops once the total is reached.
+        while (proba <= probaWon && proba < totalProba) {
             ++itemIndex;
             proba += Collections[itemIndex].IsFinished ? 0 : Collections[itemIndex].Probability;
         }
 
         Collections[itemIndex].CurrentNumber++;
+        // The achievement checks run after the item is given, so the item that completes "one of
+        // each" unlocks achievement 6.
+        CheckAchievement8();
+        CheckAchievement6();
 
         if (ACollectionHasBeenEarnedEvent != null) {
             ACollectionHasBeenEarnedEvent(Collections[itemIndex]);

@@ -15,7 +15,7 @@ public class ContinueYeti : MonoBehaviour {
 		get{ return _accessor == null ? null : _accessor.InGameSceneInstance.ContinueYetiInstance; }
 	}
 	
-	private void Destroy(){
+	private void OnDestroy(){
 		
 		if(_continueRegisteredOnExitScene)
 		{

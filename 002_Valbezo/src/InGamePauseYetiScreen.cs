@@ -113,10 +113,6 @@ public class InGamePauseYetiScreen : MonoBehaviour, IMissionsView {
         Init();
 
         MissionsManager.Instance.BranchView(this);
-
-        // Init has already subscribed MoneyTotalHasChanged, so after this line the handler is
-        // attached twice, while onSwitchStartExit removes it once.
-        Valbezo.Shop.Instance.moneyHasChangedEvent += MoneyTotalHasChanged;
     }
     /// <summary>
     /// Detaches everything onSwitchMiddle and RefreshMissions attached, so a later opening does not

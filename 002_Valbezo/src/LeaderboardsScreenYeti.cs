@@ -96,8 +96,8 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	{
 		_loading.SetActive(b);
 		// Hides the item by pushing it far left, and moves it back when shown.
-		Vector3 pos = new Vector3(b ? 0 : -10000, 0, 0);
-		_loading.transform.localPosition += pos;
+		Vector3 pos = new Vector3(b ? 0 : -10000, _loading.transform.localPosition.y, 0);
+		_loading.transform.localPosition = pos;
 	}
 	
 	private void LoadMoreDatas()

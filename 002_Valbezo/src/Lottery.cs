@@ -36,8 +36,8 @@ public class Lottery : MonoBehaviour {
 		float accu = 0;
 		// Walks the cumulative weights until they pass the roll, e.g. weights 1, 3 and a roll of
 		// 2.5 stop on the second item. Excluded items add nothing, so the roll never lands on
-		// them.
-		while(accu <= random)
+		// them. The roll may equal the total, so the walk also stops once the total is reached.
+		while(accu <= random && accu < temp)
 		{
 			++index;
 			if(_lotteryItems[index].Type != ItemWinnable.ItemWinnableType.E_COLLECTION || !CollectionManager.HasCompletedAllCollections)

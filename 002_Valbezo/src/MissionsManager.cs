@@ -531,9 +531,9 @@ public class MissionsManager : MonoBehaviour
 
 		private void SecondsHavePassed(int totalNumberOfSeconds)
 		{
-			// Time and shot missions take the absolute count reported by the event rather than
-			// adding to it.
-			CurrentIntParam = totalNumberOfSeconds;
+			// The in-one-game time mission takes this game's count of seconds; the total one adds
+			// each second to the progress kept from earlier games.
+			CurrentIntParam = missionType == EMissionType.TIME ? CurrentIntParam + 1 : totalNumberOfSeconds;
 		}
 
 		private void CharacterHasShot(int shootCount)

@@ -177,7 +177,7 @@ public class MusicManager : MonoBehaviour
 
 	private void OnApplicationPause(bool pause)
 	{
-		if(pause)
+		if(!pause)
 		{
 			if(this._currentEffect != null)
 			{

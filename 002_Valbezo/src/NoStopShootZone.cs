@@ -89,8 +89,4 @@ public class NoStopShootZone : DestinationZone
 			Gizmos.DrawCube(position, Vector3.one);
 		}
 	}
-
-	private void Start()
-	{
-	}
 }

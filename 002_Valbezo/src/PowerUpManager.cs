@@ -177,11 +177,7 @@ public class PowerUpManager : MonoBehaviour
 		}
 	}
 	
-	/// <summary>
-	/// Named Destroy rather than OnDestroy, so Unity does not call it by itself; it only runs when
-	/// invoked directly.
-	/// </summary>
-	void Destroy()
+	void OnDestroy()
 	{
 		_instance = null;
 		for( int i=1; i <= 6; ++i)

@@ -390,11 +390,13 @@ public class ScoreYetiScreen : MonoBehaviour
             NotificationsManager.AllPopupAreFinished -= DisplayFinishCollection;
         }
 
-        // Each finished collection subscribes StartCountingScore again, but only one unsubscribe
-        // happens there, so several collections leave extra handlers attached.
+        // One popup per finished collection; the count waits for them all, subscribed once.
         foreach (CollectionManager.CollectionInfo info in CollectionManager.Instance.CollectionFinishedDuringGame)
         {
             NotificationsManager.AskForPopup(_finihCollection, new string[1] { info.Name }, false);
+        }
+        if (CollectionManager.Instance.CollectionFinishedDuringGame.Count > 0)
+        {
             NotificationsManager.AllPopupAreFinished += StartCountingScore;
             _hasSubsribed2 = true;
         }
@@ -608,13 +610,16 @@ public class ScoreYetiScreen : MonoBehaviour
             PlayEndSound();
         }
 
-        // Gives the mission's dollars again on top of the counted total, which is why the doubler
-        // label appears with that amount.
-        Valbezo.Shop.Instance.GetGameItem(Valbezo.Shop.Instance.MoneyName).Give(ScoreManager.Instance.NbDollarsEarnedThisMission);
+        // With the coin doubler owned, the mission's dollars are given again on top of the counted
+        // total, which is why the doubler label appears with that amount.
+        if (Valbezo.Shop.Instance.GetGameItem("CoinDoublerItem").IsOwned)
+        {
+            Valbezo.Shop.Instance.GetGameItem(Valbezo.Shop.Instance.MoneyName).Give(ScoreManager.Instance.NbDollarsEarnedThisMission);
 
-        _moneyDoubler.text = ScoreManager.Instance.NbDollarsEarnedThisMission.ToString();
-        NGUITools.SetActive(_moneyDoubler.gameObject, true);
-        _goldTotalLabel.text = Valbezo.Shop.Instance.CurrentMoney.ToString();
+            _moneyDoubler.text = ScoreManager.Instance.NbDollarsEarnedThisMission.ToString();
+            NGUITools.SetActive(_moneyDoubler.gameObject, true);
+            _goldTotalLabel.text = Valbezo.Shop.Instance.CurrentMoney.ToString();
+        }
 
         // XP is a share of the previous level's requirement. Example: 30 XP of 120 needed adds
         // 0.25 to the bar. This throws when PreviousLevelInfo is null, even though Init allows

@@ -453,8 +453,8 @@ public class ShopYetiScreen : MonoBehaviour
         if(gapOnX > _minimalLengthOnSlide)
         {
             float gapOnY = System.Math.Abs( _positionOnBegan.y - _positionOnEnd.y );
-            float ratio = 0;
-            // A purely horizontal swipe leaves ratio at 0 and fails the ratio test.
+            float ratio = float.MaxValue;
+            // A purely horizontal swipe (no vertical gap) is the most horizontal one and passes the ratio test.
             if(gapOnY != 0)
             {
                 ratio = gapOnX / gapOnY;

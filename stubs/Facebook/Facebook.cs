@@ -1,10 +1,16 @@
-// Stand-in for the Facebook SDK: no network; there is never a session, so login and likes are never reached.
+// Stand-in for the Facebook SDK: no network; login is never reached, so there is a session only when the host sets one.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Facebook
 {
 	private static Facebook _instance;
+
+	// Host only: the enabled flag, a session the host gives (none by default) and the pages that session likes.
+	public bool Enabled;
+	public bool SessionValid;
+	public readonly HashSet<string> LikedPages = new HashSet<string>();
 
 	public static Facebook Instance
 	{
@@ -20,22 +26,23 @@ public class Facebook
 
 	public bool IsEnabled()
 	{
-		return false;
+		return Enabled;
 	}
 
 	public bool IsSessionValid()
 	{
-		return false;
+		return SessionValid;
 	}
 
+	// A session has every permission it asks for.
 	public bool IsPermissionAvailable(string permission)
 	{
-		return false;
+		return SessionValid;
 	}
 
 	public bool IsLiked(string pageId)
 	{
-		return false;
+		return SessionValid && LikedPages.Contains(pageId);
 	}
 
 	public void Login()
@@ -46,14 +53,15 @@ public class Facebook
 	public void Logout()
 	{
 		Debug.Log("[Facebook] Logout");
+		SessionValid = false;
 	}
 
 	public void RequestLikes(Action<bool> completionAction, string firstPageId, string secondPageId)
 	{
-		Debug.Log("[Facebook] RequestLikes: service not reachable");
+		Debug.Log("[Facebook] RequestLikes: " + (SessionValid ? "answered" : "service not reachable"));
 		if (completionAction != null)
 		{
-			completionAction(false);
+			completionAction(SessionValid);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game-centre SDK: initialises, keeps achievements and scores in memory; sign-in is never reached.
+// Stand-in for the game-centre SDK: initialises, keeps achievements and scores in memory; sign-in is reached only when the host says so.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,9 +18,14 @@ namespace Valbezo
 		private readonly Dictionary<int, int> _bestScores = new Dictionary<int, int>();
 		private readonly Dictionary<int, RankingRow> _lastPage = new Dictionary<int, RankingRow>();
 
-		// Host only: what HasFeature and HasExternalSystemUI answer true for (default: nothing).
+		// What HasFeature and HasExternalSystemUI answer true for: filled by Initialize from the platform's service
+		// (Google Play on Android, Game Center on iOS: achievements and leaderboards with their own screens; none
+		// elsewhere, where the game shows its own lists). The host may change them.
 		public readonly HashSet<EUserGameCenterSytemUI> Features = new HashSet<EUserGameCenterSytemUI>();
 		public readonly HashSet<EUserGameCenterSytemUI> ExternalSystemUIs = new HashSet<EUserGameCenterSytemUI>();
+		// Host only: whether a sign-in succeeds (default: the service is not reached).
+		public bool SignInSucceeds;
+		private bool _signedIn;
 
 		public static UserGameCenter Instance
 		{
@@ -37,6 +42,18 @@ namespace Valbezo
 		public void Initialize(IUserGameCenterConfig config, Action<EUserGameCenterResult> completionCallback)
 		{
 			_config = config;
+			if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+			{
+				foreach (EUserGameCenterSytemUI ui in new[] { EUserGameCenterSytemUI.E_USER_GAME_CENTER_SYSTEM_UI_ACHIEVEMENTS, EUserGameCenterSytemUI.E_USER_GAME_CENTER_SYSTEM_UI_LEADERBOARDS })
+				{
+					Features.Add(ui);
+					ExternalSystemUIs.Add(ui);
+				}
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
+				{
+					ExternalSystemUIs.Add(EUserGameCenterSytemUI.E_USER_GAME_CENTER_SYSTEM_UI_SWITCHOVER);
+				}
+			}
 			Debug.Log("[UserGameCenter] Initialized with " + config.Achievements.Length + " achievements");
 			if (completionCallback != null)
 			{
@@ -51,16 +68,17 @@ namespace Valbezo
 
 		public void SignIn(Action<EUserGameCenterResult> completionCallback)
 		{
-			Debug.Log("[UserGameCenter] Sign-in service not reachable");
+			_signedIn = SignInSucceeds;
+			Debug.Log(_signedIn ? "[UserGameCenter] Signed in" : "[UserGameCenter] Sign-in service not reachable");
 			if (completionCallback != null)
 			{
-				completionCallback(EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_FAILED);
+				completionCallback(_signedIn ? EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK : EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_FAILED);
 			}
 		}
 
 		public bool IsSignedIn()
 		{
-			return false;
+			return _signedIn;
 		}
 
 		public bool HasFeature(EUserGameCenterSytemUI feature)

@@ -1,9 +1,12 @@
-// Stand-in for the cross-promotion ("get more games") plug-in: disabled; displaying it only logs.
+// Stand-in for the cross-promotion ("get more games") plug-in: disabled unless the host enables it; displaying it only logs.
 using UnityEngine;
 
 public class GetMoreGames
 {
 	private static GetMoreGames _instance;
+
+	// Host only.
+	public bool Enabled;
 
 	public static GetMoreGames instance
 	{
@@ -19,7 +22,7 @@ public class GetMoreGames
 
 	public bool IsEnabled()
 	{
-		return false;
+		return Enabled;
 	}
 
 	public void DisplayGMG()

@@ -15,17 +15,20 @@ namespace UnityEngine
 		public bool mute;
 		public bool playOnAwake = true;
 		bool _playing;
+		bool _paused;
 		public float time { get; set; }
 		public bool isPlaying { get { return _playing; } }
 
+		// Play on a paused source resumes where it was paused (as Unity does); otherwise it starts at the beginning.
 		public void Play()
 		{
 			if (clip == null || !_engineEnableSent) return;
-			time = 0f;
+			if (!_paused) time = 0f;
+			_paused = false;
 			_playing = true;
 		}
-		public void Pause() { _playing = false; }
-		public void Stop() { _playing = false; time = 0f; }
+		public void Pause() { _paused = _playing; _playing = false; }
+		public void Stop() { _playing = false; _paused = false; time = 0f; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 

@@ -7,6 +7,8 @@ using Xunit;
 
 public class StartupTests
 {
+	// The main menu, which loads after the start-up objects, sets the first start's coins.
+	private const int StartCoins = 40;
 	private const string MoneyConfig = "{\"variables\": {\"com.valbezo.game.debug.moneyOnStart\": \"@\"}, \"plugins\": []}";
 
 	[Fact]
@@ -21,6 +23,7 @@ public class StartupTests
 			float music;
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "MusicVolume", out music));
 			Assert.Equal(0.5f, music);
+			game.Host.Wait(3f);
 			Assert.Equal(0.5f, NavigationManager.Instance.GetComponentInChildren<UICamera>().GetComponent<AudioSource>().volume);
 			// No age was given, so the ads are not initialised.
 			Assert.Contains("[COPPA] User does not meet age criteria.", game.Log);
@@ -50,12 +53,16 @@ public class StartupTests
 	[Fact]
 	public void MoneyOnStartIsGivenOnce()
 	{
-		using (TestGame game = new TestGame(MoneyConfig.Replace("@", "250")))
+		using (TestGame game = new TestGame())
 		{
-			Assert.Equal(250, Shop.Instance.CurrentMoney);
+			Assert.Equal(StartCoins, Shop.Instance.CurrentMoney);
+			game.Host.Quit();
+			game.SetBuildConfig(MoneyConfig.Replace("@", "250"));
+			game.Launch();
+			Assert.Equal(StartCoins + 250, Shop.Instance.CurrentMoney);
 			game.Host.Quit();
 			game.Launch();
-			Assert.Equal(250, Shop.Instance.CurrentMoney);
+			Assert.Equal(StartCoins + 250, Shop.Instance.CurrentMoney);
 			Assert.Contains("Has already got free coins.", game.Log);
 		}
 	}
@@ -65,7 +72,7 @@ public class StartupTests
 	{
 		using (TestGame game = new TestGame(MoneyConfig.Replace("@", "lots")))
 		{
-			Assert.Equal(0, Shop.Instance.CurrentMoney);
+			Assert.Equal(StartCoins, Shop.Instance.CurrentMoney);
 			Assert.Contains("Can't parse value of \"com.valbezo.game.debug.moneyOnStart\"", game.Log);
 		}
 	}
@@ -85,6 +92,7 @@ public class StartupTests
 			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.ResLoadInfo);
 			Assert.True(ValbezoGame.CanDisplayBubble);
 			Assert.False(GoogleCloudMessaging.Instance.Registered);
+			game.Host.Wait(3f);
 			Assert.Equal(0.25f, NavigationManager.Instance.GetComponentInChildren<UICamera>().GetComponent<AudioSource>().volume);
 		}
 	}

@@ -16,11 +16,16 @@ public class TestGame : IDisposable
 	{
 		Options.SaveFolder = TempFolder();
 		if (buildConfig != null)
-		{
-			Options.DataFolder = TempFolder();
-			File.WriteAllText(Path.Combine(Options.DataFolder, "BuildConfig.txt"), buildConfig);
-		}
+			SetBuildConfig(buildConfig);
 		Launch();
+	}
+
+	// A data folder whose BuildConfig.txt replaces the shipped one from the next launch on.
+	public void SetBuildConfig(string buildConfig)
+	{
+		if (Options.DataFolder == null)
+			Options.DataFolder = TempFolder();
+		File.WriteAllText(Path.Combine(Options.DataFolder, "BuildConfig.txt"), buildConfig);
 	}
 
 	// Starts the app (again) on the same save and data folders.

@@ -115,8 +115,8 @@ public class GameHost
 	// Clicks the active object named name (or Parent/Child): NGUI sends OnClick to the object under the finger.
 	public bool Click(string name)
 	{
-		GameObject target = Scene.FindActive(name);
-		if (target == null || (target.collider != null && !target.collider.enabled))
+		GameObject target = Scene.FindActive(name, true);
+		if (target == null)
 		{
 			_output.WriteLine("? nothing to click named " + name);
 			return false;
@@ -157,7 +157,7 @@ public class GameHost
 	}
 
 	// Sends a debug-console command to the scene's DebugConsoleCheats or DebugConsoleUtils, as the console does: the
-	// method named by the command gets the other words, integers as long and the rest as text.
+	// method named by the command (public or not, as a message) gets the other words, integers as long and the rest as text.
 	private void ConsoleCommand(string[] words)
 	{
 		object[] args = new object[Math.Max(0, words.Length - 2)];
@@ -170,7 +170,7 @@ public class GameHost
 			(MonoBehaviour)UnityEngine.Object.FindObjectOfType(typeof(DebugConsoleCheats)),
 			(MonoBehaviour)UnityEngine.Object.FindObjectOfType(typeof(DebugConsoleUtils)) })
 		{
-			System.Reflection.MethodInfo method = console != null ? console.GetType().GetMethod(words[1]) : null;
+			System.Reflection.MethodInfo method = console != null ? console.GetType().GetMethod(words[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) : null;
 			if (method != null)
 			{
 				try

@@ -1,5 +1,5 @@
-// The play scene's prefabs (see PlayScene): the two levels (level, path and utils prefabs), the soldiers, the snowball
-// weapon and the effects, with placeholder art; the wave data and the missions come from 002_Valbezo/Resources.
+// The play scene's prefabs (see PlayScene): the two levels (level, path and utils prefabs), the soldiers, the four
+// weapons, the crates and the effects, with placeholder art; the wave data and the missions come from 002_Valbezo/Resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -218,6 +218,164 @@ public static class PlayLevel
 		return weapon;
 	}
 
+	// ---- the long-press and swipe weapons ----
+
+	public static DamageProperties Damage(float amount)
+	{
+		DamageProperties damage = new DamageProperties();
+		damage.DamageMin = damage.DamageMax = amount;
+		return damage;
+	}
+
+	static SimpleMagazineController Magazine(int shells, float reloadTime)
+	{
+		SimpleMagazineController magazine = new SimpleMagazineController();
+		magazine.ReloadTime = reloadTime;
+		magazine.magazineProperties.maxShells = shells;
+		return magazine;
+	}
+
+	static Pool[] Pools(GameObject prefab, int size)
+	{
+		Pool[] pools = new Pool[6];
+		for (int i = 0; i < 6; i++)
+		{
+			pools[i] = Pool(prefab, size, false);
+		}
+		return pools;
+	}
+
+	// Fills a weapon's _powerLevels (six entries of its private class) with the fields each level gets.
+	static void PowerLevels(object weapon, Func<int, object[]> fields)
+	{
+		Array levels = (Array)Field(weapon, "_powerLevels");
+		for (int i = 0; i < levels.Length; i++)
+		{
+			object level = Activator.CreateInstance(levels.GetType().GetElementType(), true);
+			object[] values = fields(i);
+			for (int f = 0; f < values.Length; f += 2)
+			{
+				Scene.Set(level, (string)values[f], values[f + 1]);
+			}
+			levels.SetValue(level, i);
+		}
+	}
+
+	// Long press: the ball loads at the top of the slope, then its roll clip carries it down the slope; the ball's own
+	// sphere is the volume that hits what it meets.
+	public static GameObject BuildHugeSnowball()
+	{
+		GameObject prefab = Engine.CreatePrefab("HugeSnowball_Ball");
+		GameObject ball = Scene.Child(Scene.Child(prefab, "Pivot"), "Ball");
+		GameObject rolling = Scene.Child(prefab, "Fx_Rolling");
+		GameObject bounce = Scene.Child(prefab, "Fx_Bounce");
+		Animation animation = ball.AddComponent<Animation>();
+		animation.playAutomatically = false;
+		AnimationClip roll = Clip(3f, WrapMode.Once);
+		roll.name = "Take 001";
+		animation.clip = roll;
+		ball.AddComponent<MeshRenderer>();
+		ball.AddComponent<SphereCollider>().isTrigger = true;
+		ball.AddComponent<ContinuousTriggerAreaDetection>();
+		ball.AddComponent<RollClipMotion>().Travel = G(0f, 40f) - G(0f, -46f);
+		Scene.Set(rolling.AddComponent<SimpleFx>(), "_duration", 0f);
+		Scene.Set(bounce.AddComponent<SimpleFx>(), "_duration", 0.3f);
+		HugeSnowballProjectile projectile = prefab.AddComponent<HugeSnowballProjectile>();
+		Scene.Set(projectile, "_animation", animation);
+		Scene.Set(projectile, "_continuousFx", rolling.GetComponent<SimpleFx>());
+		Scene.Set(projectile, "_onBounceFx", bounce.GetComponent<SimpleFx>());
+		Scene.Set(projectile, "_bounceTimes", new float[] { 0.8f, 1.6f, 2.4f });
+		Scene.Set(projectile, "_colliderOffset", 0f);
+
+		GameObject weapon = Engine.CreatePrefab("Weapon_HugeSnowball");
+		HugeSnowball huge = weapon.AddComponent<HugeSnowball>();
+		Scene.Set(huge, "_magazine", Magazine(1, 3f));
+		PowerLevels(huge, i => new object[] { "hugeSnowballProjectilePrefab", projectile, "radiusDetection", 4f + i, "damage", Damage(1f + i), "coolDown", 3f });
+		return weapon;
+	}
+
+	// Horizontal swipe: a gust crosses the slope along the swipe; the box it carries blows away what it touches.
+	public static GameObject BuildFreezingWind()
+	{
+		GameObject gust = Engine.CreatePrefab("FreezingWind_Gust");
+		GameObject detector = Scene.Child(gust, "Detector");
+		BoxCollider box = detector.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(10f, 12f, 8f);
+		detector.AddComponent<ContinuousTriggerAreaDetection>();
+		SimpleProjectile projectile = gust.AddComponent<SimpleProjectile>();
+
+		GameObject weapon = Engine.CreatePrefab("Weapon_Freeze");
+		FreezingWind wind = weapon.AddComponent<FreezingWind>();
+		Scene.Set(wind, "_magazine", Magazine(1, 2f));
+		Scene.Set(wind, "_windSpeed", 100f);
+		Scene.Set(wind, "_windProjectilePrefab", new SimpleProjectile[] { projectile, projectile, projectile, projectile, projectile, projectile });
+		Scene.Set(wind, "_groundHitPool", Pools(Fx("Freeze_GroundHit", 0.3f), 2));
+		Scene.Set(wind, "_shotFxPool", Pool(Fx("Freeze_Shot", 0.3f), 2, false));
+		Scene.Set(wind, "_damageIfNotOneShot", Damage(1f));
+		PowerLevels(wind, i => new object[] { "percentage", i == 0 ? 1f : 20f * i, "hitZone", 12f, "coolDown", 2f });
+		return weapon;
+	}
+
+	// Downward swipe: spikes fall from above the screen onto random points of the slope, each hurting the nearest
+	// hittables around its impact.
+	public static GameObject BuildStalactiteRain()
+	{
+		GameObject spike = Engine.CreatePrefab("Stalactite");
+		GameObject ice = Scene.Child(spike, "Ice");
+		spike.AddComponent<SimpleProjectile>();
+		Scene.Set(spike.AddComponent<StalactiteElement>(), "_stalactite", ice);
+		GameObject explosion = Engine.CreatePrefab("Stalactite_Explosion");
+		explosion.AddComponent<SphereCollider>().isTrigger = true;
+		explosion.AddComponent<TriggersAreaDetection>();
+
+		GameObject weapon = Engine.CreatePrefab("Weapon_Stalactite");
+		StalactiteRain rain = weapon.AddComponent<StalactiteRain>();
+		Scene.Set(rain, "_magazine", Magazine(2, 3f));
+		Scene.Set(rain, "_bulletPool", Pools(spike, 4));
+		Scene.Set(rain, "_groundHitPool", Pools(Fx("Stalactite_GroundHit", 0.3f), 4));
+		Scene.Set(rain, "_shotFxPool", Pool(Fx("Stalactite_Shot", 0.2f), 4, false));
+		Scene.Set(rain, "_explosionDetectionPool", Pool(explosion, 4, false));
+		Scene.Set(rain, "_explosionDetectionRadius", 8f);
+		Scene.Set(rain, "_bulletSpeed", 100f);
+		PowerLevels(rain, i => new object[] { "damage", Damage(1f + i / 2), "nbStalactite", 5 + i, "powerDuration", 2.5f, "coolDown", 1f });
+		return weapon;
+	}
+
+	// ---- crates ----
+
+	// One crate per reward type, each from its own growing pool; the multiplier crate shows the multiplier level's look.
+	public static CrateManager BuildCrateManager(GameObject root)
+	{
+		CrateManager manager = Scene.Child(root, "CrateManager").AddComponent<CrateManager>();
+		Scene.Set(manager, "_crateSpawnSounds", new List<AudioClip>());
+		Scene.Set(manager, "_crateBreakSounds", new List<AudioClip>());
+		foreach (CratePattern.ERewardType reward in System.Enum.GetValues(typeof(CratePattern.ERewardType)))
+		{
+			string name = reward.ToString().Replace("REWARD_TYPE_", string.Empty);
+			GameObject prefab = Engine.CreatePrefab("Crate_" + name.Substring(0, 1) + name.Substring(1).ToLowerInvariant());
+			GameObject mesh = Scene.Child(prefab, "Mesh");
+			MeshRenderer renderer = mesh.AddComponent<MeshRenderer>();
+			prefab.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 4f);
+			Scene.Set(prefab.AddComponent<SimpleFx>(), "_duration", 0.3f);
+			prefab.AddComponent<Crate>();
+			if (reward == CratePattern.ERewardType.REWARD_TYPE_MULTIPLIER)
+			{
+				Material[] looks = new Material[6];
+				for (int i = 0; i < looks.Length; i++)
+				{
+					looks[i] = new Material((Shader)null);
+					looks[i].name = "Multiplier" + (i + 1);
+				}
+				MultiplierCrate multiplier = prefab.AddComponent<MultiplierCrate>();
+				Scene.Set(multiplier, "_renderer", renderer);
+				Scene.Set(multiplier, "_multiplerMaterials", looks);
+			}
+			AddTo(manager, "CratePoolList", "eReward", reward, "pool", Pool(prefab, 2, true), "collectSound", new List<AudioClip>());
+		}
+		return manager;
+	}
+
 	// ---- the levels ----
 
 	public static GameObject LevelUtils()
@@ -405,5 +563,21 @@ public static class PlayLevel
 		Spawn(paths, "Spawn_Center", SpawnPoint.ESpawnPointType.E_SPAWN_POINT_TYPE_CENTER, center);
 		Spawn(paths, "Spawn_Right", SpawnPoint.ESpawnPointType.E_SPAWN_POINT_TYPE_RIGHT, right);
 		return paths;
+	}
+}
+
+// Stands in for the curves of the huge snowball's roll clip (the engine's clips carry none): while "Take 001" plays,
+// the ball moves from its loading point by Travel, in step with the clip's time.
+public class RollClipMotion : MonoBehaviour
+{
+	public Vector3 Travel;
+
+	private void LateUpdate()
+	{
+		AnimationState roll = GetComponent<Animation>()["Take 001"];
+		if (roll.enabled)
+		{
+			transform.localPosition = Travel * Mathf.Clamp01(roll.time / roll.length);
+		}
 	}
 }

@@ -1,6 +1,7 @@
 // The scene's part for play (see Scene.Build): the game camera (MenuYeti and the input controllers), the yeti, the
 // weapons and the managers that live for the whole session, the in-game HUD, and the two levels MenuYeti picks from.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -13,16 +14,20 @@ public static class PlayScene
 		GameObject play = Scene.Child(root, "Play");
 		// Before the camera: its OnDestroy still finds the input controller when the scene is torn down.
 		Scene.Child(play, "PowerUpManager").AddComponent<PowerUpManager>();
+		Scene.Register("CrateManager", PlayLevel.BuildCrateManager(play));
 		PlayLevel.BuildFxManager(play);
 		PlayLevel.BuildSoldiers();
 		BuildCamera(play);
 		BuildYeti(play);
 		WeaponInstantiator weapons = Scene.Register("WeaponInstantiator", Scene.Child(play, "WeaponInstantiator").AddComponent<WeaponInstantiator>());
 		Scene.Set(weapons, "_tapWeapon", AbstractWeapon.EWeapon.E_SNOWBALL);
-		Scene.Set(weapons, "_longpressWeapon", AbstractWeapon.EWeapon.E_NONE);
-		Scene.Set(weapons, "_slideverticalWeapon", AbstractWeapon.EWeapon.E_NONE);
-		Scene.Set(weapons, "_slidehorizontalWeapon", AbstractWeapon.EWeapon.E_NONE);
+		Scene.Set(weapons, "_longpressWeapon", AbstractWeapon.EWeapon.E_HUGESNOWBALL);
+		Scene.Set(weapons, "_slideverticalWeapon", AbstractWeapon.EWeapon.E_STALACTITE);
+		Scene.Set(weapons, "_slidehorizontalWeapon", AbstractWeapon.EWeapon.E_FREEZE);
 		Scene.Set(weapons, "_snowball", PlayLevel.BuildSnowball());
+		Scene.Set(weapons, "_hugeSnwoball", PlayLevel.BuildHugeSnowball());
+		Scene.Set(weapons, "_freeze", PlayLevel.BuildFreezingWind());
+		Scene.Set(weapons, "_stalactite", PlayLevel.BuildStalactiteRain());
 		BuildHud(ui);
 	}
 
@@ -36,9 +41,12 @@ public static class PlayScene
 		Scene.Register("GameCamera", go.AddComponent<Camera>());
 		PlayLevel.Clips(go, 3f, WrapMode.Once, "TriangleCam", "Sneeze");
 		go.AddComponent<InGameInputController>();
-		go.AddComponent<CameraController>();
-		TouchInputController touch = go.AddComponent<TouchInputController>();
-		touch.XSpeed = touch.ZSpeed = 0.1f;
+		CameraController controller = go.AddComponent<CameraController>();
+		controller.leftLimit = 40f;
+		controller.rightLimit = -40f;
+		controller.topLimit = 95f;
+		controller.botLimit = 125f;
+		go.AddComponent<TouchInputController>();
 		MenuYeti menu = Scene.Register("MenuYeti", go.AddComponent<MenuYeti>());
 		Scene.Set(menu, "_menuCameraPosition", new Vector3(9f, 127f, -9f));
 		Scene.Set(menu, "_levelUtilPrefab", Scene.Register("LevelUtilsPrefab", PlayLevel.LevelUtils()));
@@ -87,6 +95,7 @@ public static class PlayScene
 		Yeti yeti = Scene.Register("Yeti", go.AddComponent<Yeti>());
 		Scene.Set(yeti, "_oldYeti", old);
 		Scene.Set(yeti, "_youngYeti", young);
+		Scene.Set(go.AddComponent<FrenzyFeedback>(), "_yetiRenderer", new List<Renderer> { old.AddComponent<MeshRenderer>(), young.AddComponent<MeshRenderer>() });
 	}
 
 	// The in-game HUD: the panel (shown at IN_GAME) holds the HUD script on a child, so the panel's switch messages do
@@ -105,11 +114,21 @@ public static class PlayScene
 			empty[i] = UiKit.Sprite(topLeft, "Sprite_LifeEmpty" + (i + 1), "Y_HeartEmpty");
 			lifes[i] = UiKit.Sprite(topLeft, "Sprite_Life" + (i + 1), "Y_Heart");
 		}
-		UiKit.Button(Anchor(hud, "AnchorTopRight", UIAnchor.Side.TopRight, new Vector3(400f, 0f, 0f)), "Button_Pause", hud, "OnPause");
+		GameObject topRight = Anchor(hud, "AnchorTopRight", UIAnchor.Side.TopRight, new Vector3(400f, 0f, 0f));
+		UiKit.Button(topRight, "Button_Pause", hud, "OnPause");
+		UiKit.Button(topRight, "Button_Zoom", Scene.Get<Camera>("GameCamera").gameObject, "ToggleZoom");
 		GameObject top = Anchor(hud, "AnchorTop", UIAnchor.Side.Top, new Vector3(0f, 300f, 0f));
 		GameObject bottom = Anchor(hud, "AnchorBottomRight", UIAnchor.Side.BottomRight, new Vector3(400f, 0f, 0f));
-		UILabel sneeze = UiKit.Label(UiKit.Button(bottom, "Button_Sneeze", hud, "OnSneeze").gameObject, "Label_Sneeze", "0");
-		UILabel triangle = UiKit.Label(UiKit.Button(bottom, "Button_Triangle", hud, "OnTriangle").gameObject, "Label_Triangle", "0");
+		GameObject sneezeButton = UiKit.Button(bottom, "Button_Sneeze", hud, "OnSneeze").gameObject;
+		GameObject triangleButton = UiKit.Button(bottom, "Button_Triangle", hud, "OnTriangle").gameObject;
+		UILabel sneeze = UiKit.Label(sneezeButton, "Label_Sneeze", "0");
+		UILabel triangle = UiKit.Label(triangleButton, "Label_Triangle", "0");
+		foreach (AbstractWeapon.EWeapon weapon in AbstractWeapon.GetNonNullWeapons())
+		{
+			Gauge(bottom, weapon, LoadingPower.ESuperPower.E_NONE);
+		}
+		Gauge(sneezeButton, AbstractWeapon.EWeapon.E_NONE, LoadingPower.ESuperPower.E_SNEEZE);
+		Gauge(triangleButton, AbstractWeapon.EWeapon.E_NONE, LoadingPower.ESuperPower.E_TRIANGLE);
 		_hud = Scene.Register("InGameYetiScreen", hud.AddComponent<InGameYetiScreen>());
 		Scene.Set(_hud, "_panelInGame", panel);
 		Scene.Set(_hud, "_pointsLabel", points);
@@ -129,6 +148,23 @@ public static class PlayScene
 		Scene.Set(waves, "_bigWaveMulticolored", Banner("BigWave_Multicolored", "Big wave!", false));
 		Scene.Set(waves, "_bigWaveCleared", Banner("BigWave_Cleared", "Wave cleared!", true));
 		Scene.Set(waves, "_bigWavePowerUp", Banner("BigWave_PowerUp", "Power-up wave!", true));
+	}
+
+	// A weapon's or power's cooldown gauge: a filled sprite that flashes red when a use comes too early.
+	private static void Gauge(GameObject parent, AbstractWeapon.EWeapon weapon, LoadingPower.ESuperPower power)
+	{
+		string name = weapon != AbstractWeapon.EWeapon.E_NONE ? weapon.ToString() : power.ToString();
+		UIFilledSprite sprite = UiKit.FilledSprite(parent, "Sprite_Gauge_" + name.Substring(2), "Y_Gauge");
+		AnimationClip flash = PlayLevel.Clip(0.5f, WrapMode.Once);
+		flash.name = "Flash";
+		Animation animation = sprite.gameObject.AddComponent<Animation>();
+		animation.playAutomatically = false;
+		animation.clip = flash;
+		LoadingPower gauge = sprite.gameObject.AddComponent<LoadingPower>();
+		Scene.Set(gauge, "_filledSprite", sprite);
+		Scene.Set(gauge, "_animation", animation);
+		Scene.Set(gauge, "_eWeapon", weapon);
+		Scene.Set(gauge, "_superPowerType", power);
 	}
 
 	private static GameObject Anchor(GameObject hud, string name, UIAnchor.Side side, Vector3 offset)
@@ -180,6 +216,25 @@ public static class PlayScene
 			+ ", killed " + ScoreManager.Instance.NbKilledThisMission + ", wave " + (wave != null ? wave.ToString() : "-")
 			+ ", enemies alive " + WaveManager.Instance.ActiveEnnemies.Count + (InGameScene.Paused ? ", paused" : string.Empty));
 		Camera camera = CameraController.Instance.camera;
+		text.Append("  gauges:");
+		foreach (LoadingPower gauge in _hud.GetComponentsInChildren<LoadingPower>(true))
+		{
+			UISprite sprite = gauge.GetComponent<UISprite>();
+			text.Append(" " + gauge.name.Replace("Sprite_Gauge_", string.Empty).ToLowerInvariant() + " " + sprite.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+				+ (sprite.color == Color.red ? " (red)" : string.Empty));
+		}
+		text.AppendLine();
+		Vector3 eye = camera.transform.position;
+		text.AppendLine("  camera at " + Mathf.RoundToInt(eye.x) + " " + Mathf.RoundToInt(eye.y) + " " + Mathf.RoundToInt(eye.z));
+		foreach (Crate crate in UnityEngine.Object.FindObjectsOfType<Crate>())
+		{
+			if (crate.gameObject.activeInHierarchy && crate.collider.enabled)
+			{
+				Vector3 point = camera.WorldToScreenPoint(crate.collider.bounds.center);
+				text.AppendLine("  crate " + crate.name.Replace("Crate_", string.Empty).Replace("(Clone)", string.Empty).ToLowerInvariant() + " at "
+					+ Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
+			}
+		}
 		foreach (GameObject enemy in WaveManager.Instance.ActiveEnnemies)
 		{
 			Character character = enemy.GetComponent<Character>();

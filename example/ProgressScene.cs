@@ -16,11 +16,6 @@ public static class ProgressScene
 
 	public static void Build(GameObject root, GameObject ui)
 	{
-		// A launch reads the collection counts from the save again: the static table still caches the last run's.
-		foreach (CollectionManager.CollectionInfo info in CollectionManager.Collections)
-		{
-			Scene.Set(info, "_cachedCurrentNumber", -1);
-		}
 		Scene.Register("CollectionManager", Scene.Child(root, "CollectionManager").AddComponent<CollectionManager>());
 		_missionsManager = Scene.Register("MissionsManager", Scene.Child(root, "MissionsManager").AddComponent<MissionsManager>());
 		_missionsManager._missions = ReadMissions();

@@ -14,8 +14,7 @@ public class CratePattern : ScriptableObject
 	private static List<float> initListFromRewardEnum()
 	{
 		List<float> list = new List<float>();
-		// Integer division: 100 / 6 gives 16, so the defaults total 96, not 100.
-		float eachPercentage = 100/Enum.GetValues(typeof(ERewardType)).Length;
+		float eachPercentage = 100f/Enum.GetValues(typeof(ERewardType)).Length;
 		for (int i = 0; i < Enum.GetValues(typeof(ERewardType)).Length; ++i)
 		{
 			list.Add(eachPercentage);
@@ -25,7 +24,11 @@ public class CratePattern : ScriptableObject
 
 	public ERewardType GetReward()
 	{
-		float rand = UnityEngine.Random.Range(0.0f, 100.0f);
+		// The roll stays within the weights' total, so a type is always picked.
+		float sum = 0.0f;
+		foreach (float percentage in percentagesByRewardType)
+			sum += percentage;
+		float rand = UnityEngine.Random.Range(0.0f, sum);
 		float total = 0.0f;
 		int i;
 		// Cumulative pick: the first type whose running total reaches the roll wins.
@@ -36,8 +39,6 @@ public class CratePattern : ScriptableObject
 				break;
 		}
 
-		// If the weights total less than the roll, i ends at Count, which is not a valid enum
-		// value.
 		return (ERewardType)i;
 	}
 

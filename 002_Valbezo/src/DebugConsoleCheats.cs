@@ -62,7 +62,7 @@ public class DebugConsoleCheats : MonoBehaviour
 
     public void SetGrade(object[] args)
     {
-        string strLevel = (string)args[0];
+        string strLevel = args[0].ToString();
         // Throws on non-numeric text; XP is reset so the new grade starts from zero.
         int gradeIndex = Int32.Parse(strLevel);
         UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerLevelIndex", gradeIndex);

@@ -271,9 +271,9 @@ public class FreezingWind : AbstractWeapon
 		{
 			float heightDistanceSlide =  System.Math.Abs(_positionOnBegan.y - _positionOnEnd.y);
 			
-			float ratioXY = 0f;
-			// A perfectly flat swipe gives ratio 0 and is rejected unless the threshold is 0 or
-			// less.
+			// A perfectly flat swipe has no height difference: its ratio is infinite, the most
+			// horizontal there is.
+			float ratioXY = float.PositiveInfinity;
 			if(heightDistanceSlide != 0)
 			{
 				ratioXY = widthDistanceSlide / heightDistanceSlide;

@@ -257,7 +257,7 @@ public class HugeSnowball : AbstractWeapon
 		_magazine.CooldownBetweenTwoShells = _powerLevels[_levelPossible].coolDown;
 
 		if ( _localHugeSnowballProjectile != null)
-			DestroyImmediate(_localHugeSnowballProjectile);
+			DestroyImmediate(_localHugeSnowballProjectile.gameObject);
 
 		_localHugeSnowballProjectile = Instantiate(_powerLevels[_levelPossible].hugeSnowballProjectilePrefab) as HugeSnowballProjectile;
 		_localHugeSnowballProjectile.transform.parent = transform;

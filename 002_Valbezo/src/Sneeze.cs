@@ -78,11 +78,7 @@ public class Sneeze : MonoBehaviour
             _accessor.InGameSceneInstance.SneezeInstance = this;
         }
 
-        /// <summary>
-        /// Unity never calls a method named Destroy on its own, so this cleanup only runs if
-        /// something calls it explicitly.
-        /// </summary>
-        private void Destroy()
+        private void OnDestroy()
         {
             if(_sneezeRegisteredOnExitScene)
             {

@@ -414,7 +414,7 @@ public class Snowball : AbstractWeapon
 			{
 				SimpleFx fx = snowballHit.GetComponent<SimpleFx>();
 				fx.transform.position = position;
-				fx.transform.LookAt(new Vector3(45f, 0f, 0f));
+				fx.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
 				fx.StartFx((GameObject _fx) => _groundHitPool[_level].DisposeInstance(_fx));
 			}
 		}

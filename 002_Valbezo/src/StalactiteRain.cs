@@ -266,10 +266,9 @@ public class StalactiteRain : AbstractWeapon
         if (gapOnY > _minimalLengthOnSlide)
         {
             float gapOnX = Math.Abs(_screenPositionOnBegan.x - _screenPositionOnEnd.x);
-            float ratio = 0.0f;
-            // A perfectly vertical swipe (gapOnX of 0) leaves the ratio at 0, so it fails the
-            // ratio test below. Example: gapOnY 60 over gapOnX 20 gives 3, which passes the
-            // default ratio of 2.
+            // A perfectly vertical swipe (gapOnX of 0) has an infinite ratio and passes. Example:
+            // gapOnY 60 over gapOnX 20 gives 3, which passes the default ratio of 2.
+            float ratio = float.PositiveInfinity;
             if (gapOnX != 0)
             {
                 ratio = gapOnY / gapOnX;
@@ -400,7 +399,7 @@ public class StalactiteRain : AbstractWeapon
         {
             SimpleFx simpleFx = groundHitFxGameObject.GetComponent<SimpleFx>();
             simpleFx.transform.position = position;
-            simpleFx.transform.LookAt(new Vector3(45.0f, 0.0f, 0.0f));
+            simpleFx.transform.rotation = Quaternion.Euler(45.0f, 0.0f, 0.0f);
             simpleFx.StartFx((_fx) =>
             {
                 // _level is read when the FX ends, so an upgrade in between returns the instance

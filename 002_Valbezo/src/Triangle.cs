@@ -30,7 +30,7 @@ public class Triangle : MonoBehaviour
 
     public bool Launched { get { return _waitingEndOfAnimation; } }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         if (_triangleRegisteredOnExitScene)
         {

@@ -48,7 +48,7 @@ public abstract class TutoManager : MonoBehaviour
     /// Unsubscribes from the scene events if the exit event has not already done so, then releases
     /// the accessor.
     /// </summary>
-    void OnDestroy()
+    protected virtual void OnDestroy()
     {
         if (_registeredOnExitScene)
         {

@@ -79,12 +79,13 @@ public class TutoYetiEasyLevel : TutoManager
     #endregion
 
     #region Unity Callbacks
-    void OnDestroy()
+    protected override void OnDestroy()
     {
         if (_registeredOnExitSceneTuto)
         {
             OnStartExitScene();
         }
+        base.OnDestroy();
     }
     #endregion
 
@@ -259,6 +260,10 @@ public class TutoYetiEasyLevel : TutoManager
             AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SNOWBALL).DownGrade();
             AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_HUGESNOWBALL).DownGrade();
             AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_FREEZE).DownGrade();
+        }
+        else
+        {
+            HandleEndMission();
         }
     }
 

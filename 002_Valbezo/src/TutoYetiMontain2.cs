@@ -60,10 +60,11 @@ public class TutoYetiMontain2 : TutoManager {
     /// Covers a destroy that happens without the exit-scene event having fired; the flag is cleared
     /// inside OnStartExitScene, so cleanup never runs twice.
     /// </summary>
-    void OnDestroy()
+    protected override void OnDestroy()
     {
         if (_registeredOnExitSceneTuto)
             OnStartExitScene();
+        base.OnDestroy();
     }
     
     /// <summary>

@@ -22,6 +22,8 @@ namespace UnityEngine
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 		public static Action<string> LogHandler = Console.WriteLine;
 		public static bool QuitRequested { get; private set; }
+		// The texts GUI.Label/Box drew in the last frame's OnGUI pass (immediate-mode GUI).
+		public static readonly List<string> GuiTexts = new List<string>();
 
 		public static void Reset()
 		{
@@ -42,6 +44,7 @@ namespace UnityEngine
 			ResourceFolders.Clear();
 			ResourceFolders.Add(Path.Combine(AppContext.BaseDirectory, "Resources"));
 			QuitRequested = false;
+			GuiTexts.Clear();
 		}
 
 		public static void Run(float seconds)
@@ -81,6 +84,8 @@ namespace UnityEngine
 					if (s != null) s.Advance(Time.unscaledDeltaTime);
 				}
 			Tick(all, "LateUpdate");
+			GuiTexts.Clear();
+			Tick(all, "OnGUI");
 			EndOfFrame();
 		}
 

@@ -286,9 +286,9 @@ namespace UnityEngine
 		public static Color color { get; set; }
 		public static Color backgroundColor { get; set; }
 		public static Color contentColor { get; set; }
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
+		public static void Label(Rect position, string text) { Engine.GuiTexts.Add(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { Engine.GuiTexts.Add(text); }
+		public static void Box(Rect position, string text) { if (text.Length > 0) Engine.GuiTexts.Add(text); }
 		public static bool Button(Rect position, string text) { return false; }
 	}
 }

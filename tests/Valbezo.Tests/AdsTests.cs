@@ -1,8 +1,8 @@
-// Ads (interstitials through InterstitialManager, Ads and the Chartboost wrapper), free coins by video, achievements, live
-// tiles. No age is ever given, so the start never initialises the ads: a test that needs them calls Ads.InitAllAds itself.
+// Ads behind the age gate (COPPA): no age is ever given, so Ads is never initialised and every request to it is refused
+// (callback false, "[Ads] ShowInterstitial: ads are not initialised"). Interstitials through InterstitialManager, the
+// Chartboost wrapper on its own, free coins by video and the reward rules, achievements, live tiles.
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Valbezo;
 using Valbezo.Game;
@@ -10,62 +10,170 @@ using Xunit;
 
 public class AdsTests
 {
-	private const string NoChartboost = "{\"variables\": {}, \"plugins\": []}";
+	private const string Refused = "[Ads] ShowInterstitial: ads are not initialised";
 
-	[Fact]
-	public void InterstitialsShowEveryOtherReturnFromAGameAndStopOnceAdsAreDisabled()
-	{
-		using (TestGame game = new TestGame())
-		{
-			Ads.Instance.InitAllAds();
-			List<bool> results = new List<bool>();
-			// The first start of the app shows none.
-			InterstitialManager.Instance.ShowInterstitial(results.Add);
-			game.Host.Quit();
-			game.Launch();
-			Ads.Instance.InitAllAds();
-			for (int i = 0; i < 3; i++)
-			{
-				InterstitialManager.Instance.ShowInterstitial(results.Add);
-				InterstitialManager.Instance.BackFromInGame();
-			}
-			Assert.Equal(new[] { false, true, false, true }, results);
-			Assert.Equal(2, game.Count("[Chartboost] interstitial shown"));
-			// The next one is cached as soon as one closes.
-			Assert.True(Chartboost.Instance.IsInterstitialCached(""));
-
-			InterstitialManager.Instance.BackFromInGame();
-			Shop.Instance.GetGameItem("NoAdvertisementItem").Give(1);
-			InterstitialManager.Instance.ShowInterstitial(results.Add);
-			Assert.False(results.Last());
-			Assert.Equal(2, game.Count("[Chartboost] interstitial shown"));
-		}
-	}
-
-	// Plays until the results screen shows (the yeti falls, the continue screen runs out).
+	// Plays until the results screen shows (the yeti falls, the continue screen runs out), reading the tutorial tips.
 	private static void PlayUntilResults(TestGame game, string button)
 	{
 		Assert.True(game.Host.Click(button));
 		game.Host.Wait(2f);
 		for (int i = 0; i < 90 && Scene.FindActive("Panel_Score") == null; i++)
+		{
+			if (Scene.FindActive("Button_OK") != null)
+				game.Host.Click("Button_OK");
 			game.Host.Wait(1f);
+		}
 		game.Host.Wait(3f);
 	}
 
 	[Fact]
-	public void AfterEverySecondGameTheResultsScreenShowsAChartboostInterstitialAndGoesOn()
+	public void AfterEverySecondGameTheResultsScreenAsksForAnInterstitialAndGoesOn()
 	{
 		using (TestGame game = ShopTests.AfterTutorial())
 		{
-			Ads.Instance.InitAllAds();
+			// Past the shop tutorial too (while it waits, the results screen shows it instead of an ad).
+			UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "hasFinishedTutoGoToShop", true);
+			int atBoot = game.Count(Refused);
 			PlayUntilResults(game, "Button_Play");
 			Assert.Contains("[InterstitialManager] BackFromInGame: 0", game.Log);
-			Assert.Equal(0, game.Count("[Chartboost] interstitial shown"));
+			Assert.Equal(atBoot, game.Count(Refused));
 			PlayUntilResults(game, "Button_PlayAgain");
-			Assert.Equal(1, game.Count("[Chartboost] interstitial shown"));
-			Assert.True(Chartboost.Instance.IsInterstitialCached(""));
-			// The callback came: the results screen's buttons work again.
+			Assert.Equal(atBoot + 1, game.Count(Refused));
+			// The refusal called back: the results screen's buttons work again.
 			Assert.True(Scene.FindActive("Button_PlayAgain").GetComponent<Collider>().enabled);
+			Assert.DoesNotContain("[Ads] InitAllAds", game.Log);
+			Assert.DoesNotContain("Exception", game.Log);
+		}
+	}
+
+	[Fact]
+	public void InterstitialsAreAskedForOnEvenCountsOnlyNotOnTheFirstStartNorOnceAdsAreBought()
+	{
+		using (TestGame game = new TestGame())
+		{
+			List<bool> results = new List<bool>();
+			int before = game.Count(Refused);
+			InterstitialManager.Instance.ShowInterstitial(results.Add);
+			Assert.Equal(before, game.Count(Refused));
+			game.Host.Quit();
+			game.Launch();
+			before = game.Count(Refused);
+			InterstitialManager.Instance.ShowInterstitial(results.Add);
+			InterstitialManager.Instance.BackFromInGame();
+			InterstitialManager.Instance.ShowInterstitial(results.Add);
+			InterstitialManager.Instance.BackFromInGame();
+			Assert.Equal(before + 1, game.Count(Refused));
+
+			Shop.Instance.GetGameItem("NoAdvertisementItem").Give(1);
+			Assert.False(Ads.IsEnable);
+			InterstitialManager.Instance.ShowInterstitial(results.Add);
+			Assert.Equal(before + 1, game.Count(Refused));
+			Assert.Equal(new[] { false, false, false, false }, results);
+		}
+	}
+
+	[Fact]
+	public void TheChartboostWrapperDrivesTheDriverOnlyWhenItsPluginIsEnabled()
+	{
+		using (TestGame game = new TestGame())
+		{
+			bool? cached = null, shown = null;
+			Chartboost.Instance.Initialize();
+			Assert.Contains("[Chartboost] Initialize", game.Log);
+			Assert.False(Chartboost.Instance.IsInterstitialCached(""));
+			Chartboost.Instance.CacheInterstitial(null, result => cached = result);
+			Assert.True(cached.Value);
+			Assert.True(Chartboost.Instance.IsInterstitialCached(null));
+			Chartboost.Instance.ShowInterstitial(null, result => shown = result);
+			Assert.True(shown.Value);
+			Assert.Equal(1, game.Count("[Chartboost] interstitial shown"));
+			Assert.False(Chartboost.Instance.IsInterstitialCached(""));
+			Chartboost.Instance.ShowInterstitial("", result => shown = result);
+			Assert.False(shown.Value);
+		}
+		using (TestGame game = new TestGame("{\"variables\": {}, \"plugins\": []}"))
+		{
+			bool? cached = null, shown = null;
+			Chartboost.Instance.Initialize();
+			Assert.Contains("[Chartboost] Chartboost is DISABLED.", game.Log);
+			Chartboost.Instance.CacheInterstitial("", result => cached = result);
+			Chartboost.Instance.ShowInterstitial("", result => shown = result);
+			Assert.False(cached.Value);
+			Assert.False(shown.Value);
+			Assert.False(Chartboost.Instance.IsInterstitialCached(""));
+			Assert.Equal(4, game.Count("[Chartboost] Chartboost driver not found!"));
+			Assert.DoesNotContain("[Chartboost] Initialize", game.Log);
+		}
+	}
+
+	[Fact]
+	public void FreeCoinsShowTheTutorialFirstThenAskForAVideoThatGivesNothingBehindTheGate()
+	{
+		using (TestGame game = ShopTests.AfterTutorial())
+		{
+			RewardedAdsNetwork.Instance.OfferReward(100);
+			Assert.True(game.Host.Click("Button_Shop"));
+			game.Host.Wait(1f);
+			Assert.True(game.Host.Click("Button_Gold"));
+			game.Host.Wait(0.5f);
+			// No rewarded ad is available behind the gate, so the button hides; its message still reaches WatchVideo.
+			Assert.Null(Scene.FindActive("Button_FreeCoins"));
+			GameObject box = Scene.FindActive("FreeCoins");
+			box.SendMessage("OnWatchVideoClick");
+			game.Host.Wait(0.5f);
+			Assert.Contains("[popup] Popup_FreeCoinsTuto", game.Host.Screen());
+			Assert.Equal(0, game.Count("[Ads] No rewarded ad available: RewardedVideo"));
+			game.Host.Click("Popup_FreeCoinsTuto/Button_Yes");
+			Assert.Equal(1, game.Count("[Ads] No rewarded ad available: RewardedVideo"));
+			Assert.Equal(40, Shop.Instance.CurrentMoney);
+
+			// No tutorial the second time: the ad is asked for at once.
+			box.SendMessage("OnWatchVideoClick");
+			game.Host.Wait(0.5f);
+			Assert.DoesNotContain("Popup_FreeCoinsTuto", game.Host.Screen());
+			Assert.Equal(2, game.Count("[Ads] No rewarded ad available: RewardedVideo"));
+			Assert.Equal(40, Shop.Instance.CurrentMoney);
+		}
+	}
+
+	private static void AssertTotals(int transactions, int coins)
+	{
+		int value;
+		Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfFreeTransactions", out value));
+		Assert.Equal(transactions, value);
+		Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", out value));
+		Assert.Equal(coins, value);
+	}
+
+	[Fact]
+	public void ARewardGivesItsCoinsCountsInTheStoredTotalsAndShowsAToast()
+	{
+		using (TestGame game = ShopTests.AfterTutorial())
+		{
+			WatchVideo.CallbackToSaveCoins(new List<OfferData> { new OfferData(100), new OfferData(0) });
+			game.Host.Wait(0.1f);
+			Assert.Equal(140, Shop.Instance.CurrentMoney);
+			Assert.Contains("You earned 100 free coins!", game.Host.Screen());
+			Assert.Equal(1, game.Count("[Analytics] iapFreeCoinOfferPurchase"));
+			AssertTotals(1, 100);
+			Assert.Equal(1, game.Count("[Ads] SpendRewardCoins: 2"));
+
+			// A save that cannot be written keeps the reward unspent.
+			string saveFolder = Engine.PersistentDataPath;
+			Engine.PersistentDataPath = Path.Combine(UserSettings.SaveFilePath, "unwritable");
+			WatchVideo.CallbackToSaveCoins(new List<OfferData> { new OfferData(10) });
+			Engine.PersistentDataPath = saveFolder;
+			Assert.Equal(0, game.Count("[Ads] SpendRewardCoins: 1"));
+			Assert.Equal(150, Shop.Instance.CurrentMoney);
+
+			// Stored: the next start goes on from there; no offer gives nothing.
+			game.Host.Quit();
+			game.Launch();
+			WatchVideo.CallbackToSaveCoins(new List<OfferData> { new OfferData(50) });
+			WatchVideo.CallbackToSaveCoins(new List<OfferData>());
+			Assert.Equal(200, Shop.Instance.CurrentMoney);
+			AssertTotals(3, 160);
+			Assert.Equal(3, game.Count("[Analytics] iapFreeCoinOfferPurchase"));
 		}
 	}
 
@@ -79,97 +187,6 @@ public class AdsTests
 			game.Host.Wait(3f);
 			Assert.True(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsYeti.E_ACHIEVEMENT_01));
 			Assert.Contains("[Analytics] statsAchievement1Complete", game.Log);
-		}
-	}
-
-	[Fact]
-	public void TheChartboostWrapperDrivesTheDriverOnlyWhenItsPluginIsEnabled()
-	{
-		using (TestGame game = new TestGame())
-		{
-			Ads.Instance.InitAllAds();
-			Assert.Contains("[Chartboost] Initialize", game.Log);
-			Assert.True(Chartboost.Instance.IsInterstitialCached("Splash"));
-			bool shown = false;
-			Chartboost.Instance.ShowInterstitial(null, result => shown = result);
-			Assert.True(shown);
-			Assert.False(Chartboost.Instance.IsInterstitialCached(""));
-		}
-		using (TestGame game = new TestGame(NoChartboost))
-		{
-			Ads.Instance.InitAllAds();
-			Assert.Contains("[Chartboost] Chartboost is DISABLED.", game.Log);
-			bool? shown = null;
-			bool? cached = null;
-			Chartboost.Instance.ShowInterstitial("", result => shown = result);
-			Chartboost.Instance.CacheInterstitial("", result => cached = result);
-			Assert.False(shown.Value);
-			Assert.False(cached.Value);
-			Assert.False(Chartboost.Instance.IsInterstitialCached("Splash"));
-			Assert.Equal(6, game.Count("[Chartboost] Chartboost driver not found!"));
-		}
-	}
-
-	private static TestGame GoldTab(int offeredReward)
-	{
-		TestGame game = ShopTests.AfterTutorial();
-		Ads.Instance.InitAllAds();
-		if (offeredReward > 0)
-			RewardedAdsNetwork.Instance.OfferReward(offeredReward);
-		game.Host.Click("Button_Shop");
-		game.Host.Wait(1f);
-		game.Host.Click("Button_Gold");
-		game.Host.Wait(0.5f);
-		return game;
-	}
-
-	[Fact]
-	public void AWatchedVideoGivesTheOfferedCoinsOnceAfterTheFirstTimeTutorial()
-	{
-		using (TestGame game = GoldTab(100))
-		{
-			game.Host.Click("Button_FreeCoins");
-			Assert.Contains("[popup] Popup_FreeCoinsTuto", game.Host.Screen());
-			Assert.Equal(40, Shop.Instance.CurrentMoney);
-			game.Host.Click("Popup_FreeCoinsTuto/Button_Yes");
-			Assert.Equal(140, Shop.Instance.CurrentMoney);
-			Assert.Contains("Label_Text: You earned 100 free coins!", game.Host.Screen());
-			Assert.Contains("Label_Money: 140", game.Host.Screen());
-			Assert.Contains("[Analytics] iapFreeCoinOfferPurchase", game.Log);
-			int count;
-			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", out count));
-			Assert.Equal(100, count);
-			Assert.Empty(RewardedAdsNetwork.Instance.GetEarnedRewards());
-
-			// No tutorial the second time; nothing is offered, so nothing is given.
-			game.Host.Click("Button_FreeCoins");
-			Assert.DoesNotContain("Popup_FreeCoinsTuto", game.Host.Screen());
-			Assert.Equal(140, Shop.Instance.CurrentMoney);
-		}
-	}
-
-	[Fact]
-	public void ARewardIsSpentOnlyOnceTheSaveHasBeenWritten()
-	{
-		using (TestGame game = GoldTab(50))
-		{
-			string save = Path.Combine(game.Options.SaveFolder, "save.json");
-			File.Delete(save);
-			Directory.CreateDirectory(save);
-			game.Host.Click("Button_FreeCoins");
-			game.Host.Click("Popup_FreeCoinsTuto/Button_Yes");
-			Assert.Equal(90, Shop.Instance.CurrentMoney);
-			Assert.Single(RewardedAdsNetwork.Instance.GetEarnedRewards());
-		}
-	}
-
-	[Fact]
-	public void WithoutAnOfferTheFreeCoinsButtonIsHidden()
-	{
-		using (TestGame game = GoldTab(0))
-		{
-			Assert.Null(Scene.FindActive("Button_FreeCoins"));
-			Assert.Contains("[panel] Panel_Gold", game.Host.Screen());
 		}
 	}
 

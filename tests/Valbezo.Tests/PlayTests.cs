@@ -12,10 +12,11 @@ using Xunit;
 public class PlayTests
 {
 	// Starts a level with the menu's Play button and waits for its scene to be ready (the random mountain once
-	// Mission1Set1 is owned; life upgrades bought up to lifeLevel on the way).
+	// Mission1Set1 is owned; life upgrades bought up to lifeLevel on the way; the tutorials done).
 	private static TestGame Play(bool mountain, int lifeLevel = 1)
 	{
 		TestGame game = new TestGame();
+		TutoTests.AllTutorialsDone();
 		if (mountain)
 		{
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
@@ -113,6 +114,7 @@ public class PlayTests
 	{
 		using (TestGame game = new TestGame())
 		{
+			TutoTests.AllTutorialsDone();
 			Assert.True(game.Host.Click("Button_Play"));
 			Assert.Contains("[panel] Panel_Loading", game.Host.Screen());
 			Until(game, () => MenuYeti.Instance.InGame, 10f);
@@ -124,8 +126,13 @@ public class PlayTests
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(Yeti.Instance.hitPointProperties.maxHitPoint, Yeti.Instance.hitPointProperties.hitPoint);
 			Until(game, () => Enemies().Count > 0, 5f);
-			Assert.Contains("[WaveManager] The mission is E_MISSION_EASY launching the first wave right away.", game.Log);
 			Assert.Contains("[play] life 1/1, score 0, killed 0, wave (Climbers/Pattern01@Center), enemies alive 1", game.Host.Screen());
+			// The easy level is scripted (it carries its tutorial): the tutorial launched the first wave 1.1 s into
+			// the game, the wave manager does not launch another once the scene is ready.
+			Assert.Contains("[WaveManager] Sender is null, launching the first wave!", game.Log);
+			Until(game, () => WaveManager.Instance.SceneIsReady, 5f);
+			Assert.Contains("[WaveManager] The mission is E_MISSION_EASY waiting for a manual launch because of a tuto mission TutoManager.", game.Log);
+			Assert.Equal(1, game.Count("launching the first wave"));
 
 			BackToMenu(game);
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
@@ -336,16 +343,17 @@ public class PlayTests
 			Until(game, () => Enemies().Count > 0, 1f);
 			Assert.Equal(1, game.Count("[WaveManager] Unregistering from previous wave"));
 
-			// The last wave: killing its first climbers while others are still to come does not win yet.
-			ShootUntil(game, () => ScoreManager.Instance.NbKilledThisMission == 3, 8f);
+			// Then the pattern's second wave (3 climbers), the two tutorial waves (2 each) and the power-up wave (2):
+			// killing the first climber of the last wave while the other is still alive does not win yet.
+			ShootUntil(game, () => ScoreManager.Instance.NbKilledThisMission == 10, 60f);
 			Assert.False(WaveManager.Instance.MissionIsFinished);
 			ShootUntil(game, () => WaveManager.Instance.MissionIsFinished, 20f);
-			Assert.Equal(5, ScoreManager.Instance.NbKilledThisMission);
-			Assert.Equal(50, ScoreManager.Instance.NbPoints);
+			Assert.Equal(11, ScoreManager.Instance.NbKilledThisMission);
+			Assert.Equal(110, ScoreManager.Instance.NbPoints);
 			Assert.NotNull(Scene.FindActive("VictoryFlag/Flag"));
 			bool won;
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "E_MISSION_EASY", out won) && won);
-			Assert.Equal(50, Stored("E_MISSION_EASYHighScore"));
+			Assert.Equal(110, Stored("E_MISSION_EASYHighScore"));
 			Assert.Equal(0, ScoreManager.Instance.NbXpEarned);
 			Assert.Equal(1, game.Count("[ScoreManager] EndMission()"));
 			game.Host.Wait(1f);
@@ -397,6 +405,7 @@ public class PlayTests
 	{
 		using (TestGame game = new TestGame())
 		{
+			TutoTests.AllTutorialsDone();
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 			MissionVariables.Instance.nextMission = WaveManager.EMission.E_MISSION_HARD;
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", 27);

@@ -26,10 +26,11 @@ public class ProgressTests
 		return Shop.Instance.GetGameItem(item).OwnedCount;
 	}
 
-	// The tutorial done (Mission1Set1 owned), the save written, the app launched again.
+	// The tutorials done (Mission1Set1 owned, the lessons seen), the save written, the app launched again.
 	private static TestGame Tutored()
 	{
 		TestGame game = new TestGame();
+		TutoTests.AllTutorialsDone();
 		Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 		Relaunch(game);
 		return game;
@@ -683,6 +684,12 @@ public class ProgressTests
 			Close(game, "Popup_BuyContinues");
 			game.Host.Wait(1f);
 			Assert.Contains("[panel] Panel_Score", game.Host.Screen());
+			// The continues' yeti waves killed every enemy on the slope, which can achieve a kill mission: its popup
+			// comes over the results first.
+			if (game.Host.Screen().Contains("[popup] Popup_Missions"))
+			{
+				Close(game, "Popup_Missions");
+			}
 
 			// A new game starts again at one continue; the rescue timer running out ends it.
 			game.Host.Wait(10f);

@@ -72,10 +72,16 @@ public class ShopTests
 			game.Host.Wait(0.5f);
 			Assert.DoesNotContain("[panel] Panel_Powers", game.Host.Screen());
 			Assert.Equal(new[] { "LifeLevel2", "FrenzyLevel2", "MultiplierLevel2", "TreasureLevel3" }, Listed("Panel_Boosts"));
-			// Treasure 3 waits for a player level: locked, with the level it needs; level 2 items fill a sixth of the bar.
+			// Treasure 3 waits for a player level: locked, with the level it needs, and not sold even with the coins; level 2
+			// items fill a sixth of the bar.
 			PromoItem treasure = Item("TreasureLevel3");
 			Assert.True(treasure.transform.Find("Sprite_Lock").GetComponent<UISprite>().enabled);
 			Assert.Equal("Unlocks at level 5", Label(treasure, "Label_Desc"));
+			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).SetOwnedCount(500);
+			Buy(game, "TreasureLevel3");
+			Assert.False(Shop.Instance.GetGameItem("TreasureLevel3").IsOwned);
+			Assert.Equal(500, Shop.Instance.CurrentMoney);
+			Assert.DoesNotContain("[popup]", game.Host.Screen());
 			Assert.False(Item("FrenzyLevel2").transform.Find("Sprite_Lock").GetComponent<UISprite>().enabled);
 			Assert.Equal(1f / 6f, Item("FrenzyLevel2").transform.Find("Sprite_Level_Fill").GetComponent<UISprite>().fillAmount, 4);
 
@@ -177,6 +183,50 @@ public class ShopTests
 	private static int WeaponLevel(AbstractWeapon weapon)
 	{
 		return (int)typeof(Snowball).GetField("_level", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(weapon);
+	}
+
+	[Fact]
+	public void AfterAWinWithFortyCoinsTheShopTutorialOpensTheStalactiteAndBuyingItEndsTheTutorial()
+	{
+		using (TestGame game = new TestGame())
+		{
+			// The first game is the easy level, won here with the debug console's FinishMission.
+			game.Host.Click("Button_Play");
+			for (int i = 0; i < 100 && !MenuYeti.Instance.InGame; i++)
+				game.Host.Wait(0.1f);
+			game.Host.Execute("console FinishMission Victory");
+			// The results count up, then only the shop button is offered.
+			for (int i = 0; i < 60 && !Clickable("Panel_Score/Button_Shop"); i++)
+			{
+				if (Scene.FindActive("Button_OK") != null)
+					game.Host.Click("Button_OK");
+				game.Host.Wait(0.5f);
+			}
+			Assert.False(Clickable("Panel_Score/Button_PlayAgain"));
+			game.Host.Click("Panel_Score/Button_Shop");
+			game.Host.Wait(1.5f);
+			Assert.Contains("Label_Desc: Buy upgrades for your powers here.", game.Host.Screen());
+			game.Host.Click("Button_OK");
+			// Only buying is possible, and the stalactite is the item opened.
+			Assert.False(Clickable("Button_Boosts") || Clickable("Panel_Shop/Button_Back"));
+			PromoItem stalactite = Item("StalactiteLevel1");
+			Assert.False(stalactite.transform.Find("Sprite_Darken").GetComponent<UISprite>().enabled);
+			Assert.True(Item("SnowballLevel2").transform.Find("Sprite_Darken").GetComponent<UISprite>().enabled);
+
+			Click(game, stalactite, "Button_Buy");
+			Assert.True(Shop.Instance.GetGameItem("StalactiteLevel1").IsOwned);
+			Assert.Equal(0, Shop.Instance.CurrentMoney);
+			Assert.Contains("[Analytics] progressTutorialFinished07_Shop", game.Log);
+			bool finished;
+			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "hasFinishedTutoShop", out finished) && finished);
+			Assert.True(Clickable("Button_Boosts") && Clickable("Panel_Shop/Button_Back"));
+		}
+	}
+
+	private static bool Clickable(string name)
+	{
+		GameObject go = Scene.FindActive(name);
+		return go != null && go.GetComponent<Collider>().enabled;
 	}
 
 	[Fact]

@@ -69,6 +69,10 @@ namespace Valbezo
 
 		public void ShowInterstitial(string location, Action<bool> completionAction)
 		{
+			if (_isEnable && _interstitialProvider == null)
+			{
+				ValbezoDebug.Log("[Ads] ShowInterstitial: ads are not initialised");
+			}
 			if (_isEnable && _interstitialProvider != null)
 			{
 				_interstitialProvider.ShowInterstitial(location, completionAction);
@@ -126,6 +130,7 @@ namespace Valbezo
 
 		public void SpendRewardCoins(List<OfferData> offers)
 		{
+			ValbezoDebug.Log("[Ads] SpendRewardCoins: " + offers.Count);
 			if (_rewardedNetwork != null)
 			{
 				_rewardedNetwork.SpendRewards(offers);

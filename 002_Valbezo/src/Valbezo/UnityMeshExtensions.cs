@@ -208,8 +208,9 @@ namespace Valbezo {
 				float weldDistanceSqr=weldDistance*weldDistance;
                 // Checks every vertex against every other one, so the time grows with the square
                 // of the vertex count; vertices already moved are compared at their new positions.
-                foreach(Vector3 vertex in vertices)
+                for(int iVertex=0;iVertex<vertices.Count;iVertex++)
                 {
+					Vector3 vertex=vertices[iVertex];
 					Vector3 normal=Vector3.zero;
 					Vector3 weldedVertice=Vector3.zero;
 					Vector4 avgTangent=Vector3.zero;

@@ -14,6 +14,9 @@ public class LotteryYetiPopup : AbstractValbezoPopup {
 	
 	override public void ShowPopup(object[] args)
 	{
+		_button.collider.enabled = true;
+		_button.GetComponentInChildren<UISprite>().enabled = true;
+		_button.GetComponentInChildren<UILabel>().enabled = true;
 		NavigationManager.SetActiveState(_receive.transform, false);
 		// Stays subscribed until ExitPopup, so a collection finished by this draw opens its own
 		// popup.

@@ -164,7 +164,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
         // stay hidden.
         bool bTutoFinished = Shop.Instance.GetGameItem("Mission1Set1").IsOwned;
 
-        foreach (UIButton btn in GetComponentsInChildren<UIButton>())
+        foreach (UIButton btn in GetComponentsInChildren<UIButton>(true))
         {
             if (btn.name == "Button_Shop")
             {

@@ -85,6 +85,10 @@ public class MenuTests
 			Shop.Instance.GetGameItem("Dollars").SetOwnedCount(75);
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "E_MISSION_EASYHighScore", 1234);
+			// Back on the main menu in the same launch, the hidden buttons show.
+			Click(game, "Button_Options", "Panel_Options/Button_Back");
+			game.Host.Wait(1f);
+			Assert.True(Active("Button_Shop") && Active("Button_Profil"));
 			game.Host.Quit();
 			game.Launch();
 			// Not set to 40 again; the day's gift (day 1: 200 coins) is given now that the tutorial is done.
@@ -211,6 +215,10 @@ public class MenuTests
 			game.Launch();
 			Assert.False(GoogleCloudMessaging.Instance.Registered);
 			Click(game, "Button_Options");
+			bool notifications;
+			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", out notifications));
+			Assert.False(notifications);
+			Assert.True(Active("Button_NotificationsOff"));
 			Assert.Equal(0f, Get<UISlider>("Slider_Music").sliderValue);
 			Assert.True(Get<UISprite>("Sprite_MusicOff").enabled);
 			Assert.Equal(0.5f, Get<UISlider>("Slider_Sound").sliderValue);

@@ -223,6 +223,11 @@ public class ProgressTests
 			Assert.False(game.Host.Click("Popup_Lottery/Button_Accept"));
 			Close(game, "Popup_Lottery");
 			Assert.Equal(coins + 100, Shop.Instance.CurrentMoney);
+
+			// A second lottery in the same launch (a bought box) draws again.
+			OpenLottery(game);
+			Draw(game, SeedFirstPrize);
+			Assert.Equal(coins + 200, Shop.Instance.CurrentMoney);
 		}
 	}
 

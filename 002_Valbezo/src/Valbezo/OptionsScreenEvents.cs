@@ -139,7 +139,6 @@ namespace Valbezo
 
         private void onSwitchMiddle()
         {
-            UpdateNotificationButton();
             Refresh();
         }
 

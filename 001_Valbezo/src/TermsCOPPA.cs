@@ -1,11 +1,7 @@
-// The age gate (COPPA): met only when the user has given an age of 13 or more; no age given means not met.
-using Valbezo.Game;
-
+// The age gate (COPPA): met only for a user who has given an age of 13 or more. This build has no age prompt, so no
+// user has given one and the gate stays closed; no setting or saved value opens it.
 public class TermsCOPPA
 {
-	private const string AgeKey = "COPPAAge";
-	private const int MinimumAge = 13;
-
 	private static TermsCOPPA _instance;
 
 	public static TermsCOPPA Instance
@@ -22,7 +18,6 @@ public class TermsCOPPA
 
 	public bool IsAgeCriteriaMet()
 	{
-		int age;
-		return UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, AgeKey, out age) && age >= MinimumAge;
+		return false;
 	}
 }

@@ -26,20 +26,11 @@ public class PlayTests
 			Shop.Instance.GetGameItem("LifeLevel" + level).Give(1);
 		}
 		Assert.True(game.Host.Click("Button_Play"));
-		Until(game, () => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
+		game.Until(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
 		return game;
 	}
 
-	private static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 0.1f)
-		{
-			Assert.True(t < seconds, "timed out: " + game.Log.Substring(Math.Max(0, game.Log.Length - 3000)));
-			game.Host.Wait(0.1f);
-		}
-	}
-
-	private static List<Character> Enemies()
+	public static List<Character> Enemies()
 	{
 		return WaveManager.Instance.ActiveEnnemies.Select(go => go.GetComponent<Character>()).ToList();
 	}
@@ -99,7 +90,7 @@ public class PlayTests
 		Assert.True(game.Host.Click("Button_Pause"));
 		game.Host.Wait(0.6f);
 		Assert.True(game.Host.Click("Panel_Pause/Button_Menu"));
-		Until(game, () => MenuYeti.Instance.InMenu, 3f);
+		game.Until(() => MenuYeti.Instance.InMenu, 3f);
 		game.Host.Wait(0.6f);
 		// The day's gift opens on the first return to the menu; the back key closes it.
 		while (NotificationsManager.DisplayingPopup)
@@ -117,7 +108,7 @@ public class PlayTests
 			TutoTests.AllTutorialsDone();
 			Assert.True(game.Host.Click("Button_Play"));
 			Assert.Contains("[panel] Panel_Loading", game.Host.Screen());
-			Until(game, () => MenuYeti.Instance.InGame, 10f);
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
 			game.Host.Wait(0.5f);
 			Assert.DoesNotContain("Panel_Loading", game.Host.Screen());
 			Assert.Contains("[panel] Panel_InGame", game.Host.Screen());
@@ -125,19 +116,19 @@ public class PlayTests
 			Assert.True(Vector3.Distance(new Vector3(0f, 80f, 110f), CameraController.Instance.transform.position) < 0.01f);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(Yeti.Instance.hitPointProperties.maxHitPoint, Yeti.Instance.hitPointProperties.hitPoint);
-			Until(game, () => Enemies().Count > 0, 5f);
+			game.Until(() => Enemies().Count > 0, 5f);
 			Assert.Contains("[play] life 1/1, score 0, killed 0, wave (Climbers/Pattern01@Center), enemies alive 1", game.Host.Screen());
 			// The easy level is scripted (it carries its tutorial): the tutorial launched the first wave 1.1 s into
 			// the game, the wave manager does not launch another once the scene is ready.
 			Assert.Contains("[WaveManager] Sender is null, launching the first wave!", game.Log);
-			Until(game, () => WaveManager.Instance.SceneIsReady, 5f);
+			game.Until(() => WaveManager.Instance.SceneIsReady, 5f);
 			Assert.Contains("[WaveManager] The mission is E_MISSION_EASY waiting for a manual launch because of a tuto mission TutoManager.", game.Log);
 			Assert.Equal(1, game.Count("launching the first wave"));
 
 			BackToMenu(game);
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 			Assert.True(game.Host.Click("Button_Play"));
-			Until(game, () => MenuYeti.Instance.InGame, 10f);
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
 			Assert.False(MenuYeti.Instance.IsInEasyLevel);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<WaveManager>());
 			Assert.NotNull(Scene.FindActive("Mountain_2"));
@@ -151,9 +142,9 @@ public class PlayTests
 	{
 		using (TestGame game = Play(true, 3))
 		{
-			Until(game, () => Enemies().Any(Is<CharacterControllerShooting>), 15f);
+			game.Until(() => Enemies().Any(Is<CharacterControllerShooting>), 15f);
 			Character first = Enemies().First(Is<CharacterControllerShooting>);
-			Until(game, () => Enemies().Count == 2 && Enemies().All(Is<CharacterControllerShooting>), 5f);
+			game.Until(() => Enemies().Count == 2 && Enemies().All(Is<CharacterControllerShooting>), 5f);
 			ShootZone zone = Scene.FindActive("Zone_GunnerLeft").GetComponent<ShootZone>();
 			foreach (Character gunner in Enemies())
 			{
@@ -165,9 +156,9 @@ public class PlayTests
 			// The first shot comes one cooldown (4 s) after reaching the spot, the fire clip plays and the hit lands
 			// when the fire effect ends.
 			Assert.Equal(3, Yeti.Instance.hitPointProperties.hitPoint);
-			Until(game, () => first.Child.animation.IsPlaying("Fire01") || first.Child.animation.IsPlaying("Fire02"), 4.5f);
+			game.Until(() => first.Child.animation.IsPlaying("Fire01") || first.Child.animation.IsPlaying("Fire02"), 4.5f);
 			Assert.Equal(3, Yeti.Instance.hitPointProperties.hitPoint);
-			Until(game, () => Yeti.Instance.hitPointProperties.hitPoint == 2, 1.5f);
+			game.Until(() => Yeti.Instance.hitPointProperties.hitPoint == 2, 1.5f);
 			Assert.Equal(2, Hearts());
 			Assert.Contains("[play] life 2/3", game.Host.Screen());
 		}
@@ -179,7 +170,7 @@ public class PlayTests
 		using (TestGame game = Play(true, 3))
 		{
 			ShootUntil(game, () => Enemies().Any(e => e.characterType == Character.ECharacterType.E_CHAR_TYPE_CLIMBER), 30f);
-			Until(game, () => Enemies().Any(e => e.controller.GetController<CharacterControllerWalking>().getCurrentValbezoPath().name.Contains("Up")), 15f);
+			game.Until(() => Enemies().Any(e => e.controller.GetController<CharacterControllerWalking>().getCurrentValbezoPath().name.Contains("Up")), 15f);
 			foreach (Character climber in Enemies())
 			{
 				string path = climber.controller.GetController<CharacterControllerWalking>().getCurrentValbezoPath().name;
@@ -188,9 +179,9 @@ public class PlayTests
 					Assert.Equal(path == "Path_LeftUp" ? "Zone_ClimbLeft" : "Zone_ClimbRight", climber.shootProperties.shootZoneDestination.name);
 				}
 			}
-			Until(game, () => ScoreManager.Instance.NbClimbedThisMission == 1, 20f);
+			game.Until(() => ScoreManager.Instance.NbClimbedThisMission == 1, 20f);
 			Assert.True(Yeti.Instance.GetComponent<Animation>().IsPlaying("Flag"));
-			Until(game, () => Yeti.Instance.hitPointProperties.hitPoint == 2, 3f);
+			game.Until(() => Yeti.Instance.hitPointProperties.hitPoint == 2, 3f);
 			Assert.Equal(2, Hearts());
 		}
 	}
@@ -201,23 +192,23 @@ public class PlayTests
 		using (TestGame game = Play(false))
 		{
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerNumberOfMissionSetsAcomplished", 2);
-			Until(game, () => Enemies().Count > 0 && OnScreen(Enemies()[0]).y > 10f, 5f);
+			game.Until(() => Enemies().Count > 0 && OnScreen(Enemies()[0]).y > 10f, 5f);
 			Character climber = Enemies()[0];
 			TapOn(game, climber);
 			Assert.Equal(4, Shells());
-			Until(game, () => !climber.IsAlive, 2f);
+			game.Until(() => !climber.IsAlive, 2f);
 			Assert.Equal(30, ScoreManager.Instance.NbPoints);
 			Assert.Contains("Label_Points: 30", game.Host.Screen());
-			Until(game, () => ScoreManager.Instance.NbKilledThisMission == 1, 2f);
+			game.Until(() => ScoreManager.Instance.NbKilledThisMission == 1, 2f);
 			Assert.Equal(1, Stored("totalE_CHAR_TYPE_CLIMBERKilled"));
-			Until(game, () => Shells() == 5, 1.5f);
+			game.Until(() => Shells() == 5, 1.5f);
 
 			// A second shell on the same target while the first is on its way: one death, paid once.
-			Until(game, () => Enemies().Any(e => e.IsAlive && OnScreen(e).y > 10f), 5f);
+			game.Until(() => Enemies().Any(e => e.IsAlive && OnScreen(e).y > 10f), 5f);
 			Character second = Enemies().First(e => e.IsAlive);
 			TapOn(game, second);
 			TapOn(game, second);
-			Until(game, () => ScoreManager.Instance.NbKilledThisMission == 2, 3f);
+			game.Until(() => ScoreManager.Instance.NbKilledThisMission == 2, 3f);
 			Assert.Equal(60, ScoreManager.Instance.NbPoints);
 		}
 	}
@@ -256,7 +247,7 @@ public class PlayTests
 	{
 		using (TestGame game = Play(true, 3))
 		{
-			Until(game, () => Enemies().Count > 0, 5f);
+			game.Until(() => Enemies().Count > 0, 5f);
 			Character gunner = Enemies()[0];
 			Assert.True(game.Host.Click("Button_Pause"));
 			game.Host.Wait(0.6f);
@@ -298,9 +289,9 @@ public class PlayTests
 		{
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "playerNumberOfMissionSetsAcomplished", 9);
 			int coins = Shop.Instance.CurrentMoney;
-			Until(game, () => Enemies().Any(Is<CharacterControllerShooting>), 15f);
+			game.Until(() => Enemies().Any(Is<CharacterControllerShooting>), 15f);
 			TapOn(game, Enemies().First(Is<CharacterControllerShooting>));
-			Until(game, () => !Yeti.Instance.IsAlive, 15f);
+			game.Until(() => !Yeti.Instance.IsAlive, 15f);
 			game.Host.Wait(0.5f);
 			Assert.Contains("[panel] Panel_Continue", game.Host.Screen());
 			Assert.Contains("Label_NbContinuesNeed: 1 needed to continue", game.Host.Screen());
@@ -332,7 +323,7 @@ public class PlayTests
 		using (TestGame game = Play(false))
 		{
 			// The first wave sends its two climbers two seconds apart; the next waits until the field is empty.
-			Until(game, () => Enemies().Count == 1, 1f);
+			game.Until(() => Enemies().Count == 1, 1f);
 			game.Host.Wait(2f);
 			Assert.Equal(2, Enemies().Count);
 			TapOn(game, Enemies()[0]);
@@ -340,7 +331,7 @@ public class PlayTests
 			Assert.Single(Enemies());
 			Assert.Equal(0, game.Count("[WaveManager] Unregistering from previous wave"));
 			ShootUntil(game, () => ScoreManager.Instance.NbKilledThisMission == 2, 10f);
-			Until(game, () => Enemies().Count > 0, 1f);
+			game.Until(() => Enemies().Count > 0, 1f);
 			Assert.Equal(1, game.Count("[WaveManager] Unregistering from previous wave"));
 
 			// Then the pattern's second wave (3 climbers), the two tutorial waves (2 each) and the power-up wave (2):
@@ -374,10 +365,10 @@ public class PlayTests
 				float speed = soldier.characterType == Character.ECharacterType.E_CHAR_TYPE_GUNNER ? 6.5f : 8.5f;
 				Assert.Equal(speed, soldier.speedProperties.BaseSpeed);
 			}
-			Until(game, () => Enemies().Any(Is<CharacterControllerShooting>), 15f);
+			game.Until(() => Enemies().Any(Is<CharacterControllerShooting>), 15f);
 			Character gunner = Enemies().First(Is<CharacterControllerShooting>);
 			TapOn(game, gunner);
-			Until(game, () => !gunner.gameObject.activeSelf, 3f);
+			game.Until(() => !gunner.gameObject.activeSelf, 3f);
 			Assert.Equal(gunner.hitPointProperties.maxHitPoint, gunner.hitPointProperties.hitPoint);
 			Assert.Single(Enemies());
 		}
@@ -388,14 +379,14 @@ public class PlayTests
 	{
 		using (TestGame game = Play(true, 3))
 		{
-			Until(game, () => Enemies().Count > 0, 3f);
+			game.Until(() => Enemies().Count > 0, 3f);
 			Assert.Contains("Label_BigWave: Big wave: gunners!", game.Host.Screen());
 			BackToMenu(game);
 			Assert.True(game.Host.Click("Button_Play"));
-			Until(game, () => MenuYeti.Instance.InGame, 10f);
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
 			game.Host.Wait(0.5f);
 			Assert.DoesNotContain("Label_BigWave", game.Host.Screen());
-			Until(game, () => Enemies().Count > 0, 5f);
+			game.Until(() => Enemies().Count > 0, 5f);
 			Assert.DoesNotContain("previous one has not yet been destroyed", game.Log);
 		}
 	}
@@ -411,7 +402,7 @@ public class PlayTests
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TeleporterHasEnterAchievement7", 27);
 			Assert.True(game.Host.Click("Button_Play"));
 			string unlocked = "[UserGameCenter] Achievement unlocked: " + (int)EAchievementsYeti.E_ACHIEVEMENT_07;
-			Until(game, () => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
+			game.Until(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
 			ShootUntil(game, () => Stored("TeleporterHasEnterAchievement7") == 29, 15f);
 			Assert.Equal(0, game.Count(unlocked));
 			ShootUntil(game, () => Stored("TeleporterHasEnterAchievement7") == 30, 15f);

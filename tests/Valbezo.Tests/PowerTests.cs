@@ -32,27 +32,13 @@ public class PowerTests
 			Shop.Instance.GetGameItem(item).Give(1);
 		}
 		Assert.True(game.Host.Click("Button_Play"));
-		Until(game, () => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
+		game.Until(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 15f);
 		return game;
 	}
 
 	private static string[] With(params string[] items)
 	{
 		return Lives.Concat(items).ToArray();
-	}
-
-	private static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 1f / 30f)
-		{
-			Assert.True(t < seconds, "timed out: " + game.Log.Substring(Math.Max(0, game.Log.Length - 2000)));
-			game.Host.Wait(1f / 30f);
-		}
-	}
-
-	private static List<Character> Enemies()
-	{
-		return WaveManager.Instance.ActiveEnnemies.Select(go => go.GetComponent<Character>()).ToList();
 	}
 
 	// Not dead and not back in its pool.
@@ -69,8 +55,8 @@ public class PowerTests
 	// The two gunners standing at their spot, the one further towards +x first.
 	private static List<Character> StandingGunners(TestGame game)
 	{
-		Until(game, () => Enemies().Count == 2 && Enemies().All(Is<CharacterControllerShooting>), 20f);
-		return Enemies().OrderByDescending(e => e.transform.position.x).ToList();
+		game.Until(() => PlayTests.Enemies().Count == 2 && PlayTests.Enemies().All(Is<CharacterControllerShooting>), 20f);
+		return PlayTests.Enemies().OrderByDescending(e => e.transform.position.x).ToList();
 	}
 
 	private static Vector3 OnScreen(Vector3 world)
@@ -170,11 +156,11 @@ public class PowerTests
 			List<Character> gunners = StandingGunners(game);
 			Vector3 row = OnScreen(gunners[0].transform.position);
 			game.Host.Swipe(300f, row.y, 1000f, row.y);
-			Until(game, () => !Alive(gunners[1]), 1.5f);
+			game.Until(() => !Alive(gunners[1]), 1.5f);
 			Assert.True(Is<CharacterControllerBlownByWind>(gunners[0]));
 			Assert.True(gunners[0].transform.forward.x < 0f);
 			Assert.True(Is<CharacterControllerYetiDeath>(gunners[1]));
-			Until(game, () => ScoreManager.Instance.NbKilledThisMission == 2, 3f);
+			game.Until(() => ScoreManager.Instance.NbKilledThisMission == 2, 3f);
 		}
 	}
 
@@ -272,7 +258,7 @@ public class PowerTests
 			game.Host.Hold(aim.x, aim.y, 0.3f + 1f + 1.6f);
 			Assert.Equal(0, Shells(Huge));
 			Assert.Equal(1.5f, ball.transform.Find("Pivot/Ball").localScale.x, 3);
-			Until(game, () => !Alive(gunners[0]), 3f);
+			game.Until(() => !Alive(gunners[0]), 3f);
 			Assert.Equal(1, game.Count("Using HugeSnwoball level 2, damage : 3"));
 			game.Host.Wait(3f);
 			Assert.True(Alive(gunners[1]));
@@ -366,8 +352,8 @@ public class PowerTests
 	{
 		using (TestGame game = Play(With("Sneeze", "Triangle")))
 		{
-			Until(game, () => Enemies().Count == 2 && Enemies().All(e => OnScreen(e.collider.bounds.center).y > 30f), 10f);
-			List<Character> gunners = Enemies();
+			game.Until(() => PlayTests.Enemies().Count == 2 && PlayTests.Enemies().All(e => OnScreen(e.collider.bounds.center).y > 30f), 10f);
+			List<Character> gunners = PlayTests.Enemies();
 			// Tough soldiers: a snowball alone does not kill them.
 			foreach (Character gunner in gunners)
 			{
@@ -385,20 +371,20 @@ public class PowerTests
 			Vector3[] positions = gunners.Select(g => g.transform.position).ToArray();
 			game.Host.Wait(6f);
 			Assert.Equal(positions, gunners.Select(g => g.transform.position).ToArray());
-			Until(game, () => gunners.All(Is<CharacterControllerFrozen>), 3f);
+			game.Until(() => gunners.All(Is<CharacterControllerFrozen>), 3f);
 
 			List<Character.ECharacterEventType> events = new List<Character.ECharacterEventType>();
 			Character.CharacterEventCallback record = (go, e) => { if (go == gunners[0].gameObject) { events.Add(e); } };
 			Character.SomethingHappenToAnyCharacter += record;
 			TapOn(game, gunners[0]);
-			Until(game, () => !Alive(gunners[0]), 1f);
+			game.Until(() => !Alive(gunners[0]), 1f);
 			game.Host.Wait(0.5f);
 			Character.SomethingHappenToAnyCharacter -= record;
 			Assert.Equal(new[] { Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN, Character.ECharacterEventType.E_CHARACTER_EVENT_REALLY_DIED }, events);
 			Assert.Equal(1, ScoreManager.Instance.NbKilledThisMission);
 
 			// The freeze (5 s) runs out: the other goes on and a hit only hurts it.
-			Until(game, () => !Is<CharacterControllerFrozen>(gunners[1]), 5f);
+			game.Until(() => !Is<CharacterControllerFrozen>(gunners[1]), 5f);
 			TapOn(game, gunners[1]);
 			game.Host.Wait(0.5f);
 			Assert.Equal(4, gunners[1].hitPointProperties.hitPoint);
@@ -417,12 +403,12 @@ public class PowerTests
 			Assert.True(Triangle.Instance.Launched);
 			// During the wind-up a gunner killed by a snowball drops a crate that waits there.
 			TapOn(game, gunners[1]);
-			Until(game, () => UnityEngine.Object.FindObjectsOfType<Crate>().Any(c => c.collider.enabled), 3f);
+			game.Until(() => UnityEngine.Object.FindObjectsOfType<Crate>().Any(c => c.collider.enabled), 3f);
 			int coins = Shop.Instance.CurrentMoney;
 			// The wave's rolls (a hit 89 times in 99) from a known seed.
 			UnityEngine.Random.InitState(8);
-			Until(game, () => !Alive(gunners[0]), 5f);
-			Until(game, () => Shop.Instance.CurrentMoney == coins + PowerUpManager.Instance.SmallDollarAmout, 2f);
+			game.Until(() => !Alive(gunners[0]), 5f);
+			game.Until(() => Shop.Instance.CurrentMoney == coins + PowerUpManager.Instance.SmallDollarAmout, 2f);
 			Assert.False(Triangle.Instance.Launched);
 		}
 	}
@@ -478,13 +464,13 @@ public class PowerTests
 	// Shoots the next enemy on screen, its loot set to one crate of the reward; the crate it drops.
 	private static Crate Drop(TestGame game, CratePattern.ERewardType reward)
 	{
-		Func<Character> target = () => Enemies().FirstOrDefault(e => e.IsAlive && OnScreen(e.collider.bounds.center).y > 10f);
-		Until(game, () => target() != null, 20f);
+		Func<Character> target = () => PlayTests.Enemies().FirstOrDefault(e => e.IsAlive && OnScreen(e.collider.bounds.center).y > 10f);
+		game.Until(() => target() != null, 20f);
 		Character enemy = target();
 		enemy.LootProperties = new LootProperties(Pattern(reward), 100f);
 		TapOn(game, enemy);
 		Crate crate = null;
-		Until(game, () => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.collider.enabled)) != null, 4f);
+		game.Until(() => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.collider.enabled)) != null, 4f);
 		game.Host.Wait(0.3f);
 		return crate;
 	}
@@ -539,7 +525,7 @@ public class PowerTests
 			List<Character> gunners = StandingGunners(game);
 			Vector3 row = OnScreen(gunners[0].transform.position);
 			game.Host.Swipe(1000f, row.y, 300f, row.y);
-			Until(game, () => gunners.All(g => !Alive(g)), 1.5f);
+			game.Until(() => gunners.All(g => !Alive(g)), 1.5f);
 			Assert.True(gunners.All(g => Is<CharacterControllerBlownByWind>(g) && g.transform.forward.x > 0f));
 
 			// The huge snowball's next level replaces its ball: one ball, charged to the new cap.
@@ -556,7 +542,7 @@ public class PowerTests
 		using (TestGame game = Play("Continue"))
 		{
 			List<Character> gunners = StandingGunners(game);
-			Until(game, () => !Yeti.Instance.IsAlive, 6f);
+			game.Until(() => !Yeti.Instance.IsAlive, 6f);
 			game.Host.Wait(0.5f);
 			Assert.True(game.Host.Click("Button_Continue"));
 			game.Host.Wait(0.5f);
@@ -564,8 +550,8 @@ public class PowerTests
 			Assert.Equal(1, Life().hitPoint);
 			game.Host.Wait(3.5f);
 			Assert.True(gunners.All(Alive));
-			Until(game, () => gunners.All(g => !Alive(g)), 4f);
-			Until(game, () => Enemies().Any(e => e.IsAlive && Is<CharacterControllerWalking>(e)), 10f);
+			game.Until(() => gunners.All(g => !Alive(g)), 4f);
+			game.Until(() => PlayTests.Enemies().Any(e => e.IsAlive && Is<CharacterControllerWalking>(e)), 10f);
 			Assert.False(WaveManager.Instance.MissionIsFinished);
 			Assert.True(Yeti.Instance.IsAlive);
 		}

@@ -37,6 +37,16 @@ public class TestGame : IDisposable
 
 	public string Log { get { return _log.ToString(); } }
 
+	// Runs frames until the condition holds; fails with the end of the log after the given seconds.
+	public void Until(Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; !condition(); t += GameHost.FrameTime)
+		{
+			Assert.True(t < seconds, "timed out: " + Log.Substring(Math.Max(0, Log.Length - 3000)));
+			Host.Wait(GameHost.FrameTime);
+		}
+	}
+
 	public int Count(string logLine)
 	{
 		return Regex.Matches(Log, Regex.Escape(logLine)).Count;

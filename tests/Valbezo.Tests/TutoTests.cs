@@ -22,19 +22,10 @@ public class TutoTests
 		}
 	}
 
-	private static void Until(TestGame game, Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; !condition(); t += 0.1f)
-		{
-			Assert.True(t < seconds, "timed out: " + game.Log.Substring(Math.Max(0, game.Log.Length - 3000)));
-			game.Host.Wait(0.1f);
-		}
-	}
-
 	private static void Play(TestGame game)
 	{
 		Assert.True(game.Host.Click("Button_Play"));
-		Until(game, () => MenuYeti.Instance.InGame, 10f);
+		game.Until(() => MenuYeti.Instance.InGame, 10f);
 		game.Host.Wait(0.5f);
 	}
 
@@ -166,10 +157,10 @@ public class TutoTests
 			Assert.True(game.Host.Click("Button_OK"));
 
 			// The results, with the missions achieved first; back in the menu state the old yeti retires (once).
-			Until(game, () => game.Host.Screen().Contains("[popup] Popup_Missions"), 3f);
+			game.Until(() => game.Host.Screen().Contains("[popup] Popup_Missions"), 3f);
 			Assert.Contains("[panel] Panel_Score", game.Host.Screen());
 			Engine.PressKey(KeyCode.Escape);
-			Until(game, () => Tip(game) == "Popup_TutoYetiRetire", 3f);
+			game.Until(() => Tip(game) == "Popup_TutoYetiRetire", 3f);
 			Assert.True(game.Host.Click("Button_OK"));
 			Assert.DoesNotContain("Exception", game.Log);
 
@@ -191,18 +182,18 @@ public class TutoTests
 			Shop.Instance.GetGameItem("LifeLevel2").Give(1);
 			Shop.Instance.GetGameItem("LifeLevel3").Give(1);
 			Play(game);
-			Until(game, () => Tip(game) == "Popup_Tuto: Climbers", 3f);
+			game.Until(() => Tip(game) == "Popup_Tuto: Climbers", 3f);
 			Assert.True(game.Host.Click("Button_OK"));
-			Until(game, () => WaveManager.Instance.SceneIsReady, 3f);
+			game.Until(() => WaveManager.Instance.SceneIsReady, 3f);
 			// Only the tap works before the lessons (the stalactites stay locked in this level).
 			Assert.Equal("E_SNOWBALL", Gestures(game));
 
 			// The snowball tip comes 5 s after the first climber, then every 5 s until a climber dies.
-			Until(game, () => Tip(game) == "Popup_TutoSnowball", 8f);
+			game.Until(() => Tip(game) == "Popup_TutoSnowball", 8f);
 			Assert.True(game.Host.Click("Button_OK"));
 			game.Host.Wait(4.5f);
 			Assert.Null(Tip(game));
-			Until(game, () => Tip(game) == "Popup_TutoSnowball", 1f);
+			game.Until(() => Tip(game) == "Popup_TutoSnowball", 1f);
 			Assert.True(game.Host.Click("Button_OK"));
 			for (float t = 0f; !Done("hasFinishedTutoSnowball"); t += 0.3f)
 			{
@@ -286,7 +277,7 @@ public class TutoTests
 			Assert.True(Done("hasFinishedTutoTriangle") && Done("hasFinishedTutoGoToTriangle"));
 			Assert.Equal(1, Shop.Instance.GetGameItem("Triangle").OwnedCount);
 			// Its end brings the praise.
-			Until(game, () => Scene.FindActive("Tuto_Cleared(Clone)") != null, 30f);
+			game.Until(() => Scene.FindActive("Tuto_Cleared(Clone)") != null, 30f);
 			Assert.DoesNotContain("Exception", game.Log);
 		}
 	}
@@ -294,7 +285,7 @@ public class TutoTests
 	// Kills the first enemy on screen after making it drop a crate of this reward; the crate.
 	private static Crate DropCrate(TestGame game, CratePattern.ERewardType reward)
 	{
-		Until(game, () => Enemies().Any(e => OnScreen(e).y > 10f), 20f);
+		game.Until(() => Enemies().Any(e => OnScreen(e).y > 10f), 20f);
 		Character enemy = Enemies().First(e => OnScreen(e).y > 10f);
 		CratePattern pattern = ScriptableObject.CreateInstance<CratePattern>();
 		for (int i = 0; i < pattern.percentagesByRewardType.Count; i++)
@@ -311,7 +302,7 @@ public class TutoTests
 		}
 		Func<Crate> dropped = () => UnityEngine.Object.FindObjectsOfType<Crate>()
 			.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.IsAlive);
-		Until(game, () => dropped() != null, 5f);
+		game.Until(() => dropped() != null, 5f);
 		game.Host.Wait(0.3f);
 		return dropped();
 	}
@@ -334,7 +325,7 @@ public class TutoTests
 			DropCrate(game, CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS);
 			game.Host.Wait(4.5f);
 			Assert.Null(Tip(game));
-			Until(game, () => Tip(game) == "Popup_Tuto: Treasure", 1f);
+			game.Until(() => Tip(game) == "Popup_Tuto: Treasure", 1f);
 			Assert.True(game.Host.Click("Button_OK"));
 			Assert.False(Done("hasFinishedTutoLootTreasure"));
 
@@ -344,7 +335,7 @@ public class TutoTests
 			game.Host.Tap(point.x, point.y);
 			Assert.True(Done("hasFinishedTutoLootTreasure"));
 			Assert.NotNull(Scene.FindActive("Tuto_Cleared(Clone)"));
-			Until(game, () => Tip(game) == "Popup_Tuto: Treasure", 6f);
+			game.Until(() => Tip(game) == "Popup_Tuto: Treasure", 6f);
 			Assert.True(game.Host.Click("Button_OK"));
 			DropCrate(game, CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS);
 			game.Host.Wait(6f);
@@ -352,7 +343,7 @@ public class TutoTests
 
 			// Other loot than coins: its tip once, 5 s after the first such crate.
 			DropCrate(game, CratePattern.ERewardType.REWARD_TYPE_FRENZY);
-			Until(game, () => Tip(game) == "Popup_Tuto: Bonuses", 6f);
+			game.Until(() => Tip(game) == "Popup_Tuto: Bonuses", 6f);
 			Assert.True(game.Host.Click("Button_OK"));
 			Assert.True(Done("hasFinishedTutoLootOthers"));
 			DropCrate(game, CratePattern.ERewardType.REWARD_TYPE_HEALTH);
@@ -370,14 +361,14 @@ public class TutoTests
 			// Under 40 coins the results leave only Play again (the shop tutorial needs 40).
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).SetOwnedCount(0);
 			Play(game);
-			Until(game, () => Tip(game) == "Popup_Tuto: Climbers", 3f);
+			game.Until(() => Tip(game) == "Popup_Tuto: Climbers", 3f);
 			Assert.Equal(1, SnowballLevel());
 			Assert.True(game.Host.Click("Button_OK"));
 			game.Host.Execute("console FinishMission Victory");
-			Until(game, () => Tip(game) == "Popup_TutoWinFirst", 3f);
+			game.Until(() => Tip(game) == "Popup_TutoWinFirst", 3f);
 			Assert.True(game.Host.Click("Button_OK"));
 			Assert.Equal(0, SnowballLevel());
-			Until(game, () => Tip(game) == "Popup_TutoYetiRetire", 5f);
+			game.Until(() => Tip(game) == "Popup_TutoYetiRetire", 5f);
 			Assert.True(game.Host.Click("Button_OK"));
 			game.Host.Wait(10f);
 			Assert.False(Shop.Instance.GetGameItem("Mission1Set1").IsOwned);
@@ -385,7 +376,7 @@ public class TutoTests
 
 			// The second game: the same level, no tip already shown, no weapon upgrade; its win ends it too. The first
 			// game's tutorial, destroyed with its level, no longer listens to the pauses.
-			Until(game, () => MenuYeti.Instance.InGame, 10f);
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
 			Assert.True(MenuYeti.Instance.IsInEasyLevel);
 			Delegate pause = (Delegate)typeof(InGameScene).GetField("PauseEvent",
 				System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
@@ -398,7 +389,7 @@ public class TutoTests
 			game.Host.Execute("console FinishMission Victory");
 			game.Host.Wait(2f);
 			Assert.Null(Tip(game));
-			Until(game, () => MenuYeti.Instance.InMenu, 5f);
+			game.Until(() => MenuYeti.Instance.InMenu, 5f);
 			Assert.Contains("[panel] Panel_Score", game.Host.Screen());
 			Assert.Equal(1, game.Count("[Analytics] progressTutorialFinished06_WinFirst"));
 		}
@@ -432,7 +423,7 @@ public class TutoTests
 			Assert.Equal("Map", LoadingSceneManager.CurrentLevelName);
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 			Play(game);
-			Until(game, () => game.Log.Contains("[WaveManager] The mission is E_MISSION_HARD"), 10f);
+			game.Until(() => game.Log.Contains("[WaveManager] The mission is E_MISSION_HARD"), 10f);
 
 			Assert.Equal(0, SnowballLevel());
 			game.Host.Execute("console UpgradeAllWeapons");

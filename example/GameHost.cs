@@ -10,9 +10,11 @@ public class GameOptions
 {
 	public string SaveFolder;
 	public string DataFolder;
+	public RuntimePlatform Platform = RuntimePlatform.Android;
 
 	// --save DIR / VALBEZO_SAVE_DIR: where the save file lives (default ./save); --data DIR / VALBEZO_DATA_DIR: a folder
-	// read before the shipped Resources (a file there replaces the shipped one of the same name).
+	// read before the shipped Resources (a file there replaces the shipped one of the same name); --platform NAME: the
+	// RuntimePlatform the engine reports (default Android).
 	public static GameOptions FromArgs(string[] args)
 	{
 		GameOptions options = new GameOptions();
@@ -24,6 +26,8 @@ public class GameOptions
 				options.SaveFolder = args[++i];
 			else if (args[i] == "--data")
 				options.DataFolder = args[++i];
+			else if (args[i] == "--platform")
+				options.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[++i]);
 		}
 		if (string.IsNullOrEmpty(options.SaveFolder))
 			options.SaveFolder = Path.Combine(Directory.GetCurrentDirectory(), "save");
@@ -39,6 +43,9 @@ public class GameHost
 	private readonly TextWriter _output;
 
 	public bool HasQuit { get; private set; }
+
+	// An app in the background runs no frames.
+	private bool _inBackground;
 
 	public GameHost(GameOptions options) : this(options, Console.Out)
 	{
@@ -56,6 +63,7 @@ public class GameHost
 		Engine.Reset();
 		Engine.LogHandler = _output.WriteLine;
 		Engine.PersistentDataPath = _options.SaveFolder;
+		Engine.Platform = _options.Platform;
 		Directory.CreateDirectory(_options.SaveFolder);
 		if (!string.IsNullOrEmpty(_options.DataFolder))
 			Engine.ResourceFolders.Insert(0, _options.DataFolder);
@@ -79,6 +87,7 @@ public class GameHost
 				case "wait": Wait(Number(words[1])); break;
 				case "screen": _output.Write(Screen()); break;
 				case "console": ConsoleCommand(words); break;
+				case "background": _inBackground = words[1] == "on"; Engine.ApplicationPause(_inBackground); break;
 				case "quit": Quit(); break;
 				default: _output.WriteLine("? unknown command: " + words[0]); break;
 			}
@@ -107,6 +116,8 @@ public class GameHost
 
 	private void Frame()
 	{
+		if (_inBackground)
+			return;
 		Engine.Step(FrameTime);
 		if (Engine.QuitRequested)
 			HasQuit = true;

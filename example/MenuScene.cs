@@ -62,14 +62,6 @@ public static class MenuScene
 		return UiKit.Button(parent, name, target.gameObject, function);
 	}
 
-	// Makes a button switch between two panels (the credits have no handler of their own that opens or leaves them).
-	static void Switch(UIButton button, UIPanel from, UIPanel to)
-	{
-		PanelSwitchButton switcher = button.gameObject.AddComponent<PanelSwitchButton>();
-		switcher.from = from;
-		switcher.to = to;
-	}
-
 	static T PopupPrefab<T>(string name) where T : AbstractValbezoPopup
 	{
 		GameObject prefab = Engine.CreatePrefab(name);
@@ -210,7 +202,7 @@ public static class MenuScene
 		{
 			Button(go, handlers[i], events, handlers[i + 1]);
 		}
-		Switch(Button(go, "Button_Credits", events, "OnCreditsClick"), options, credits);
+		Button(go, "Button_Credits", events, "OnCreditsClick");
 		GameObject hud = Button(go, "Button_HudControl", events, "onClickHudControl").gameObject;
 		Scene.Set(events, "HUDOrientControlText", Loc(hud, "Label_HudControl", "OptionsMenu_InterfacePosition_Left"));
 		GameObject notifications = Scene.Child(go, "Notifications");
@@ -219,6 +211,7 @@ public static class MenuScene
 		Scene.Set(events, "_ButtonNotificationOffSprite", Button(notifications, "Button_NotificationsOff", events, "OnNotificationOnClick").gameObject.AddComponent<UISprite>());
 		Scene.Set(events, "_restoreButton", Button(go, "Button_Restore", events, "OnRestoreClick").gameObject);
 		Scene.Set(events, "_panelHelp", help);
+		Scene.Set(events, "_panelCredits", credits);
 		Scene.Set(events, "_mainMenu", main);
 		Scene.Set(events, "_optionsMenu", options);
 		Scene.Set(_menu, "_options", options);
@@ -258,7 +251,8 @@ public static class MenuScene
 		CreditsMenu menu = go.AddComponent<CreditsMenu>();
 		Scene.Set(menu, "_creditsPanel", content);
 		Scene.Set(menu, "_font", go.AddComponent<UIFont>());
-		Switch(UiKit.Button(go, "Button_Back", null, null), credits, options);
+		Scene.Set(menu, "_optionsPanel", options);
+		Button(go, "Button_Back", menu, "Back");
 		Scene.Register("Credits", credits);
 	}
 
@@ -397,17 +391,5 @@ public static class MenuScene
 		_loading = panel.gameObject.AddComponent<LoadingScreenYeti>();
 		Scene.Set(_loading, "_screens", screens);
 		Scene.Register("LoadingScreen", _loading);
-	}
-}
-
-// A scene button that switches from one panel to another (NavigationManager, next-panel slide).
-public class PanelSwitchButton : MonoBehaviour
-{
-	public UIPanel from;
-	public UIPanel to;
-
-	void OnClick()
-	{
-		NavigationManager.LaunchSwitchStatic(from, to, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
 	}
 }

@@ -10,6 +10,9 @@ public class CreditsMenu : MonoBehaviour
   [SerializeField]
   UIFont _font;
 
+  [SerializeField]
+  UIPanel _optionsPanel;
+
   private float _yPos;
 
   [SerializeField]
@@ -70,6 +73,11 @@ public class CreditsMenu : MonoBehaviour
   {
   }
 
+
+  public void Back()
+  {
+    NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _optionsPanel, ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE);
+  }
 
   void onSwitchMiddle()
   {

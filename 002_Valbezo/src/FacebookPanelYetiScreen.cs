@@ -33,10 +33,14 @@ public class FacebookPanelYetiScreen : MonoBehaviour
 	private int GivenBonusDollar = 100;
 
 	#region Init Method
-	private void Start()
+	// The first opening's onSwitchMiddle comes before Start: the connect button is found on waking.
+	private void Awake()
 	{
 		Init();
-		
+	}
+
+	private void Start()
+	{
 		// Unsubscribed in OnDestroy so the static events do not call into a destroyed panel.
 		FacebookManager.loginSucceededEvent += OnFacebookLogin;
 		FacebookManager.loggedOutEvent += OnFacebookLogout;
@@ -60,7 +64,7 @@ public class FacebookPanelYetiScreen : MonoBehaviour
 		}
 	}
 	
-	private void OnSwitchMiddle ()
+	private void onSwitchMiddle ()
 	{
 		updateUI ();
 	}

@@ -238,10 +238,10 @@ public class MainMenuYetiScreen : MonoBehaviour {
 
 		// The first time, we give 40 DOLLARS
 		bool alreadyStarted;
-		// A missing key counts as a first start, so the 40 Dollars are set only then.
+		// A missing key counts as a first start, so the 40 Dollars are given only then.
 		if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyStarted", out alreadyStarted) || !alreadyStarted)
         {
-            Shop.Instance.GetGameItem("Dollars").SetOwnedCount(40);
+            Shop.Instance.GetGameItem("Dollars").Give(40);
 		}
 		
 		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "alreadyStarted", true);

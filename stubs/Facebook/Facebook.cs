@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK: no network; login is never reached, so there is a session only when the host sets one.
+// Stand-in for the Facebook SDK: enabled, no network; login is never reached, so there is a session only when the host sets one.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,8 +7,7 @@ public class Facebook
 {
 	private static Facebook _instance;
 
-	// Host only: the enabled flag, a session the host gives (none by default) and the pages that session likes.
-	public bool Enabled;
+	// Host only: a session the host gives (none by default) and the pages that session likes.
 	public bool SessionValid;
 	public readonly HashSet<string> LikedPages = new HashSet<string>();
 
@@ -26,7 +25,7 @@ public class Facebook
 
 	public bool IsEnabled()
 	{
-		return Enabled;
+		return true;
 	}
 
 	public bool IsSessionValid()

@@ -1,12 +1,9 @@
-// Stand-in for the cross-promotion ("get more games") plug-in: disabled unless the host enables it; displaying it only logs.
+// Stand-in for the cross-promotion ("get more games") plug-in: enabled; displaying it only logs.
 using UnityEngine;
 
 public class GetMoreGames
 {
 	private static GetMoreGames _instance;
-
-	// Host only.
-	public bool Enabled;
 
 	public static GetMoreGames instance
 	{
@@ -22,7 +19,7 @@ public class GetMoreGames
 
 	public bool IsEnabled()
 	{
-		return Enabled;
+		return true;
 	}
 
 	public void DisplayGMG()

@@ -75,13 +75,12 @@ public class MenuTests
 			foreach (string button in new[] { "Button_Shop", "Button_Promo", "Button_Missions", "Button_Profil" })
 				Assert.False(Active(button), button);
 			Assert.True(Active("Button_Play") && Active("Button_Leave") && Active("Button_StopAds"));
-			Assert.False(Active("Button_Facebook") || Active("Button_MoreGames"));
 			Assert.Contains("Label_HighScore: 0", game.Host.Screen());
 			Assert.Equal(1, game.Count("[MainMenuYetiScreen] Callback ShowSplashInterstitial."));
 			Assert.Equal(1, game.Count("[MainMenuYetiScreen] Show daily gift."));
 			Assert.False(InterstitialManager.ActivateInterstitials);
 
-			// The 40 coins are set on the first start only; the tutorial item shows the buttons.
+			// The 40 coins are given on the first start only; the tutorial item shows the buttons.
 			Shop.Instance.GetGameItem("Dollars").SetOwnedCount(75);
 			Shop.Instance.GetGameItem("Mission1Set1").Give(1);
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "E_MISSION_EASYHighScore", 1234);
@@ -91,7 +90,7 @@ public class MenuTests
 			Assert.True(Active("Button_Shop") && Active("Button_Profil"));
 			game.Host.Quit();
 			game.Launch();
-			// Not set to 40 again; the day's gift (day 1: 200 coins) is given now that the tutorial is done.
+			// Not given again; the day's gift (day 1: 200 coins) is given now that the tutorial is done.
 			Assert.Equal(275, Shop.Instance.CurrentMoney);
 			foreach (string button in new[] { "Button_Shop", "Button_Promo", "Button_Missions", "Button_Profil" })
 				Assert.True(Active(button), button);
@@ -248,6 +247,8 @@ public class MenuTests
 			Assert.True(content.localPosition.y < 0f);
 			Click(game, "Panel_Credits/Button_Back");
 			Assert.True(Active("Panel_Options"));
+			Click(game, "Panel_Options/Button_Back");
+			Assert.True(Active("Panel_MainMenu"));
 			Assert.DoesNotContain("Exception", game.Log);
 		}
 	}
@@ -306,67 +307,53 @@ public class MenuTests
 	[Fact]
 	public void EachAchievementRowShowsItsOwnAchievementAndAndroidOpensTheSystemList()
 	{
-		try
+		using (TestGame game = new TestGame())
 		{
-			using (TestGame game = new TestGame())
-			{
-				OpenProfile(game);
-				Click(game, "Button_Stats", "Button_Achievements");
-				Assert.Contains("[UserGameCenter] ShowAchievementsUI", game.Log);
+			OpenProfile(game);
+			Click(game, "Button_Stats", "Button_Achievements");
+			Assert.Contains("[UserGameCenter] ShowAchievementsUI", game.Log);
 
-				// Without a platform list the game shows its own.
-				Engine.Platform = RuntimePlatform.WindowsPlayer;
-				game.Launch();
-				UserGameCenter.Instance.UnlockAchievements((int)EAchievementsYeti.E_ACHIEVEMENT_01);
-				UserGameCenter.Instance.UnlockAchievements((int)EAchievementsYeti.E_ACHIEVEMENT_12);
-				Click(game, "Button_Profil", "Button_Stats", "Button_Achievements");
-				string[][] rows = Rows("Scroll_Achievements/Grid");
-				Assert.Equal(12, rows.Length);
-				Assert.Equal(new[] { Text("AchievementMenu_Title1"), Text("Achievement_01_Title_After_Desc") }, rows[0]);
-				Assert.Equal(new[] { Text("AchievementMenu_Title2"), Text("Achievement_02_Title_Before_Desc") }, rows[1]);
-				Assert.Equal(Text("Achievement_012_Title_After_Desc"), rows[11][1]);
-				UISprite[] checks = Object.FindObjectsOfType<UISprite>().Where(s => s.name == "Sprite_Check" && s.gameObject.activeInHierarchy).ToArray();
-				Assert.Equal(2, checks.Count(s => s.enabled));
-				Click(game, "Panel_Achievements/Button_Back");
-				Assert.True(Active("Panel_Stats"));
-				Assert.False(Active("Panel_Achievements"));
-				Assert.DoesNotContain("Exception", game.Log);
-			}
-		}
-		finally
-		{
-			Engine.Platform = RuntimePlatform.Android;
+			// Without a platform list the game shows its own.
+			game.Options.Platform = RuntimePlatform.WindowsPlayer;
+			game.Launch();
+			UserGameCenter.Instance.UnlockAchievements((int)EAchievementsYeti.E_ACHIEVEMENT_01);
+			UserGameCenter.Instance.UnlockAchievements((int)EAchievementsYeti.E_ACHIEVEMENT_12);
+			Click(game, "Button_Profil", "Button_Stats", "Button_Achievements");
+			string[][] rows = Rows("Scroll_Achievements/Grid");
+			Assert.Equal(12, rows.Length);
+			Assert.Equal(new[] { Text("AchievementMenu_Title1"), Text("Achievement_01_Title_After_Desc") }, rows[0]);
+			Assert.Equal(new[] { Text("AchievementMenu_Title2"), Text("Achievement_02_Title_Before_Desc") }, rows[1]);
+			Assert.Equal(Text("Achievement_012_Title_After_Desc"), rows[11][1]);
+			UISprite[] checks = Object.FindObjectsOfType<UISprite>().Where(s => s.name == "Sprite_Check" && s.gameObject.activeInHierarchy).ToArray();
+			Assert.Equal(2, checks.Count(s => s.enabled));
+			Click(game, "Panel_Achievements/Button_Back");
+			Assert.True(Active("Panel_Stats"));
+			Assert.False(Active("Panel_Achievements"));
+			Assert.DoesNotContain("Exception", game.Log);
 		}
 	}
 
 	[Fact]
 	public void TheLeaderboardReadsPagesUntilOneIsEmpty()
 	{
-		try
+		using (TestGame game = new TestGame())
 		{
-			Engine.Platform = RuntimePlatform.WindowsPlayer;
-			using (TestGame game = new TestGame())
-			{
-				OpenProfile(game);
-				UserGameCenter.Instance.SubmitRanking((uint)ELeaderboardsYeti.E_LEADERBOARD_SURVIVAL, 1500, null);
-				Click(game, "Button_Stats", "Button_Leaderboards");
-				Assert.Contains("Label_Title: " + Text("ProfileMenu_Title"), game.Host.Screen());
-				Assert.Equal(new[] { "1", "Player", "1500" }, Rows("Scroll_Leaderboards/Grid").Single());
-				Assert.Equal(2, game.Count("[LeaderboardsScreen] Tried to load page"));
-				// The loading row is hidden, once pushed aside, after the empty second page.
-				Transform loading = Scene.FindActive("Scroll_Leaderboards/Grid").transform.Find("loadingItem");
-				Assert.False(loading.gameObject.activeSelf);
-				Assert.Equal(-10000f, loading.localPosition.x);
-				game.Host.Wait(1f);
-				Assert.Equal(2, game.Count("[LeaderboardsScreen] Tried to load page"));
-				Click(game, "Panel_Leaderboards/Button_Back");
-				Assert.True(Active("Panel_Stats"));
-				Assert.DoesNotContain("Exception", game.Log);
-			}
-		}
-		finally
-		{
-			Engine.Platform = RuntimePlatform.Android;
+			game.Options.Platform = RuntimePlatform.WindowsPlayer;
+			OpenProfile(game);
+			UserGameCenter.Instance.SubmitRanking((uint)ELeaderboardsYeti.E_LEADERBOARD_SURVIVAL, 1500, null);
+			Click(game, "Button_Stats", "Button_Leaderboards");
+			Assert.Contains("Label_Title: " + Text("ProfileMenu_Title"), game.Host.Screen());
+			Assert.Equal(new[] { "1", "Player", "1500" }, Rows("Scroll_Leaderboards/Grid").Single());
+			Assert.Equal(2, game.Count("[LeaderboardsScreen] Tried to load page"));
+			// The loading row is hidden, once pushed aside, after the empty second page.
+			Transform loading = Scene.FindActive("Scroll_Leaderboards/Grid").transform.Find("loadingItem");
+			Assert.False(loading.gameObject.activeSelf);
+			Assert.Equal(-10000f, loading.localPosition.x);
+			game.Host.Wait(1f);
+			Assert.Equal(2, game.Count("[LeaderboardsScreen] Tried to load page"));
+			Click(game, "Panel_Leaderboards/Button_Back");
+			Assert.True(Active("Panel_Stats"));
+			Assert.DoesNotContain("Exception", game.Log);
 		}
 	}
 
@@ -375,8 +362,6 @@ public class MenuTests
 	{
 		using (TestGame game = new TestGame())
 		{
-			Facebook.Instance.Enabled = true;
-			GetMoreGames.instance.Enabled = true;
 			ReturnToMenu(game);
 			Click(game, "Button_MoreGames");
 			Assert.Contains("[GetMoreGames] DisplayGMG", game.Log);
@@ -409,6 +394,10 @@ public class MenuTests
 			Assert.Equal(240, Shop.Instance.CurrentMoney);
 			Click(game, "Panel_Facebook/Button_Back");
 			Assert.True(Active("Panel_MainMenu"));
+			// Reopened after the session ended elsewhere, the panel refreshes its connect button.
+			Facebook.Instance.SessionValid = false;
+			Click(game, "Button_Facebook");
+			Assert.Contains("Label_Connect: " + Text("FacebookMenu_Connect"), game.Host.Screen());
 			Assert.DoesNotContain("Exception", game.Log);
 		}
 	}

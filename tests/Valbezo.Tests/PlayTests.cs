@@ -270,11 +270,11 @@ public class PlayTests
 			// In the background the game pauses and the music stops; back, the music goes on where it was.
 			AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
 			Assert.True(music.isPlaying);
-			Engine.ApplicationPause(true);
+			game.Host.Execute("background on");
 			Assert.True(InGameScene.Paused);
 			Assert.False(music.isPlaying);
 			float time = music.time;
-			Engine.ApplicationPause(false);
+			game.Host.Execute("background off");
 			Assert.True(music.isPlaying);
 			Assert.Equal(time, music.time);
 			game.Host.Wait(0.6f);

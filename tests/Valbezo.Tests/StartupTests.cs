@@ -7,7 +7,7 @@ using Xunit;
 
 public class StartupTests
 {
-	// The main menu, which loads after the start-up objects, sets the first start's coins.
+	// The main menu, which loads after the start-up objects, gives the first start's coins.
 	private const int StartCoins = 40;
 	private const string MoneyConfig = "{\"variables\": {\"com.valbezo.game.debug.moneyOnStart\": \"@\"}, \"plugins\": []}";
 
@@ -53,16 +53,12 @@ public class StartupTests
 	[Fact]
 	public void MoneyOnStartIsGivenOnce()
 	{
-		using (TestGame game = new TestGame())
+		using (TestGame game = new TestGame(MoneyConfig.Replace("@", "500")))
 		{
-			Assert.Equal(StartCoins, Shop.Instance.CurrentMoney);
-			game.Host.Quit();
-			game.SetBuildConfig(MoneyConfig.Replace("@", "250"));
-			game.Launch();
-			Assert.Equal(StartCoins + 250, Shop.Instance.CurrentMoney);
+			Assert.Equal(StartCoins + 500, Shop.Instance.CurrentMoney);
 			game.Host.Quit();
 			game.Launch();
-			Assert.Equal(StartCoins + 250, Shop.Instance.CurrentMoney);
+			Assert.Equal(StartCoins + 500, Shop.Instance.CurrentMoney);
 			Assert.Contains("Has already got free coins.", game.Log);
 		}
 	}

@@ -9,6 +9,9 @@ namespace Valbezo
         private UIPanel _panelHelp;
 
         [SerializeField]
+        private UIPanel _panelCredits;
+
+        [SerializeField]
         private UIPanel _mainMenu;
 
         [SerializeField]
@@ -298,6 +301,7 @@ namespace Valbezo
 
         void OnCreditsClick()
         {
+            NavigationManager.LaunchSwitchStatic(_optionsMenu, _panelCredits, ETransitionType.SWITCH_MIDDLE);
         }
 
         void OnRestoreClick()

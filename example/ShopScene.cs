@@ -183,8 +183,6 @@ public static class ShopScene
 		tuto.descLabel = UiKit.LocLabel(tuto.gameObject, "Label_Desc", "FreeCoinsTuto_Desc").GetComponent<UILabel>();
 		UiKit.Button(tuto.gameObject, "Button_Yes", tuto.gameObject, "OnClickYes");
 		UiKit.Button(tuto.gameObject, "Button_No", tuto.gameObject, "OnClickNo");
-		tuto._target = box;
-		tuto._targetFunctionName = "OnTutoOkClick";
 		Scene.Set(video, "_tutoFree", tuto);
 	}
 }

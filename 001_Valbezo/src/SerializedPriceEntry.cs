@@ -72,11 +72,13 @@ public class SerializedPriceEntry : MonoBehaviour
 		if (entry.IsShopInApp)
 		{
 			entry.PurchaseCompleted += InAppPurchaseCompleted;
+			entry.PurchaseRefused += InAppPurchaseCompleted;
 		}
 		int missingMoney;
 		if (!entry.Buy(out missingMoney))
 		{
 			entry.PurchaseCompleted -= InAppPurchaseCompleted;
+			entry.PurchaseRefused -= InAppPurchaseCompleted;
 			if (missingMoney > 0 && needCoinsPopup != null)
 			{
 				needCoinsPopup(((CoinPrice)entry.Price).Amount, missingMoney);
@@ -86,7 +88,9 @@ public class SerializedPriceEntry : MonoBehaviour
 
 	private void InAppPurchaseCompleted(string entryName, PrivateShopInternalFacade.EPurchaseResult result)
 	{
-		Shop.Instance.GetShopEntry(entryName).PurchaseCompleted -= InAppPurchaseCompleted;
+		ShopEntry entry = Shop.Instance.GetShopEntry(entryName);
+		entry.PurchaseCompleted -= InAppPurchaseCompleted;
+		entry.PurchaseRefused -= InAppPurchaseCompleted;
 		if (needShopResultPopup != null)
 		{
 			needShopResultPopup(result);

@@ -111,10 +111,14 @@ namespace Valbezo
 			Debug.Log("[UserGameCenter] ShowGameCenterUI");
 		}
 
+		// The unlock event is raised once, when the achievement is first unlocked.
 		public void UnlockAchievements(int achievementId)
 		{
+			if (!_unlocked.Add(achievementId))
+			{
+				return;
+			}
 			Debug.Log("[UserGameCenter] Achievement unlocked: " + achievementId);
-			_unlocked.Add(achievementId);
 			if (onAchievementUnlocked != null)
 			{
 				onAchievementUnlocked(achievementId);

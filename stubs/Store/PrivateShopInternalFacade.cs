@@ -1,5 +1,7 @@
 // Stand-in for the app store behind the shop: nobody can pay here, so a purchase ends Cancelled at once (never
-// Success) unless a test's own call set the answer; prices are the shop catalogue's store prices.
+// Success) unless a test's own call set the answer; prices are the shop catalogue's store prices. Restoring is offered
+// on iOS: the store account gives back each non-consumable it sold.
+using System.Collections.Specialized;
 using LitJson;
 using UnityEngine;
 
@@ -19,6 +21,9 @@ namespace Valbezo
 		public delegate void PurchaseCompleteEvent(string entryName, EPurchaseResult result);
 
 		private static PrivateShopInternalFacade _instance;
+
+		// The store account's non-consumables sold: the account is not the app's, so a relaunch of the app keeps it.
+		private static readonly StringCollection _soldNonConsumables = new StringCollection();
 
 		private bool _hasNextResult;
 		private EPurchaseResult _nextResult;
@@ -50,7 +55,7 @@ namespace Valbezo
 
 		public bool CanRestore
 		{
-			get { return false; }
+			get { return Application.platform == RuntimePlatform.IPhonePlayer; }
 		}
 
 		// Host only: the answer the next BuyItem gives (then back to Cancelled).
@@ -65,37 +70,56 @@ namespace Valbezo
 			EPurchaseResult result = _hasNextResult ? _nextResult : EPurchaseResult.Cancelled;
 			_hasNextResult = false;
 			Debug.Log("[Store] Purchase of " + name + ": " + result);
-
-			PurchaseCompleteEvent handler = PurchaseCompleted;
-			if (handler != null)
+			JsonData entry = CatalogueEntry(name);
+			if (result == EPurchaseResult.Success && entry != null && entry.ContainsKey("nonConsumable") && (bool)entry["nonConsumable"] && !_soldNonConsumables.Contains(name))
 			{
-				handler(name, result);
+				_soldNonConsumables.Add(name);
 			}
+			Answer(name, result);
 			return true;
 		}
 
 		public void RestoreNonConsumable()
 		{
-			Debug.Log("[Store] Nothing to restore.");
+			Debug.Log("[Store] Restoring " + _soldNonConsumables.Count + " purchase(s).");
+			foreach (string name in _soldNonConsumables)
+			{
+				Answer(name, EPurchaseResult.Restored);
+			}
+		}
+
+		private void Answer(string name, EPurchaseResult result)
+		{
+			PurchaseCompleteEvent handler = PurchaseCompleted;
+			if (handler != null)
+			{
+				handler(name, result);
+			}
 		}
 
 		// The "storePrice" of the catalogue entry of that name; empty when there is none.
 		public string GetItemPriceAsString(string name)
 		{
+			JsonData entry = CatalogueEntry(name);
+			return entry != null && entry.ContainsKey("storePrice") ? (string)entry["storePrice"] : string.Empty;
+		}
+
+		private static JsonData CatalogueEntry(string name)
+		{
 			TextAsset catalogue = Resources.Load("ShopCatalogue") as TextAsset;
 			if (catalogue == null)
 			{
-				return string.Empty;
+				return null;
 			}
 			JsonData entries = JsonMapper.ToObject(catalogue.text)["entries"];
 			for (int i = 0; i < entries.Count; i++)
 			{
-				if ((string)entries[i]["name"] == name && entries[i].ContainsKey("storePrice"))
+				if ((string)entries[i]["name"] == name)
 				{
-					return (string)entries[i]["storePrice"];
+					return entries[i];
 				}
 			}
-			return string.Empty;
+			return null;
 		}
 	}
 }

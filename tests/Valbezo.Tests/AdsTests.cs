@@ -125,6 +125,8 @@ public class AdsTests
 			Assert.Equal(0, game.Count("[Ads] No rewarded ad available: RewardedVideo"));
 			game.Host.Click("Popup_FreeCoinsTuto/Button_Yes");
 			Assert.Equal(1, game.Count("[Ads] No rewarded ad available: RewardedVideo"));
+			bool seen;
+			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Game, "HasAlreadyWatchFreeCoinsTuto", out seen) && seen);
 			Assert.Equal(40, Shop.Instance.CurrentMoney);
 
 			// No tutorial the second time: the ad is asked for at once.
@@ -187,6 +189,11 @@ public class AdsTests
 			game.Host.Wait(3f);
 			Assert.True(UserGameCenter.Instance.IsAchievementUnlocked((int)EAchievementsYeti.E_ACHIEVEMENT_01));
 			Assert.Contains("[Analytics] statsAchievement1Complete", game.Log);
+			// Reported again by the next game, it is not newly earned.
+			PlayTests.BackToMenu(game);
+			game.Host.Click("Button_Play");
+			game.Host.Wait(3f);
+			Assert.Equal(1, game.Count("[Analytics] statsAchievement1Complete"));
 		}
 	}
 

@@ -85,7 +85,7 @@ public class PlayTests
 		return value;
 	}
 
-	private static void BackToMenu(TestGame game)
+	public static void BackToMenu(TestGame game)
 	{
 		Assert.True(game.Host.Click("Button_Pause"));
 		game.Host.Wait(0.6f);

@@ -729,7 +729,6 @@ public class ProgressTests
 			Assert.Equal(coins - 60, Shop.Instance.CurrentMoney);
 			Assert.Equal(0, Owned("Triangle"));
 			Assert.True(Triangle.Instance.Launched);
-			Close(game, "Popup_NoSuperPower(Clone)");
 			Assert.False(InGameScene.Paused);
 			Assert.DoesNotContain("Popup_NoSuperPower", game.Host.Screen());
 

@@ -293,6 +293,10 @@ public class ShopTests
 			Click(game, pack, "Button_Buy");
 			Assert.Contains("Label_Text: The purchase failed.", game.Host.Screen());
 			Assert.Equal(40, Shop.Instance.CurrentMoney);
+			// Refused purchases are not logged nor counted as purchases.
+			Assert.Equal(0, game.Count("[Analytics] iapPurchase") + game.Count("[Analytics] iapUniquePayingUser"));
+			int bought;
+			Assert.False(UserSettings.Instance.GetStoredValue(EEnvDict.E_LOCAL, "numberOfIapBought", out bought));
 		}
 	}
 
@@ -318,6 +322,7 @@ public class ShopTests
 			game.Host.Click("Popup_StopAds/Button_Buy");
 			Assert.Contains("Label_Text: Purchase complete. Thank you!", game.Host.Screen());
 			Assert.False(Ads.IsEnable);
+			Assert.Equal(1, game.Count("[Analytics] iapUniquePayingUser"));
 			game.Host.Click("Popup_StopAds/Button_Close");
 			Assert.Null(Scene.FindActive("Button_StopAds"));
 			game.Host.Quit();
@@ -328,14 +333,30 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void RestoreIsOfferedOnlyWhenTheStoreCanRestore()
+	public void RestoreIsOfferedOnIosAndGivesBackTheNonConsumablesTheStoreSold()
 	{
 		using (TestGame game = new TestGame())
 		{
 			game.Host.Click("Button_Options");
 			game.Host.Wait(1f);
-			Assert.False(Shop.Instance.InAppsCanBeRestored);
 			Assert.Null(Scene.FindActive("Button_Restore"));
+
+			game.Options.Platform = RuntimePlatform.IPhonePlayer;
+			game.Launch();
+			game.Host.Click("Button_StopAds");
+			PrivateShopInternalFacade.Instance.SetNextResult(PrivateShopInternalFacade.EPurchaseResult.Success);
+			game.Host.Click("Popup_StopAds/Button_Buy");
+			game.Host.Click("Popup_StopAds/Button_Close");
+			// A new save: the purchase is gone until the store gives it back.
+			game.Host.Quit();
+			System.IO.File.Delete(UserSettings.SaveFilePath);
+			game.Launch();
+			Assert.True(Ads.IsEnable);
+			game.Host.Click("Button_Options");
+			game.Host.Wait(1f);
+			Assert.True(game.Host.Click("Button_Restore"));
+			Assert.True(Shop.Instance.GetGameItem("NoAdvertisementItem").IsOwned);
+			Assert.False(Ads.IsEnable);
 		}
 	}
 

@@ -50,15 +50,26 @@ namespace Valbezo
 			get { return _entryNames; }
 		}
 
-		// No store here can give back what was bought before, so restoring is never offered.
 		public bool InAppsCanBeRestored
 		{
 			get { return PrivateShopInternalFacade.Instance.CanRestore; }
 		}
 
+		// The store answers a restore at once, Restored for each non-consumable it sold: its entry gives the items.
 		public void RestoreNonConsumable()
 		{
+			PrivateShopInternalFacade.Instance.PurchaseCompleted += Restored;
 			PrivateShopInternalFacade.Instance.RestoreNonConsumable();
+			PrivateShopInternalFacade.Instance.PurchaseCompleted -= Restored;
+		}
+
+		private void Restored(string entryName, PrivateShopInternalFacade.EPurchaseResult result)
+		{
+			ShopEntry entry = GetShopEntry(entryName);
+			if (entry != null && result == PrivateShopInternalFacade.EPurchaseResult.Restored)
+			{
+				entry.Price.PurchaseCompleted(entryName, result);
+			}
 		}
 
 		// Null for a name the catalogue does not hold.

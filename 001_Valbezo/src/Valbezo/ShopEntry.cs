@@ -13,9 +13,12 @@ namespace Valbezo
 		private readonly Dictionary<string, string> _tags;
 		private readonly List<ShopEntryDependency> _dependencies;
 
-		// (entry name, result): Success or Restored once the items are given; an in-app purchase that fails raises its
-		// result too; a coin purchase that cannot be paid raises nothing.
+		// (entry name, result): Success or Restored once the items are given.
 		public event Action<string, PrivateShopInternalFacade.EPurchaseResult> PurchaseCompleted;
+
+		// (entry name, result): an in-app purchase the store refused or that failed; a coin purchase that cannot be paid
+		// raises nothing.
+		public event Action<string, PrivateShopInternalFacade.EPurchaseResult> PurchaseRefused;
 
 		public ShopEntry(string name, Price price, bool nonConsumable, List<ShopEntryItem> items, Dictionary<string, string> tags, List<ShopEntryDependency> dependencies)
 		{
@@ -143,7 +146,7 @@ namespace Valbezo
 				}
 			}
 			ValbezoDebug.Log("[Shop] " + _name + ": " + result);
-			Action<string, PrivateShopInternalFacade.EPurchaseResult> handler = PurchaseCompleted;
+			Action<string, PrivateShopInternalFacade.EPurchaseResult> handler = paid ? PurchaseCompleted : PurchaseRefused;
 			if (handler != null)
 			{
 				handler(_name, result);

@@ -35,7 +35,7 @@ namespace Valbezo
             {
                 if (_tutoFree != null)
                 {
-                    object[] _infos = { gameObject.GetFullName(), "OnTutoOkClick" };
+                    object[] _infos = { "FreeCoinsTuto_Title", "FreeCoinsTuto_Desc", gameObject.GetFullName(), "OnTutoOkClick" };
 
                     NotificationsManager.AskForPopup(_tutoFree, _infos, true);
                 }

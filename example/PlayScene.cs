@@ -202,9 +202,16 @@ public static class PlayScene
 		Scene.Set(_hud, "_floatingTextCollectiblePrefab", Scene.Get<SkippableFloatingText>("CollectibleFloatingTextPrefab"));
 	}
 
-	// In play: the yeti's life, the score, the wave and each enemy alive with the screen point a tap there aims at.
+	// On the way to or from a level: where the camera is. In play: the yeti's life, the score, the wave and each enemy
+	// alive with the screen point a tap there aims at.
 	public static string Describe()
 	{
+		if (MenuYeti.Instance != null && MenuYeti.Instance.InTransition)
+		{
+			Vector3 at = MenuYeti.Instance.transform.position;
+			return "[play] going to the " + (MenuYeti.Instance.GoingToGame ? "game" : "menu") + ", camera at " + Mathf.RoundToInt(at.x) + " "
+				+ Mathf.RoundToInt(at.y) + " " + Mathf.RoundToInt(at.z) + Environment.NewLine;
+		}
 		if (MenuYeti.Instance == null || !MenuYeti.Instance.InGame || WaveManager.Instance == null || ScoreManager.Instance == null)
 		{
 			return string.Empty;

@@ -40,6 +40,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
     private Vector3 _baseCamPos;
     private Vector3 _actualCamPos;
     private Quaternion _baseCamRotation;
+    private bool _menuYetiMoving;
     
     private Vector3 _sourcePos = Vector3.zero;
     private Vector3 _destPos = Vector3.zero;
@@ -165,6 +166,20 @@ public class CameraController : MonoBehaviour, IShackableCameraController
     void LateUpdate()
     {
         if (InGameScene.Paused)
+        {
+            return;
+        }
+        // MenuYeti moves this camera itself on the way into the game and onto a dying climber: the pan stands aside
+        // meanwhile, then takes up from where MenuYeti left the camera (a pan does not outlive a game or a zoom).
+        if (_menuYetiMoving)
+        {
+            _baseCamPos = transform.position - transform.forward * _zoomRatio * distanceMaxZoom;
+            _baseCamRotation = transform.rotation;
+            _frameDisplacement = Vector3.zero;
+            _velocity = Vector3.zero;
+        }
+        _menuYetiMoving = !MenuYeti.Instance.InGame || MenuYeti.Instance.ZoomingOnClimber;
+        if (_menuYetiMoving)
         {
             return;
         }

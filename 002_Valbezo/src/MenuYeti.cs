@@ -68,6 +68,11 @@ public class MenuYeti : MonoBehaviour
     {
         get { return _zoomTimer > _zoomMaxFrequency; }
     }
+    // The camera is on its way to, on, or back from a dying climber: this script moves it.
+    public bool ZoomingOnClimber
+    {
+        get { return _zoomClimberRatio > 0.0f; }
+    }
     
     private float _timeScale = 1.0f;
     private float _slowMotionTimeScale = 1.0f;

@@ -138,6 +138,36 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void TheCameraGlidesIntoTheGameClosesOnTheLastEnemyAndItsPanEndsWithTheGame()
+	{
+		using (TestGame game = new TestGame())
+		{
+			TutoTests.AllTutorialsDone();
+			Vector3 gamePose = new Vector3(0f, 80f, 110f);
+			Transform camera = CameraController.Instance.transform;
+			Assert.True(game.Host.Click("Button_Play"));
+			game.Until(() => MenuYeti.Instance.GoingToGame, 10f);
+			game.Host.Wait(0.3f);
+			Assert.InRange(Vector3.Distance(gamePose, camera.position), 10f, 120f);
+			game.Until(() => MenuYeti.Instance.InGame, 2f);
+			Assert.True(Vector3.Distance(gamePose, camera.position) < 0.01f);
+
+			// 10 s in, the shot that kills the only enemy left: the camera closes on it, then comes back.
+			game.Host.Wait(10f);
+			ShootUntil(game, () => Vector3.Distance(gamePose, camera.position) > 20f, 20f);
+			game.Until(() => Vector3.Distance(gamePose, camera.position) < 0.01f, 5f);
+
+			game.Host.Swipe(600f, 100f, 700f, 100f);
+			game.Host.Wait(1f);
+			Assert.InRange(camera.position.x - gamePose.x, 15f, 22f);
+			BackToMenu(game);
+			Assert.True(game.Host.Click("Button_Play"));
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
+			Assert.True(Vector3.Distance(gamePose, camera.position) < 0.01f);
+		}
+	}
+
+	[Fact]
 	public void GunnersWalkToTheirSpotsThenShootTheYetiOnACooldown()
 	{
 		using (TestGame game = Play(true, 3))

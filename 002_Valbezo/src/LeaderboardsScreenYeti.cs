@@ -27,6 +27,8 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	private ELeaderboardsYeti _difficulty;
 	private int nextPageToLoad = 1;
 	private int iSize;
+	// Page requests sent and not yet answered; Update asks for no more while one is pending.
+	private int _pendingPages = 0;
 	
 	public LeaderboardsScreenYeti()
 	{
@@ -109,22 +111,25 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 			return;
 		}
 		ShowLoading(true);
+		int page = nextPageToLoad;
+		_pendingPages++;
 		UserGameCenter.Instance.ReadRankingPage
-		((int)_difficulty, ERankingPopulationFilter.E_NONE, iSize, nextPageToLoad, 
+		((int)_difficulty, ERankingPopulationFilter.E_NONE, iSize, page, 
 		 delegate(EUserGameCenterResult result)
 		{
-			ValbezoDebug.Log("[LeaderboardsScreen] Tried to load page " + nextPageToLoad +": " + result);
+			_pendingPages--;
+			ValbezoDebug.Log("[LeaderboardsScreen] Tried to load page " + page +": " + result);
 			if (result == EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK)
 			{
 				for (int i = 0; i < iSize; ++i)
 				{
 					// Ranks start at 1: page 2 with size 10 reads ranks 11 to 20.
-					RankingRow? rr = UserGameCenter.Instance.GetRankingAt((nextPageToLoad - 1) * iSize + i + 1);
+					RankingRow? rr = UserGameCenter.Instance.GetRankingAt((page - 1) * iSize + i + 1);
 					if (rr != null)
 					{
 						RankingRow row = (RankingRow)rr;
 						// Row for rank r sits at y = -(r-1)*100, e.g. rank 11 at -1000.
-						CreateLeaderboardItem(new Vector3(0, -((nextPageToLoad - 1) * iSize + i) * 100, 0), row.username, row.rank.ToString(), row.rating);
+						CreateLeaderboardItem(new Vector3(0, -((page - 1) * iSize + i) * 100, 0), row.username, row.rank.ToString(), row.rating);
 					}
 				}
 				// Moves the loading item below the last row; the -1 leaves the loading item itself
@@ -147,7 +152,7 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	
 	private void Update()
 	{
-		if (nextPageToLoad != -1)
+		if (nextPageToLoad != -1 && _pendingPages == 0)
 		{
 			// Do some maths to calculate the current position of the panel divided by its height
 			UIDraggablePanel drag = _SlidingPanel.GetComponent<UIDraggablePanel>();

@@ -203,6 +203,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
             else
             {
                 ValbezoDebug.LogWarning("[MainMenu] Needed to display google register popup but it was null!");
+                ShowDailyGift();
             }
         }
 		else

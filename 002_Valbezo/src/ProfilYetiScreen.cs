@@ -79,7 +79,7 @@ public class ProfilYetiScreen : MonoBehaviour {
 		
 		UITweener.Method method = UITweener.Method.EaseOut;
 
-		_mainMenu.transform.localPosition.Set(0,-scale,0); // in order to avoid clipping
+		_mainMenu.transform.localPosition = new Vector3(0,-scale,0); // in order to avoid clipping
 		TweenPosition tweenBack		= _mainMenu.gameObject.AddComponent<TweenPosition>();
 		tweenBack.duration 			= time;
 		tweenBack.from 				= from;

@@ -45,6 +45,7 @@ public class SkippableFloatingPopup : AbstractValbezoPopup
         if (args[1] != null)
         {
             _spriteName = args[1] as string;
+            _sprite.spriteName = _spriteName;
         }
 
         InitAndLaunchTweeners();
@@ -98,8 +99,7 @@ public class SkippableFloatingPopup : AbstractValbezoPopup
 
     public override void OnBackActionCalled()
     {
-        GameObject.Destroy(gameObject);
-        NotificationsManager.OnFloatingTextFinished();
+        OnFinish();
     }
 
 

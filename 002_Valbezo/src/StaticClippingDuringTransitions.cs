@@ -21,6 +21,7 @@ public class StaticClippingDuringTransitions : MonoBehaviour
     void Awake()
     {
         initialClip = Panel.clipRange;
+        initial = transform.localPosition;
     }
 
     void onSwitchStartExit()

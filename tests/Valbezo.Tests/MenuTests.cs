@@ -494,9 +494,17 @@ public class MenuTests
 			NotificationsManager.AskForPopup(Scene.Get<SkippableFloatingPopup>("FloatingPopupPrefab"), anchor, new object[] { "Well done", "Y_Icon" });
 			game.Host.Wait(2f);
 			Assert.Contains("Label_Text: Well done", game.Host.Screen());
+			Assert.Equal("Y_Icon", Get<UISprite>("Popup_Floating(Clone)/Sprite_Icon").spriteName);
 			game.Host.Wait(1.5f);
 			Assert.False(NotificationsManager.DisplayingPopup);
 			Assert.DoesNotContain("Well done", game.Host.Screen());
+
+			// The back key closes it at once and the popups after it are not held up.
+			NotificationsManager.AskForPopup(Scene.Get<SkippableFloatingPopup>("FloatingPopupPrefab"), anchor, new object[] { "Again", "Y_Icon" });
+			game.Host.Wait(0.1f);
+			Back(game);
+			Assert.False(NotificationsManager.DisplayingPopup);
+			Assert.DoesNotContain("Again", game.Host.Screen());
 		}
 	}
 }

@@ -874,8 +874,8 @@ public class MissionsManager : MonoBehaviour
 	{
 		int num = Enum.GetValues(typeof(EMissionIndex)).Length;
 		// Popup is due when a new achievement is waiting to be shown, or when all three current
-		// missions are achieved and sets remain.
-		bool flag = CurrentMissionSetIndex < _missions.Count / num;
+		// missions are achieved and a further set remains (the bound RefreshViewIfAny switches on).
+		bool flag = CurrentMissionSetIndex + 1 < _missions.Count / num;
 		bool flag2 = false;
 		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
 		{

@@ -682,7 +682,7 @@ public class ScoreManager : MonoBehaviour
     {
         int currentMissionIndex = 0;
         // Counts maps won on easy in order and stops at the first one not won. When every map is
-        // won, the result equals mapInfos.Length, which is out of range for CurrentMissionName.
+        // won, the result equals mapInfos.Length; CurrentMissionName then names the last map.
         foreach (StaticGameData.MapInfo current in StaticGameData.mapInfos)
         {
             bool hasWinMap = false;
@@ -697,7 +697,7 @@ public class ScoreManager : MonoBehaviour
 
     public static string CurrentMissionName()
     {
-        return StaticGameData.mapInfos[ScoreManager.CurrentMissionIndex()].mapName;
+        return StaticGameData.mapInfos[Mathf.Min(ScoreManager.CurrentMissionIndex(), StaticGameData.mapInfos.Length - 1)].mapName;
     }
 
     public static int CurrentMissionNumber()

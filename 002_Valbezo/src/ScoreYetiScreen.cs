@@ -691,8 +691,8 @@ public class ScoreYetiScreen : MonoBehaviour
             NotificationsManager.AllPopupAreFinished -= ShowInterstitial;
         }
 
-        // Only runs when the ad is not already set to launch from the menu. The buttons stay
-        // disabled otherwise.
+        // The ad is tried here only when it is not already set to launch from the menu; either
+        // way the screen goes on.
         if (InterstitialManager.Instance.ShouldTryToLaunchInMenu == false)
         {
             InterstitialManager.Instance.ShouldTryToLaunchInMenu = false;
@@ -704,6 +704,8 @@ public class ScoreYetiScreen : MonoBehaviour
             else
                 ContinueAfterInterstitial();
         }
+        else
+            ContinueAfterInterstitial();
     }
 
     private void ContinueAfterInterstitial()

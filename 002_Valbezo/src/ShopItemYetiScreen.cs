@@ -374,12 +374,12 @@ public class ShopItemYetiScreen : MonoBehaviour
             _listShopEntries.Sort((x, y) =>
             {
                 int resultATOI = 0;
-                // Entries whose tag value isn't an integer sort after numeric ones. Two such
-                // entries compare inconsistently, so their order is unspecified.
+                // Entries whose tag value isn't an integer sort after numeric ones, and two such
+                // entries compare equal.
                 if (!int.TryParse(x.GetTagValue(_appear), out resultATOI))
                 {
                     //Something is weird...
-                    return 1;
+                    return int.TryParse(y.GetTagValue(_appear), out resultATOI) ? 1 : 0;
                 }
                 int yATOI = 0;
                 if (!int.TryParse(y.GetTagValue(_appear), out yATOI))

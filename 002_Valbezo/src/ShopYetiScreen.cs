@@ -290,10 +290,11 @@ public class ShopYetiScreen : MonoBehaviour
 
         _buttonNameLabel[0].color = _colorEnableButtons[0];
         _spriteButton[0].enabled = true;
-        // Index 0 is the powers tab, so only its highlight stays on.
+        // Index 0 is the powers tab, so only its highlight stays on and only its button stays off.
         for(int i = 1; i < 4; ++i)
         {
             _spriteButton[i].enabled = false;
+            buttons[i].enabled = true;
         }
         // The active tab's button is disabled so it can't be pressed again.
         buttons[0].enabled = false;
@@ -360,8 +361,9 @@ public class ShopYetiScreen : MonoBehaviour
 
     private void OnSwitchShop(int state)
     {
-        // Out-of-range indices from swipes past either end are ignored, as is the current tab.
-        if(_currentPanel != state && state > -1 && state < 4)
+        // Out-of-range indices from swipes past either end are ignored, as are the current tab and
+        // any request while a switch is running.
+        if(_currentPanel != state && state > -1 && state < 4 && !NavigationManager.IsSwitching)
         {
             _spriteButton[state].enabled = true;
             _buttonNameLabel[state].color = _colorEnableButtons[state];

@@ -552,8 +552,8 @@ public class WaveManager : MonoBehaviour
 		_continueTimer.timerEndedEvent -= HandleRescueTeamEndTimer;
 
 		_continueHasBeenUsedDuringThisMission = true;
+		_nbContinueshasNeeded++;
 		if(ContinueHasBeenUsedEvent != null) {
-			_nbContinueshasNeeded++;
 			ContinueHasBeenUsedEvent();
 		}
 

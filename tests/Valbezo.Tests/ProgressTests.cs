@@ -431,6 +431,8 @@ public class ProgressTests
 			Assert.DoesNotContain("Popup_LevelUp", screen);
 			Assert.DoesNotContain("Panel_Score", screen);
 			Assert.True(InterstitialManager.Instance.ShouldTryToLaunchInMenu);
+			// The ad waits for the menu, and the results end as after any count: the game resumed.
+			Assert.False(InGameScene.Paused);
 		}
 	}
 

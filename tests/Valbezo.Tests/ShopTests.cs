@@ -110,6 +110,16 @@ public class ShopTests
 			Assert.Contains("[panel] Panel_MainMenu", screen);
 			Assert.DoesNotContain("Panel_Shop", screen);
 			Assert.DoesNotContain("Panel_Gold", screen);
+
+			// Reopened on the powers tab, only its button is off; a tab clicked while another slides in changes nothing.
+			OpenShop(game);
+			Assert.True(Scene.FindActive("Button_Gold").GetComponent<UIButton>().enabled);
+			game.Host.Click("Button_Boosts");
+			game.Host.Click("Button_Consums");
+			game.Host.Wait(0.5f);
+			Assert.Contains("[panel] Panel_Boosts", game.Host.Screen());
+			Assert.True(Scene.FindActive("Button_Boosts").transform.Find("Sprite_Selected").GetComponent<UISprite>().enabled);
+			Assert.False(Scene.FindActive("Button_Consums").transform.Find("Sprite_Selected").GetComponent<UISprite>().enabled);
 		}
 	}
 

@@ -252,7 +252,7 @@ public class DebugConsoleUtils : MonoBehaviour {
 		else if (cmd == "ChangeMontainstate")
 		{
 			// The first call hides the first renderer whose name contains "Mountain" and returns.
-			// When none is active, the object stored last time is shown again.
+			// When none is active, the object stored last time, if any, is shown again.
 			UnityEngine.Object[] fullArray = FindObjectsOfType(typeof(MeshRenderer));
 			foreach(MeshRenderer item in fullArray) {
 				if(item.name.Contains("Mountain")) {
@@ -261,7 +261,9 @@ public class DebugConsoleUtils : MonoBehaviour {
 					return;
 				}
 			}
-			_Montain.SetActive(true);
+			if(_Montain != null) {
+				_Montain.SetActive(true);
+			}
 		}
 	}
 }

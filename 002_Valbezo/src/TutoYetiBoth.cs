@@ -237,6 +237,8 @@ public class TutoYetiBoth : MonoBehaviour
         if (_registeredOnShouldTutoShop)
         {
             ScoreYetiScreen.ShouldDisplayTutoShop -= DisplayTutoGoToShop;
+            WaveManager.MissionHasReallyFinishedEvent -= BeforeDisplayTutoGoToShop;
+            ScoreYetiScreen.GoToShopDuringTuto -= DisplayTutoShop;
         }
     }
     #endregion

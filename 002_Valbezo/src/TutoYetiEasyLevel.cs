@@ -431,8 +431,9 @@ public class TutoYetiEasyLevel : TutoManager
         string tutoName = string.Empty;
         if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_CLIMBER)
         {
-            // Each classic character that appears queues another snowball popup chain. The
-            // ShouldLaunchTuto check inside stops them once the tuto is done.
+            // WaveManager reports each character type once per mission, so only the first classic
+            // character queues the snowball popup chain. The ShouldLaunchTuto check inside stops it
+            // once the tuto is done.
             Wait(_timeBeforePopupSnowball, DisplayPopupSnowball);
         }
         if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_LOOT_CLIMBER)

@@ -28,6 +28,7 @@ public class TutoYetiMontain2 : TutoManager {
     private bool _registeredCrateEarned;
     private bool _registeredTriangleKilled;
     private bool _registeredTriangleBuy;
+    private bool _registeredTriangleResume;
     private string _tutoName = string.Empty;
     private string _currentPopupTutoName = string.Empty;
     
@@ -130,7 +131,7 @@ public class TutoYetiMontain2 : TutoManager {
         else if (largeWaveType == WaveManager.ELargeWaveType.E_TUTO) {
             // Counts every tutorial wave, so with _nbWaveTutoForGotToTriangle = 2 the
             // go-to-triangle hint is scheduled on the second and on each later one; that method's
-            // own flag check stops repeats once it is finished.
+            // own flag checks stop repeats while one is pending and once it is finished.
             _countTuto++;
 
             if (_countTuto >= _nbWaveTutoForGotToTriangle) {
@@ -194,9 +195,10 @@ public class TutoYetiMontain2 : TutoManager {
     /// button lock wait until the player dismisses it.
     /// </summary>
     private void DisplayPopupGoToTriangle() {
-        if (ShouldLaunchTuto("hasFinishedTutoGoToTriangle")) {
+        if (ShouldLaunchTuto("hasFinishedTutoGoToTriangle") && !_registeredTriangleResume) {
             DisplayPopupWithInfos("GoToTriangle");
             
+            _registeredTriangleResume = true;
             InGameScene.ResumeEvent += DisplayPopupTriangle;
         }
     }
@@ -206,6 +208,7 @@ public class TutoYetiMontain2 : TutoManager {
     // popup triangle
     private void DisplayPopupTriangle() {
         // Removed first so a later resume cannot grant items or lock the HUD again.
+        _registeredTriangleResume = false;
         InGameScene.ResumeEvent -= DisplayPopupTriangle;
 
         
@@ -523,6 +526,8 @@ public class TutoYetiMontain2 : TutoManager {
         if(_registeredTriangleBuy)
             Shop.Instance.GetGameItem("Triangle").OwnedCountHasChanged -=
                 TriangleHasBeenPlayed;
+        if(_registeredTriangleResume)
+            InGameScene.ResumeEvent -= DisplayPopupTriangle;
     }
     #endregion
 }

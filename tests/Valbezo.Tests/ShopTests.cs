@@ -230,6 +230,15 @@ public class ShopTests
 			bool finished;
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "hasFinishedTutoShop", out finished) && finished);
 			Assert.True(Clickable("Button_Boosts") && Clickable("Panel_Shop/Button_Back"));
+
+			// The next game's level replaces the won one: the results' shop button no longer calls the old lesson.
+			game.Host.Click("Panel_Shop/Button_Back");
+			game.Host.Wait(1f);
+			game.Host.Click("Button_OK");
+			game.Host.Click("Button_Play");
+			game.Until(() => MenuYeti.Instance.InGame, 10f);
+			Assert.Null(typeof(ScoreYetiScreen).GetField("GoToShopDuringTuto",
+				System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
 		}
 	}
 

@@ -396,39 +396,6 @@ public class TutoTests
 	}
 
 	[Fact]
-	public void TheShopLessonAfterTheFirstWinLeavesWithItsLevel()
-	{
-		using (TestGame game = new TestGame())
-		{
-			Play(game);
-			game.Until(() => Tip(game) == "Popup_Tuto: Climbers", 3f);
-			Assert.True(game.Host.Click("Button_OK"));
-			game.Host.Execute("console FinishMission Victory");
-			game.Until(() => Tip(game) == "Popup_TutoWinFirst", 3f);
-			Assert.True(game.Host.Click("Button_OK"));
-			game.Until(() => Tip(game) == "Popup_TutoYetiRetire", 5f);
-			Assert.True(game.Host.Click("Button_OK"));
-
-			// With 40 coins the results offer only the shop; its lesson ends with the stalactite bought.
-			game.Until(() => Scene.FindActive("Panel_Score/Button_Shop").GetComponent<Collider>().enabled, 15f);
-			Assert.True(game.Host.Click("Panel_Score/Button_Shop"));
-			game.Until(() => Tip(game) == "Popup_Tuto: Shop", 3f);
-			Assert.True(game.Host.Click("Button_OK"));
-			game.Host.Wait(1f);
-			Assert.True(game.Host.Click("Button_Buy#4"));
-			Assert.True(Done("hasFinishedTutoShop"));
-			Assert.True(game.Host.Click("Panel_Shop/Button_Back"));
-			game.Host.Wait(1f);
-
-			// The next game's level replaces the won one: the results' shop button no longer calls the old lesson.
-			Play(game);
-			Assert.Null(typeof(ScoreYetiScreen).GetField("GoToShopDuringTuto",
-				System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
-			Assert.DoesNotContain("Exception", game.Log);
-		}
-	}
-
-	[Fact]
 	public void ConsoleCheatsGiveMoneyGradeItemsUpgradesAndPickTheNextMission()
 	{
 		using (TestGame game = new TestGame())

@@ -92,16 +92,18 @@ public abstract class AbstractCharacterController : MonoBehaviour
                 // That's not the best solution, but the only one ATM
                 
                 string newAnim= character.walkProperties.HasFinishWalkCycle();
-                _walkAnimCache.time = 0f;
+                character.Child.animation[newAnim].time = 0f;
                 character.Child.animation.Play(newAnim);
             }
+            // Follows the variant now playing, whichever controller picked it.
+            _walkAnimCache = character.Child.animation[character.walkProperties.CurrentAnimationName];
 
             _walkSlopeAnimCache.speed = timePerFrame;
             _walkSlopeAnimCache.enabled = true;
 
-            // Blends toward the slope clip in proportion to the climb; zero horizontal movement
-            // divides by zero here.
-            float cacheWeight = Mathf.Clamp01(deplacement.y / deplacement.XZ().magnitude / _walkSlopeAnimSlope); // This shouldn't be computed for each frame (costly), but better to let the ocasional 0 byte allocation
+            // Blends toward the slope clip in proportion to the climb; with no horizontal movement
+            // the slope clip takes full weight only for a rise.
+            float cacheWeight = Mathf.Clamp01(deplacement.y / Mathf.Max(deplacement.XZ().magnitude, Mathf.Epsilon) / _walkSlopeAnimSlope); // This shouldn't be computed for each frame (costly), but better to let the ocasional 0 byte allocation
 
             _walkSlopeAnimCache.weight = cacheWeight;
             // The two weights always add up to 1.

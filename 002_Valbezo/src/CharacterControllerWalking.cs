@@ -180,7 +180,14 @@ public class CharacterControllerWalking : AbstractCharacterController
 				{
 					ValbezoDebug.LogError("[Path] The character " + gameObject + " was not able to find a DetourShootZone from " + lPathBeforeComputation);
 					// As a last resort a random next path is taken even though it may not reach
-					// any shoot zone; this throws if there are no plain next paths.
+					// any shoot zone; with no plain next path, the character goes back to its start
+					// path as on a path with no exit.
+					if (lNextPaths.Length == 0)
+					{
+						CurValbezoSpline = _StartValbezoSpline;
+						ResetCurSpline();
+						return;
+					}
 					CurValbezoSpline = lNextPaths[UnityEngine.Random.Range(0, lNextPaths.Length)];
 				}
 			}

@@ -41,9 +41,9 @@ public class CharacterControllerYetiDeath : AbstractCharacterController
         float random = UnityEngine.Random.Range(0, _totalProbability);
         float probabilityWalker = 0;
         _animationIndex = -1;
-        // Walks the cumulative weights until they pass the random value; a random value of exactly
-        // 0 leaves the index at -1, and an empty list fails here.
-        while (random > probabilityWalker)
+        // Walks the cumulative weights until they pass the random value, taking at least the first
+        // entry (a random value of exactly 0); an empty list fails here.
+        while (_animationIndex < 0 || random > probabilityWalker)
         {
             ++_animationIndex;
             probabilityWalker += _deathAnimations[_animationIndex].probability;

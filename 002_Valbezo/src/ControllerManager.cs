@@ -17,9 +17,10 @@ public class ControllerManager{
 	
 	/// <summary>
 	/// Runs from both Awake and OnEnable, so entries are overwritten by type and Init is called
-	/// again each time; every controller ends up disabled.
+	/// again each time; every controller ends up disabled and none is active.
 	/// </summary>
 	public void Start() {
+		activeController = null;
 		foreach( AbstractCharacterController controller in gameObject.GetComponents<AbstractCharacterController>() ){
 			availableControllers[ controller.GetType() ] = controller;
 			controller.Init();

@@ -180,7 +180,8 @@ public class SimpleMagazineController : AbstractMagazine
 
     public void Reload()
     {
-        if (!CanShoot())
+        // A full magazine has nothing to reload; a started loop would add shells past the maximum.
+        if (!CanShoot() || magazineProperties.currentNbShells >= magazineProperties.maxShells)
         {
             return;
         }

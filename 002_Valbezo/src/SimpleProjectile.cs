@@ -75,6 +75,10 @@ public class SimpleProjectile : AbstractProjectileFx
 
     public void SetTarget(Vector3 target)
     {
+        if (_hittable != null)
+        {
+            _hittable.onHittableDiedEvent -= HandleHittableDiedEvent;
+        }
         _hittable = null;
         _transformTarget = null;
         _fakeTransformTarget = null;

@@ -73,8 +73,9 @@ public class TimeMagazineController : AbstractMagazine
         magazineReloadCooldown.TimerDuration = _localTimer;
         magazineReloadCooldown.Init();
         magazineReloadCooldown.StartTimer();
-        // A handler is added on every reload and never removed, so after n reloads
-        // endMagazineCooldown runs n times when the timer ends.
+        // The handler is removed before it is added, so it runs once when the timer ends however
+        // many reloads came before.
+        magazineReloadCooldown.timerEndedEvent -= endMagazineCooldown;
         magazineReloadCooldown.timerEndedEvent += endMagazineCooldown;
     }
     private void endMagazineCooldown()

@@ -199,16 +199,22 @@ public class ValbezoPath : MonoBehaviour
     /// <summary>
     /// Depth-first fill of the plain graph. An edge weight is the length of the source route, plus
     /// _fakeTunnelLength for tunnel edges. Null links are skipped, and shoot zones are leaves that
-    /// are never recursed into.
+    /// are never recursed into. A destroyed route keeps no outgoing edge, as after DestroyThisPath.
+    /// Each route edge also registers its end route under the key start + MAXPOSSIBLENODE * end.
     /// </summary>
     private static void CheckChildrenForDijkstra(ValbezoPath CurCmp)
     {
         CurCmp.m_bVisited = true;
+        if (CurCmp.bDestroyed)
+        {
+            return;
+        }
         foreach (ValbezoPath NextCmp in CurCmp.m_NextPaths)
         {
             if (NextCmp != null)
             {
                 m_aDijkstraGraph[CurCmp.m_DijsktraId, NextCmp.m_DijsktraId] = CurCmp.Spline.Length;
+                m_PathsByStartAndEndIndexes[CurCmp.m_DijsktraId + MAXPOSSIBLENODE * NextCmp.m_DijsktraId] = NextCmp;
                 if (!NextCmp.m_bVisited)
                 {
                     CheckChildrenForDijkstra(NextCmp);
@@ -220,6 +226,7 @@ public class ValbezoPath : MonoBehaviour
             if (NextCmp != null)
             {
                 m_aDijkstraGraph[CurCmp.m_DijsktraId, NextCmp.m_DijsktraId] = CurCmp.Spline.Length + CurCmp._fakeTunnelLength;
+                m_PathsByStartAndEndIndexes[CurCmp.m_DijsktraId + MAXPOSSIBLENODE * NextCmp.m_DijsktraId] = NextCmp;
                 if (!NextCmp.m_bVisited)
                 {
                     CheckChildrenForDijkstra(NextCmp);
@@ -242,6 +249,10 @@ public class ValbezoPath : MonoBehaviour
     private static void CheckChildrenForDijkstraUsingTeleport(ValbezoPath CurCmp)
     {
         CurCmp.m_bVisitedUsingTeleport = true;
+        if (CurCmp.bDestroyed)
+        {
+            return;
+        }
         // Reversed and reset, the iterator sits at the spline's last point, which is local, so the
         // transform position is added.
         BaseSpline.SplineIterator lastPositionOfPath = CurCmp.Spline.GetReverseIterator();
@@ -267,6 +278,7 @@ public class ValbezoPath : MonoBehaviour
             if (NextCmp != null)
             {
                 m_aDijkstraGraphUsingTeleport[CurCmp.m_DijsktraId, NextCmp.m_DijsktraId] = CurCmp.Spline.Length;
+                m_PathsByStartAndEndIndexes[CurCmp.m_DijsktraId + MAXPOSSIBLENODE * NextCmp.m_DijsktraId] = NextCmp;
                 if (!NextCmp.m_bVisitedUsingTeleport)
                 {
                     CheckChildrenForDijkstraUsingTeleport(NextCmp);
@@ -295,12 +307,16 @@ public class ValbezoPath : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewrites this node's outgoing edges in both graphs. A destroyed route gets weight 0, tunnel
-    /// and teleport edges always get 0. Both graphs must already be built, and array entries must
-    /// be non-null here, unlike the builders.
+    /// Rewrites this node's outgoing edges in both graphs, building them first if they are not
+    /// built. A destroyed route gets weight 0, tunnel and teleport edges always get 0. Array entries
+    /// must be non-null here, unlike the builders.
     /// </summary>
     private void UpdateDijstrakGraphForThisPath()
     {
+        if (m_aDijkstraGraph == null)
+        {
+            BuildDijkstraGraph();
+        }
         float PathDistance;
         if (bDestroyed)
         {
@@ -386,7 +402,7 @@ public class ValbezoPath : MonoBehaviour
         }
 
         // Registers by plain id for ComputeNextDestination. Composite keys read by
-        // GetPathAccessibility are never written here.
+        // GetPathAccessibility are written by the graph builders, once every id is known.
         m_PathsByStartAndEndIndexes[m_DijsktraId] = this;
     }
 
@@ -399,8 +415,8 @@ public class ValbezoPath : MonoBehaviour
 
     void OnDestroy()
     {
-        // Any route being destroyed drops both shared graphs; the next lookup through
-        // IsNodeAccessible or GetPathAccessibility rebuilds them.
+        // Any route being destroyed drops both shared graphs; the next lookup or DestroyThisPath
+        // rebuilds them.
         DestroyDijkstraGraph();
     }
 
@@ -596,6 +612,10 @@ public class ValbezoPath : MonoBehaviour
     /// </summary>
     public ValbezoPath ComputeNextDestination(int nDestId, bool useTeleportPath)
     {
+        if (m_aDijkstraGraph == null)
+        {
+            BuildDijkstraGraph();
+        }
         DijkstraAlg.Dijkstra ourD;
         if (useTeleportPath)
         {

@@ -30,6 +30,7 @@ public class WavePatternEditor : UnityEditor.Editor {
 		DrawDefaultInspector();
 
 		UnityEditor.EditorStyles.label.wordWrap = true;
+		Color previousContentColor = GUI.contentColor;
 		GUI.contentColor = Color.yellow;
 		List<WaveConstructor> waveList = ((WavePattern)target).waveList;
 		for(int tweakArrayIndex = 0; tweakArrayIndex < waveList.Count - 1; ++tweakArrayIndex)
@@ -38,6 +39,7 @@ public class WavePatternEditor : UnityEditor.Editor {
 			GUILayout.Space(25);
 			GUILayout.Label(string.Format("If wave {0} can't be completed within {1} seconds, wave {2} will occur", tweakArrayIndex, waveConstructor.waveTimer, tweakArrayIndex + 1));
 		}
+		GUI.contentColor = previousContentColor;
 	}
 }
 #endif

@@ -213,6 +213,11 @@ public class PlayTests
 			Assert.True(Yeti.Instance.GetComponent<Animation>().IsPlaying("Flag"));
 			game.Until(() => Yeti.Instance.hitPointProperties.hitPoint == 2, 3f);
 			Assert.Equal(2, Hearts());
+
+			// The routes from the centre path to the left climbing spot: the centre path, then the left climb.
+			ValbezoPath center = Scene.FindActive("Path_Center").GetComponent<ValbezoPath>();
+			int climbLeft = Scene.FindActive("Zone_ClimbLeft").GetComponent<DestinationZone>().m_DijsktraId;
+			Assert.Equal(new[] { "Path_Center", "Path_LeftUp" }, center.GetPathAccessibility(climbLeft, false).Select(p => p.name));
 		}
 	}
 
@@ -268,6 +273,11 @@ public class PlayTests
 			// Only a tap throws: a drag and a long hold leave the magazine full.
 			game.Host.Swipe(400f, 300f, 900f, 300f);
 			game.Host.Hold(640f, 300f, 1f);
+			Assert.Equal(5, Shells());
+
+			// A reload asked of the full magazine adds nothing.
+			((SimpleMagazineController)AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SNOWBALL).Magazine).Reload();
+			game.Host.Wait(3f);
 			Assert.Equal(5, Shells());
 		}
 	}

@@ -100,6 +100,7 @@ public class Bunker : Hittable
         InGameScene.PauseEvent -= OnPause;
         InGameScene.ResumeEvent -= OnResume;
         InGameScene.StartExitInGameSceneEvent -= OnStartExitScene;
+        Crate.RewardHasBeenEarnedEvent -= HealBunker;
         _registeredOnExitScene = false;
     }
     public override void SpecificHit(DamageProperties info)

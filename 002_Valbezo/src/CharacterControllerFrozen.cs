@@ -72,7 +72,8 @@ public class CharacterControllerFrozen : AbstractCharacterController
 				});
 			}
 
-			// Leaving this state runs OnDisable, which restores the material and animation speeds.
+			// Leaving this state runs OnDisable, which hides the ice block and restores the material and
+			// animation speeds.
 			character.controller.SetNextController(TypeOfPreviousController);
 		}
 	}
@@ -93,6 +94,10 @@ public class CharacterControllerFrozen : AbstractCharacterController
 		if (_oldMaterial != null)
 		{
 			_rendererToReplaceMaterial.material = _oldMaterial;
+		}
+		if (_iceblockObject != null)
+		{
+			_iceblockObject.SetActive(false);
 		}
 
 		// reset the state to their previous one

@@ -21,7 +21,8 @@ public class ConeDetection : MonoBehaviour
     public delegate void HasFinishDetectionHandler(ConeDetection sender);
 
     /// <summary>
-    /// Detect is added again on every call, and removes itself only after the last detector fires.
+    /// Detect is added once per run, even when a run restarts one still going, and removes itself
+    /// after the last detector fires.
     /// </summary>
     public void StartDetection(float detectionInterval)
     {
@@ -29,6 +30,7 @@ public class ConeDetection : MonoBehaviour
         _rejectedsHittables.Clear();
         
         _timer.TimerDuration = detectionInterval;
+        _timer.timerEndedEvent -= Detect;
         _timer.timerEndedEvent += Detect;
         _timer.Stop();
         _timer.StartTimer();

@@ -263,7 +263,7 @@ public class HugeSnowballProjectile : MonoBehaviour
 		_detector.StopDetection();
 		if(_callback != null)
 		{
-			if(!_continuousFx.Playing)
+			if(_continuousFx == null || !_continuousFx.Playing)
 			{
 				System.Action temp = _callback;
 				_callback = null;

@@ -409,13 +409,14 @@ public class Snowball : AbstractWeapon
 	{
 		if(FXManager.Instance != null)
 		{
-			GameObject snowballHit = _groundHitPool[_level].GetInstance();
+			Pool groundHitPool = _groundHitPool[_level];
+			GameObject snowballHit = groundHitPool.GetInstance();
 			if(snowballHit != null)
 			{
 				SimpleFx fx = snowballHit.GetComponent<SimpleFx>();
 				fx.transform.position = position;
 				fx.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
-				fx.StartFx((GameObject _fx) => _groundHitPool[_level].DisposeInstance(_fx));
+				fx.StartFx((GameObject _fx) => groundHitPool.DisposeInstance(_fx));
 			}
 		}
 	}

@@ -118,9 +118,9 @@ public class StalactiteRain : AbstractWeapon
             ShootOneBullet();
         }
 
-        // The rain ends only once every projectile has ended, not just once all have launched.
-        // Until then launching stays true and a new swipe is refused.
-        if(_nbActiveBullets == 0)
+        // The rain ends only once every spike has launched and every projectile has ended. Until
+        // then launching stays true and a new swipe is refused.
+        if(_nbActiveBullets == 0 && !CurrentlyRaining())
         {
             launching = false;
         }
@@ -195,6 +195,7 @@ public class StalactiteRain : AbstractWeapon
         }
 
         _magazine.CooldownBetweenTwoShells = _powerLevels[_level].coolDown;
+        _timerBetweenBullet.TimerDuration = _powerLevels[_level].powerDuration/_powerLevels[_level].nbStalactite;
         // Pools are started for the new level only. Pools already started for other levels are
         // left as they are.
         _bulletPool[_level].Start(gameObject, InitBullet, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
@@ -205,6 +206,7 @@ public class StalactiteRain : AbstractWeapon
     {
         _level = 0;
         _magazine.CooldownBetweenTwoShells = _powerLevels[_level].coolDown;
+        _timerBetweenBullet.TimerDuration = _powerLevels[_level].powerDuration/_powerLevels[_level].nbStalactite;
 
         // This guards against starting a pool twice, because level 0 was already started in Start.
         if (!_bulletPool[_level].Started)
@@ -394,7 +396,8 @@ public class StalactiteRain : AbstractWeapon
 
     private void GroundFXHandling(Vector3 position)
     {
-        GameObject groundHitFxGameObject = _groundHitPool[_level].GetInstance();
+        Pool groundHitPool = _groundHitPool[_level];
+        GameObject groundHitFxGameObject = groundHitPool.GetInstance();
         if (groundHitFxGameObject != null)
         {
             SimpleFx simpleFx = groundHitFxGameObject.GetComponent<SimpleFx>();
@@ -402,9 +405,8 @@ public class StalactiteRain : AbstractWeapon
             simpleFx.transform.rotation = Quaternion.Euler(45.0f, 0.0f, 0.0f);
             simpleFx.StartFx((_fx) =>
             {
-                // _level is read when the FX ends, so an upgrade in between returns the instance
-                // to the new level's pool.
-                _groundHitPool[_level].DisposeInstance( _fx );
+                // The instance goes back to the pool it came from, even after an upgrade.
+                groundHitPool.DisposeInstance( _fx );
             });
         }
     }

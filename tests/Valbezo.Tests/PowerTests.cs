@@ -1,5 +1,6 @@
 // Issue 8 from the start: the freezing wind, the stalactite rain and the huge snowball, the gauges, the camera, the
-// Sneeze and the Triangle, crates and their loot, life and weapon upgrades, and the continue's yeti wave.
+// Sneeze and the Triangle, crates and their loot, life and weapon upgrades, the continue's yeti wave, and combining
+// meshes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,6 +236,36 @@ public class PowerTests
 			int shells = Shells(Stalactite);
 			game.Host.Swipe(640f, 450f, 640f, 150f);
 			Assert.Equal(shells - 1, Shells(Stalactite));
+
+			// At level 2 (six spikes over 2.5 s), its spikes at the weapon's own speed, each landing before the next falls:
+			// all six fall, 2.5 / 6 s apart.
+			game.Host.Wait(4f);
+			Scene.Set(AbstractWeapon.GetInstance(Stalactite), "_bulletSpeed", 300f);
+			Shop.Instance.GetGameItem("StalactiteLevel2").Give(1);
+			game.Host.Swipe(640f, 450f, 640f, 150f);
+			falling.Clear();
+			times.Clear();
+			for (float t = 0f; t < 3.5f; t += 1f / 30f)
+			{
+				foreach (GameObject spike in Copies(weapon, "Stalactite"))
+				{
+					bool down = spike.activeSelf && spike.transform.Find("Ice").gameObject.activeSelf;
+					if (down && falling.Add(spike))
+					{
+						times.Add(t);
+					}
+					else if (!down)
+					{
+						falling.Remove(spike);
+					}
+				}
+				game.Host.Wait(1f / 30f);
+			}
+			Assert.Equal(6, times.Count);
+			for (int i = 1; i < times.Count; i++)
+			{
+				Assert.InRange(times[i] - times[i - 1], 0.38f, 0.45f);
+			}
 		}
 	}
 
@@ -262,6 +293,14 @@ public class PowerTests
 			Assert.Equal(1, game.Count("Using HugeSnwoball level 2, damage : 3"));
 			game.Host.Wait(3f);
 			Assert.True(Alive(gunners[1]));
+			Assert.False(ball.activeSelf);
+
+			// A ball without a rolling effect also comes back when its roll ends.
+			Scene.Set(ball.GetComponent<HugeSnowballProjectile>(), "_continuousFx", null);
+			game.Until(() => Shells(Huge) == 1, 5f);
+			game.Host.Hold(640f, 300f, 1.5f);
+			Assert.True(ball.activeSelf);
+			game.Host.Wait(4f);
 			Assert.False(ball.activeSelf);
 		}
 	}
@@ -359,6 +398,10 @@ public class PowerTests
 			{
 				gunner.hitPointProperties.hitPoint = gunner.hitPointProperties.maxHitPoint = 5;
 			}
+			// The second one's ice block shows only while it is frozen.
+			GameObject ice = Scene.Child(gunners[1].gameObject, "IceBlock");
+			ice.SetActive(false);
+			Scene.Set(gunners[1].GetComponent<CharacterControllerFrozen>(), "_iceblockObject", ice);
 			Assert.True(game.Host.Click("Button_Sneeze"));
 			Assert.Equal(0, Owned("Sneeze"));
 			Assert.Contains("Label_Sneeze: 0", game.Host.Screen());
@@ -372,6 +415,7 @@ public class PowerTests
 			game.Host.Wait(6f);
 			Assert.Equal(positions, gunners.Select(g => g.transform.position).ToArray());
 			game.Until(() => gunners.All(Is<CharacterControllerFrozen>), 3f);
+			Assert.True(ice.activeSelf);
 
 			List<Character.ECharacterEventType> events = new List<Character.ECharacterEventType>();
 			Character.CharacterEventCallback record = (go, e) => { if (go == gunners[0].gameObject) { events.Add(e); } };
@@ -385,6 +429,7 @@ public class PowerTests
 
 			// The freeze (5 s) runs out: the other goes on and a hit only hurts it.
 			game.Until(() => !Is<CharacterControllerFrozen>(gunners[1]), 5f);
+			Assert.False(ice.activeSelf);
 			TapOn(game, gunners[1]);
 			game.Host.Wait(0.5f);
 			Assert.Equal(4, gunners[1].hitPointProperties.hitPoint);
@@ -410,6 +455,10 @@ public class PowerTests
 			game.Until(() => !Alive(gunners[0]), 5f);
 			game.Until(() => Shop.Instance.CurrentMoney == coins + PowerUpManager.Instance.SmallDollarAmout, 2f);
 			Assert.False(Triangle.Instance.Launched);
+
+			// Destroyed in the middle of the scene, it leaves the scene's registry.
+			UnityEngine.Object.DestroyImmediate(Triangle.Instance.gameObject);
+			Assert.Null(Triangle.Instance);
 		}
 	}
 
@@ -420,6 +469,11 @@ public class PowerTests
 		{
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_LOCAL, "CollectionsEarned", 0);
 			Yeti.Instance.Hit(PlayLevel.Damage(2f));
+			// A bunker gone with its level is not healed by a later health crate.
+			Bunker bunker = new GameObject("Bunker").AddComponent<Bunker>();
+			bunker.hitPointProperties.maxHitPoint = 10;
+			bunker.hitPointProperties.hitPoint = 5;
+			UnityEngine.Object.DestroyImmediate(bunker.gameObject);
 			CratePattern.ERewardType[] rewards = { CratePattern.ERewardType.REWARD_TYPE_HEALTH, CratePattern.ERewardType.REWARD_TYPE_DOLLARS,
 				CratePattern.ERewardType.REWARD_TYPE_FRENZY, CratePattern.ERewardType.REWARD_TYPE_MULTIPLIER, CratePattern.ERewardType.REWARD_TYPE_COLLECTIBLE };
 			foreach (CratePattern.ERewardType reward in rewards)
@@ -434,6 +488,7 @@ public class PowerTests
 				{
 					case CratePattern.ERewardType.REWARD_TYPE_HEALTH:
 						Assert.Equal(life + 1, Life().hitPoint);
+						Assert.Equal(5, bunker.hitPointProperties.hitPoint);
 						break;
 					case CratePattern.ERewardType.REWARD_TYPE_DOLLARS:
 						Assert.Equal(coins + PowerUpManager.Instance.SmallDollarAmout, Shop.Instance.CurrentMoney);
@@ -458,6 +513,13 @@ public class PowerTests
 			Assert.Contains("  crate dollars at ", game.Host.Screen());
 			game.Host.Wait(0.4f);
 			Assert.DoesNotContain("  crate ", game.Host.Screen());
+
+			// The power-up manager gone (as with its scene), a treasure level bought later no longer reaches it.
+			PowerUpManager manager = PowerUpManager.Instance;
+			int dollars = manager.SmallDollarAmout;
+			UnityEngine.Object.DestroyImmediate(manager.gameObject);
+			Shop.Instance.GetGameItem("TreasureLevel6").Give(1);
+			Assert.Equal(dollars, manager.SmallDollarAmout);
 		}
 	}
 
@@ -496,6 +558,37 @@ public class PowerTests
 			big += reward == CratePattern.ERewardType.REWARD_TYPE_BIG_DOLLARS ? 1 : 0;
 		}
 		Assert.InRange(big, 160, 240);
+	}
+
+	[Fact]
+	public void CombinedMeshesAreMovedIntoPlaceWeldCloseVerticesAndKeepEveryVertexAttributeInLine()
+	{
+		// A triangle with normals, tangents (left-handed: w -1), colours and uv, moved 10 along x; a bare one whose first
+		// corner lies on the moved first corner of the other.
+		Mesh dressed = new Mesh();
+		dressed.vertices = new[] { Vector3.zero, Vector3.up, Vector3.forward };
+		dressed.normals = new[] { Vector3.left, Vector3.left, Vector3.left };
+		dressed.tangents = new[] { new Vector4(0f, 0f, 1f, -1f), new Vector4(0f, 0f, 1f, -1f), new Vector4(0f, 0f, 1f, -1f) };
+		dressed.colors = new[] { Color.red, Color.red, Color.red };
+		dressed.uv = new[] { Vector2.zero, Vector2.up, Vector2.right };
+		dressed.triangles = new[] { 0, 1, 2 };
+		Mesh bare = new Mesh();
+		bare.vertices = new[] { new Vector3(10f, 0f, 0f), new Vector3(10f, 0f, -1f), new Vector3(10f, -1f, 0f) };
+		bare.triangles = new[] { 0, 1, 2 };
+
+		Mesh combined = new Mesh();
+		combined.SmartCombineMeshes(new[] {
+			new UnityMeshExtensions.SmartCombineInstance(dressed, Matrix4x4.TRS(new Vector3(10f, 0f, 0f), Quaternion.identity, Vector3.one)),
+			new UnityMeshExtensions.SmartCombineInstance(bare, Matrix4x4.identity) }, false, true, 0.01f);
+		Assert.Equal(6, combined.vertices.Length);
+		Assert.All(new[] { combined.normals.Length, combined.tangents.Length, combined.colors.Length, combined.uv.Length, combined.uv2.Length },
+			length => Assert.Equal(6, length));
+		Assert.Equal(new Vector3(10f, 1f, 0f), combined.vertices[1]);
+		Assert.Equal(new Vector4(0f, 0f, 1f, -1f), combined.tangents[1]);
+		Assert.Equal(Color.red, combined.colors[1]);
+		Assert.Equal(new Vector2(0f, 1f), combined.uv[1]);
+		Assert.Equal(combined.vertices[0], combined.vertices[3]);
+		Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, combined.triangles);
 	}
 
 	[Fact]

@@ -67,7 +67,7 @@ namespace Valbezo {
         /// Combine meshes into another mesh.
         /// vertices, normals and tangents are transformed by each instance's matrix
         /// if separateUv2 is true, will put one mesh per tile in uv2
-        /// if weldVertices is true vertices closer than weldDistance are merged (position, normal, tangent and color are averaged)
+        /// if weldVertices is true vertices closer than weldDistance are merged (position, normal, tangent direction and color are averaged)
         /// </summary>
         public static void SmartCombineMeshes(this Mesh mesh, SmartCombineInstance[] combine, bool separateUv2, bool weldVertices, float weldDistance)
         {
@@ -96,6 +96,18 @@ namespace Valbezo {
                 Vector3[] sourceVertices = source.vertices;
                 Vector3[] sourceNormals = source.normals;
                 Vector4[] sourceTangents = source.tangents;
+                Color[] sourceColors = source.colors;
+                Vector2[] sourceUV1 = source.uv;
+                // Missing normals, tangents and uv are zeros and missing colors are white, as for a
+                // mesh without them, so every list stays in line with the vertices.
+                if (sourceNormals.Length!=sourceVertices.Length) sourceNormals = new Vector3[sourceVertices.Length];
+                if (sourceTangents.Length!=sourceVertices.Length) sourceTangents = new Vector4[sourceVertices.Length];
+                if (sourceUV1.Length!=sourceVertices.Length) sourceUV1 = new Vector2[sourceVertices.Length];
+                if (sourceColors.Length!=sourceVertices.Length)
+                {
+                    sourceColors = new Color[sourceVertices.Length];
+                    for (int i=0;i<sourceColors.Length;i++) sourceColors[i] = Color.white;
+                }
       
                 Vector2[] sourceUV2 = source.uv2;
                 // A missing or wrongly sized uv2 is replaced by zeros, so with separate tiles
@@ -118,9 +130,9 @@ namespace Valbezo {
 
                     sourceNormals[i] = normalsMatrix.MultiplyPoint3x4(sourceNormals[i]).normalized;
 
-                    // The matrix times Vector4 uses w as the fourth component, so the sign in w
-                    // also picks up the translation before the vector is normalized.
-                    sourceTangents[i] = (normalsMatrix * sourceTangents[i]).normalized;
+                    // Only the direction is transformed and normalized; w keeps the handedness sign.
+                    Vector3 tangent = matrix.MultiplyVector(sourceTangents[i]).normalized;
+                    sourceTangents[i] = new Vector4(tangent.x, tangent.y, tangent.z, sourceTangents[i].w);
 
                     if (separateUv2) {
                         // Shrinks the mesh's uv2 into its own cell; with 3x3 cells, mesh 4 gets
@@ -137,10 +149,8 @@ namespace Valbezo {
                 vertices.AddRange(sourceVertices);
                 normals.AddRange(sourceNormals);
                 tangents.AddRange(sourceTangents);
-                // Colors and uv are appended as they are, so a mesh without them leaves these
-                // lists shorter than the vertex list and out of line with it.
-                colors.AddRange(source.colors);
-                uv1.AddRange(source.uv);
+                colors.AddRange(sourceColors);
+                uv1.AddRange(sourceUV1);
                 uv2.AddRange(sourceUV2);
                  
                 // Indices are shifted by the number of vertices already added, so they point into
@@ -225,7 +235,6 @@ namespace Valbezo {
 							weldedVertice+=vertices[iVertice];
 							normal+=normals[iVertice];
 							avgTangent+=tangents[iVertice];
-							// Assumes the colors list is as long as the vertex list.
 							avgColor+=colors[iVertice].RGBA();
 						}
 					}
@@ -234,7 +243,7 @@ namespace Valbezo {
 					float count=(float)consideredVertice.Count;
 					Vector3 newVertice = weldedVertice/count;
 					Vector3 newNormal = (normal/count).normalized;
-					Vector3 newTangent = (avgTangent/count).normalized;
+					Vector3 newTangent = ((Vector3)(avgTangent/count)).normalized;
 					
                     Color newColor = (avgColor/count).ToColor();
 
@@ -243,7 +252,7 @@ namespace Valbezo {
 						vertices[idx]=newVertice;
 						colors[idx]=newColor;
 						normals[idx]=newNormal;
-						tangents[idx]=newTangent;
+						tangents[idx]=new Vector4(newTangent.x,newTangent.y,newTangent.z,tangents[idx].w);
 					}
 				}
             }

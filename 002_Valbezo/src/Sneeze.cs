@@ -26,11 +26,11 @@ public class Sneeze : MonoBehaviour
         [SerializeField]
         private float _percentCharacterHit = 100;
         /// <summary>
-        /// Unity does not allow Random in a field initializer, so this default is replaced by the
-        /// serialized value.
+        /// Unity does not allow Random in a field initializer, so the default is the middle of the
+        /// 1 to 4 s range; the serialized value replaces it.
         /// </summary>
         [SerializeField]
-        private float _freezeTime = UnityEngine.Random.Range(1f, 4f);
+        private float _freezeTime = 2.5f;
         [SerializeField]
         private float _waitBeforeBegin = 6.5f;
 

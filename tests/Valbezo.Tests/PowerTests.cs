@@ -523,13 +523,17 @@ public class PowerTests
 		}
 	}
 
-	// Shoots the next enemy on screen, its loot set to one crate of the reward; the crate it drops.
+	// Shoots the next enemy on screen, the loot of each set to one crate of the reward (another may stand on the same
+	// spot and take the shot); the crate dropped.
 	private static Crate Drop(TestGame game, CratePattern.ERewardType reward)
 	{
 		Func<Character> target = () => PlayTests.Enemies().FirstOrDefault(e => e.IsAlive && OnScreen(e.collider.bounds.center).y > 10f);
 		game.Until(() => target() != null, 20f);
 		Character enemy = target();
-		enemy.LootProperties = new LootProperties(Pattern(reward), 100f);
+		foreach (Character each in PlayTests.Enemies())
+		{
+			each.LootProperties = new LootProperties(Pattern(reward), 100f);
+		}
 		TapOn(game, enemy);
 		Crate crate = null;
 		game.Until(() => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.gameObject.activeInHierarchy && c.collider.enabled)) != null, 4f);

@@ -131,7 +131,7 @@ namespace Valbezo {
                     sourceNormals[i] = normalsMatrix.MultiplyPoint3x4(sourceNormals[i]).normalized;
 
                     // Only the direction is transformed and normalized; w keeps the handedness sign.
-                    Vector3 tangent = matrix.MultiplyVector(sourceTangents[i]).normalized;
+                    Vector3 tangent = normalsMatrix.MultiplyVector(sourceTangents[i]).normalized;
                     sourceTangents[i] = new Vector4(tangent.x, tangent.y, tangent.z, sourceTangents[i].w);
 
                     if (separateUv2) {

@@ -182,6 +182,8 @@ public class TutoTests
 			Shop.Instance.GetGameItem("LifeLevel2").Give(1);
 			Shop.Instance.GetGameItem("LifeLevel3").Give(1);
 			Play(game);
+			// The waves' rolls from a known seed: the wind lesson ends with climbers left, so the level goes on.
+			UnityEngine.Random.InitState(3);
 			game.Until(() => Tip(game) == "Popup_Tuto: Climbers", 3f);
 			Assert.True(game.Host.Click("Button_OK"));
 			game.Until(() => WaveManager.Instance.SceneIsReady, 3f);

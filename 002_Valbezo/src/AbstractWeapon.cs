@@ -376,6 +376,7 @@ public abstract class AbstractWeapon : MonoBehaviour
         _registeredOnExitScene = false;
 
         Magazine.BulletHasBeenUsed -= OnBulletHasBeenUsed;
+        WaveManager.SceneIsReadyEvent -= EnableInputsAtSceneIsReady;
 
         EnableInput(false);
     }

@@ -222,10 +222,10 @@ public class CameraController : MonoBehaviour, IShackableCameraController
                     _advancement += Time.deltaTime * moveToCoefficient;
                 }
 
-                // On completion _baseCamPos is not set to _destPos; it keeps the last lerped
-                // value, which is within SmoothStep of the target.
+                // On completion _baseCamPos lands on _destPos, however far the last frame went.
                 if (_advancement >= 1f)
                 {
+                    _baseCamPos = _destPos;
                     _useCustomMoveToCefficient = false;
                     _cameraControlState = ECameraControlState.E_INPUTS;
                     // The state is reset before the callback so the callback may start a new
@@ -264,6 +264,8 @@ public class CameraController : MonoBehaviour, IShackableCameraController
         _actualCamPos = _baseCamPos + transform.forward * _zoomRatio * distanceMaxZoom;
 
         transform.position = _actualCamPos;
+        // The position is set afresh, so it no longer holds the last shake offset.
+        oldCameraFxDisplacement = Vector3.zero;
 
         transform.rotation = _baseCamRotation;
     }
@@ -370,7 +372,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
 
     public void StopCutscene()
     {
-        animation.Stop();
+        (_animation == null ? animation : _animation).Stop();
         _cameraControlState = ECameraControlState.E_INPUTS;
         MoveCamera();
         CallCallback();

@@ -263,6 +263,8 @@ public class InGameInputController : MonoBehaviour
         weaponDoubleLongPressEvents.End(); // Do not cancel the previous enter state because we launched the weapon
         break;
       case EInGameState.SIMPLE_DRAG_DOUBLE_LONG_PRESS:
+        // This state is entered by a drag or by a press still loading on the contextual power.
+        InputStateMachine.Instance[InputStateMachine.EInputState.LONG_PRESS_LOADING].leavingState -= OnLeavingSimpleLongPressLoadingOnContextualPower;
         InputStateMachine.Instance[InputStateMachine.EInputState.DRAG].leavingState -= OnLeavingDoubleLongPressSimpleDrag;
         weaponDoubleLongPressEvents.End(); // Do not cancel the previous enter state because we launched the weapon
         break;

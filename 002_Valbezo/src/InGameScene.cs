@@ -157,6 +157,8 @@ public class InGameScene
 	{
 		// Ids only grow and are never reused, so an old accessor can never reach a newer session.
 		_lastAccessorId++;
+		// The exit frame's mark is spent on this session, so later requests in that frame join it.
+		_willExitInGameSceneFrame = -1;
 		
 		InGameScene scene = new InGameScene();
 		_instances.Add( _lastAccessorId, scene );
@@ -254,8 +256,10 @@ public class InGameScene
 		
 		InGameScene.Pause();
 		
-		CurrentSceneInstance._firingStartExitInGameSceneEvent = true;
-		CurrentSceneInstance._exitingInGameScene = true;
+		// Kept for the whole call: a handler may dismiss this session or open the next one.
+		InGameScene scene = CurrentSceneInstance;
+		scene._firingStartExitInGameSceneEvent = true;
+		scene._exitingInGameScene = true;
 		
 		_willExitInGameSceneFrame = Time.frameCount;
 		
@@ -265,7 +269,7 @@ public class InGameScene
 		Valbezo.InGameStageHelper.StartExit();
 		
 		// Only the firing flag is cleared. The session stays marked as exiting for good.
-		CurrentSceneInstance._firingStartExitInGameSceneEvent = false;
+		scene._firingStartExitInGameSceneEvent = false;
 	}
 	
 	// wrappers of properties

@@ -144,6 +144,7 @@ public class InGameYetiScreen : MonoBehaviour
 	void OnStartExitScene()
 	{
 		MenuYeti.switchingStateEvent -= ChangeStatePause;
+		_registeredOnExitScene = false;
 	}
 
 	void OnDisable()
@@ -153,9 +154,6 @@ public class InGameYetiScreen : MonoBehaviour
 		
 		WaveManager.MissionHasFinishedEvent				-= DisplayDefeatScreen;
 		
-		// Cleared here, so once disabled, OnDestroy does not unsubscribe the pause-state handler.
-		_registeredOnExitScene							= false;
-
 		// Singletons may already be gone when this is disabled during scene teardown.
 		if (Yeti.Instance != null)
 		{

@@ -171,10 +171,10 @@ public class MenuYeti : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        _animationRatio += Time.deltaTime * _animationSpeed;
-        // The ratio advances every frame in every state, but only StartAnimation resets it, so it
-        // drives only the two transition states. The transition ends on the first frame it reaches
-        // 1.
+        _animationRatio = Mathf.Min(_animationRatio + Time.deltaTime * _animationSpeed, 1.0f);
+        // The ratio advances every frame in every state, held at 1 so that a long last frame still
+        // ends the move on the destination pose, but only StartAnimation resets it, so it drives
+        // only the two transition states. The transition ends on the first frame it reaches 1.
         bool sequenceFinished = _animationRatio >= 1.0f;
         
         switch (CurrentState)

@@ -49,6 +49,8 @@ public class WeaponInstantiator : MonoBehaviour
   private void Awake()
   {
     MenuYeti.switchingStateEvent += MenuYetiSwitchingStateEvent;
+    InGameScene.StartExitInGameSceneEvent += ResetEquippedDoubleLongPressWeapon;
+    this._registeredOnExitScene = true;
   }
 
   /// <summary>
@@ -142,6 +144,7 @@ public class WeaponInstantiator : MonoBehaviour
 
   private void ResetEquippedDoubleLongPressWeapon()
   {
+    MenuYeti.switchingStateEvent -= MenuYetiSwitchingStateEvent;
     InGameScene.StartExitInGameSceneEvent -= ResetEquippedDoubleLongPressWeapon;
     this._registeredOnExitScene = false;
   }

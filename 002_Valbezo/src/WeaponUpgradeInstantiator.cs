@@ -13,8 +13,8 @@ public class WeaponUpgradeInstantiator : MonoBehaviour
    {
       if( _registeredOnExitScene )
       {
-        // Unhooks the shop events if the object goes away while still subscribed. The flag is
-        // never set true in this class, so this runs only if something else sets it.
+        // Unhooks the shop events if the object goes away while still subscribed. Start sets
+        // the flag once it has subscribed.
         OnStartExit();
       }
 	}
@@ -82,6 +82,7 @@ public class WeaponUpgradeInstantiator : MonoBehaviour
         {
             Shop.Instance.GetGameItem(hugeLevel[i]).OwnedCountHasChanged += UpgradePower;
         }
+        _registeredOnExitScene = true;
     }
 
     /// <summary>

@@ -7,6 +7,7 @@ public class Yeti : Hittable {
 	private YetiAnimator        _cachedAnimator;
 	private bool                _processingEndClimbing;
 	private GameItem            _currentShopLife;
+	private bool                _registeredOnExitScene;
 
 	private static InGameScene.InGameSceneAccessor _accessor = null;
 
@@ -17,6 +18,10 @@ public class Yeti : Hittable {
 
 	private void OnDestroy()
 	{
+		if (_registeredOnExitScene)
+		{
+			OnStartExitScene();
+		}
 		_accessor.DismissAccessor ();
 		_accessor = null;
 	}
@@ -40,6 +45,7 @@ public class Yeti : Hittable {
 		hitPointProperties.ResetHitPoint();
 		
 		InGameScene.StartExitInGameSceneEvent += OnStartExitScene;
+		_registeredOnExitScene = true;
 		Crate.RewardHasBeenEarnedEvent       += HealYeti;
 		_currentShopLife.OwnedCountHasChanged += ChangeLevelLife;
 	}
@@ -124,6 +130,9 @@ public class Yeti : Hittable {
 		}
 
 		InGameScene.StartExitInGameSceneEvent -= OnStartExitScene;
+		Crate.RewardHasBeenEarnedEvent -= HealYeti;
+		MenuYeti.switchingStateEvent -= MenuYetiSwitchingState;
+		_registeredOnExitScene = false;
 	}
 	
 	private void HealYeti(Crate sender, CratePattern.ERewardType eRewardType, int amount)

@@ -166,6 +166,7 @@ public class YetiAnimator : MonoBehaviour {
                         // while the defeat loop plays and no idle animation is chosen.
                         return;
                     case EYetiAnimation.TRIANGLE:
+                    case EYetiAnimation.TRIANGLE_SHORT:
                         // The triangle animation finished after.
                         DoItAfterTime doItAfterTime = new DoItAfterTime();
                         doItAfterTime.action = () => {
@@ -331,9 +332,9 @@ public class YetiAnimator : MonoBehaviour {
                 ++_idle01Count;
             }
         } else {
-            // Never plays the same non-Idle01 idle twice between Idle01 runs. If the only other
-            // idle is the last one played, this redraws until Idle01 comes up.
-            if (anim.animationName == _lastIdleAnimationNameDifferentFromIdle01) {
+            // Never plays the same non-Idle01 idle twice between Idle01 runs, unless it is the only
+            // other idle: Idle01 may already be at its cap, and then nothing else is left to draw.
+            if (anim.animationName == _lastIdleAnimationNameDifferentFromIdle01 && _idleAnimationInfo.Count > 2) {
                 PlayRandomIdleAnimation();
             } else {             
                 _idle01Count = 0;

@@ -134,6 +134,8 @@ public class PlayTests
 			Assert.NotNull(Scene.FindActive("Mountain_2"));
 			Assert.Null(Scene.FindActive("Mountain_Easy"));
 			Assert.Equal(1, game.Count("[UserGameCenter] Achievement unlocked: " + (int)EAchievementsYeti.E_ACHIEVEMENT_01));
+			// The menu's and both levels' systems all share the one in-game session.
+			Assert.Equal(1, game.Count("[InGameScene] Creating new InGameScene"));
 		}
 	}
 
@@ -150,6 +152,16 @@ public class PlayTests
 			game.Host.Wait(0.3f);
 			Assert.InRange(Vector3.Distance(gamePose, camera.position), 10f, 120f);
 			game.Until(() => MenuYeti.Instance.InGame, 2f);
+			Assert.True(Vector3.Distance(gamePose, camera.position) < 0.01f);
+
+			// A one-second shake heading one way the whole time: twice as far off after 20 frames as after 10, then
+			// back on the pose when it ends.
+			CameraController.Instance.AddAmortizedRandomShake(2f, 1f, 1f, 0f, 0f);
+			game.Host.Wait(1f / 3f);
+			Vector3 drift = camera.position - gamePose;
+			game.Host.Wait(1f / 3f);
+			Assert.True(Vector3.Distance(2f * drift, camera.position - gamePose) < 0.01f * drift.magnitude);
+			game.Host.Wait(1f / 3f);
 			Assert.True(Vector3.Distance(gamePose, camera.position) < 0.01f);
 
 			// 10 s in, the shot that kills the only enemy left: the camera closes on it, then comes back.
@@ -213,6 +225,36 @@ public class PlayTests
 			Assert.True(Yeti.Instance.GetComponent<Animation>().IsPlaying("Flag"));
 			game.Until(() => Yeti.Instance.hitPointProperties.hitPoint == 2, 3f);
 			Assert.Equal(2, Hearts());
+		}
+	}
+
+	[Fact]
+	public void TheYetiIdlesWithASingleIdleBesideIdle01AndHidesTheShortTriangleWhenItEnds()
+	{
+		using (TestGame game = new TestGame())
+		{
+			YetiAnimator animator = Yeti.Instance.GetComponent<YetiAnimator>();
+			Animation clips = Yeti.Instance.GetComponent<Animation>();
+			animator.PlaySpecificAnimation(YetiAnimator.EYetiAnimation.TRIANGLE_SHORT);
+			game.Host.Wait(0.5f);
+			Assert.NotNull(Scene.FindActive("Yeti/Triangle"));
+			game.Until(() => clips.IsPlaying("Idle01"), 3f);
+			game.Host.Wait(0.5f);
+			Assert.Null(Scene.FindActive("Yeti/Triangle"));
+
+			// Idle01 and Idle02 only: after Idle02 and three Idle01 in a row, Idle02 comes back.
+			((System.Collections.IList)PlayLevel.Field(animator, "_idleAnimationInfo")).RemoveAt(2);
+			int idle02 = 0;
+			for (float t = 0f; t < 60f; t += GameHost.FrameTime)
+			{
+				bool playing = clips.IsPlaying("Idle02");
+				game.Host.Wait(GameHost.FrameTime);
+				if (!playing && clips.IsPlaying("Idle02"))
+				{
+					idle02++;
+				}
+			}
+			Assert.True(idle02 >= 3);
 		}
 	}
 

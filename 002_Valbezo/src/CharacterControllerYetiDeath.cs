@@ -37,12 +37,20 @@ public class CharacterControllerYetiDeath : AbstractCharacterController
     void OnEnable()
     {
         StartIfNecessary();
+        // With no death clip left on the model there is nothing to pick: the character dies at once,
+        // as Update finds no animation playing.
+        if (_deathAnimations.Count == 0)
+        {
+            character.CharacterState = Character.ECharacterState.E_CHARACTER_STATE_DYING;
+            this.gameObject.collider.enabled = false;
+            return;
+        }
 
         float random = UnityEngine.Random.Range(0, _totalProbability);
         float probabilityWalker = 0;
         _animationIndex = -1;
         // Walks the cumulative weights until they pass the random value, taking at least the first
-        // entry (a random value of exactly 0); an empty list fails here.
+        // entry (a random value of exactly 0).
         while (_animationIndex < 0 || random > probabilityWalker)
         {
             ++_animationIndex;

@@ -1,5 +1,5 @@
 // The play scene's prefabs (see PlayScene): the two levels (level, path and utils prefabs), the soldiers, the four
-// weapons, the crates and the effects, with placeholder art; the wave data and the missions come from 002_Valbezo/Resources.
+// weapons, the crates and the effects, with placeholder art; the wave data and the missions come from Resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;

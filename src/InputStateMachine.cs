@@ -48,19 +48,19 @@ public class InputStateMachine : MonoBehaviour
 			SteadyDuration = steadyDuration;
 		}
 
-		internal void RaiseLeaving(EInputStateTransition word, EInputState to)
+		internal void RaiseLeaving(EInputStateTransition transition, EInputState to)
 		{
 			if (leavingState != null)
 			{
-				leavingState(this, State, word, to);
+				leavingState(this, State, transition, to);
 			}
 		}
 
-		internal void RaiseEntering(EInputState from, EInputStateTransition word)
+		internal void RaiseEntering(EInputState from, EInputStateTransition transition)
 		{
 			if (enteringState != null)
 			{
-				enteringState(this, from, word, State);
+				enteringState(this, from, transition, State);
 			}
 		}
 	}
@@ -229,13 +229,13 @@ public class InputStateMachine : MonoBehaviour
 		}
 	}
 
-	private void ChangeState(EInputState to, EInputStateTransition word)
+	private void ChangeState(EInputState to, EInputStateTransition transition)
 	{
 		EInputState from = _current;
 		_current = to;
 		_timeInState = 0f;
-		_states[from].RaiseLeaving(word, to);
-		_states[to].RaiseEntering(from, word);
+		_states[from].RaiseLeaving(transition, to);
+		_states[to].RaiseEntering(from, transition);
 	}
 
 	private static void SetInputType(EInputType type)

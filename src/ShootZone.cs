@@ -20,10 +20,10 @@ public class ShootZone : DestinationZone
 
 	protected override void ExtraStart()
 	{
-		WaveManager instance = WaveManager.Instance;
-		if (instance != null)
+		WaveManager waveManager = WaveManager.Instance;
+		if (waveManager != null)
 		{
-			instance.registerADestinationZone(this);
+			waveManager.registerADestinationZone(this);
 		}
 	}
 

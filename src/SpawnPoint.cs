@@ -54,10 +54,10 @@ public class SpawnPoint : MonoBehaviour
 
 	private void Start()
 	{
-		WaveManager instance = WaveManager.Instance;
-		if (instance != null)
+		WaveManager waveManager = WaveManager.Instance;
+		if (waveManager != null)
 		{
-			instance.registerASpawnPoint(this);
+			waveManager.registerASpawnPoint(this);
 		}
 		WaveManager.NbDestinationZoneAndSpawnPointAwakenButNotStarted--;
 	}

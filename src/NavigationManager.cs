@@ -5,20 +5,17 @@ using UnityEngine;
 using Valbezo;
 
 /// <summary>
-/// The panel transitions. Callers named one slide in several ways; each member keeps the fullest
-/// of its names. Nothing is drawn, so a transition is its timing and its messages: E_NONE is
-/// immediate, every other type takes TransitionDuration.
+/// The panel transitions. Nothing is drawn, so a transition is its timing and its messages:
+/// E_NONE is immediate, every other type takes TransitionDuration.
 /// </summary>
 public enum ETransitionType
 {
 	E_NONE,
 	DEFAULT,
 	E_LAYER,
-	// The old panel leaves to the left, the new one comes from the right (was also BACKWARD,
-	// Backward, E_RIGHT_TO_LEFT, E_TYPE_CENTER_LEFT, E_TYPE_RIGHT_CENTER).
+	// The old panel leaves to the left, the new one comes from the right.
 	ETT_ANIM_PANEL_NEXT_MIDDLE,
-	// The old panel leaves to the right, the new one comes from the left (was also FORWARD,
-	// E_LEFT_TO_RIGHT, E_TYPE_LEFT_CENTER).
+	// The old panel leaves to the right, the new one comes from the left.
 	ETT_ANIM_PANEL_PREVIOUS_MIDDLE,
 	E_TYPE_CENTER_DOWN,
 	SlideHorizontal,

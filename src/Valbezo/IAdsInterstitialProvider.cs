@@ -1,4 +1,4 @@
-// What Ads needs from an interstitial network (the tree's Chartboost is one).
+// What Ads needs from an interstitial network (Chartboost is one).
 using System;
 
 namespace Valbezo

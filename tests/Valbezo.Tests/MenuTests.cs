@@ -147,7 +147,7 @@ public class MenuTests
 	{
 		using (TestGame game = new TestGame())
 		{
-			// As the level-up popup leaves it before going to the shop (EEnvDict.E_TYPE_CUSTOM there, the same store).
+			// As the level-up popup leaves it before going to the shop.
 			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "ShouldLaunchRaterInMenu", "FirstRateThisApp");
 			InterstitialManager.Instance.ShouldTryToLaunchInMenu = true;
 			ReturnToMenu(game);

@@ -68,16 +68,16 @@ public abstract class DestinationZone : MonoBehaviour
 	{
 		// Paired with the decrement in Start.
 		WaveManager.NbDestinationZoneAndSpawnPointAwakenButNotStarted++;
-		EditablePointArray component = GetComponent<EditablePointArray>();
-		component.GameObjectChildren = false;
-		m_shootSpots = new ShootSpot[component.Count];
-		int num = 0;
-		foreach (Vector3 item in component)
+		EditablePointArray pointArray = GetComponent<EditablePointArray>();
+		pointArray.GameObjectChildren = false;
+		m_shootSpots = new ShootSpot[pointArray.Count];
+		int spotIndex = 0;
+		foreach (Vector3 point in pointArray)
 		{
-			m_shootSpots[num].position = item;
-			m_shootSpots[num].character = null;
-			_availableShootSpots.Add(num);
-			num++;
+			m_shootSpots[spotIndex].position = point;
+			m_shootSpots[spotIndex].character = null;
+			_availableShootSpots.Add(spotIndex);
+			spotIndex++;
 		}
 		ExtraAwake();
 	}
@@ -105,8 +105,7 @@ public abstract class DestinationZone : MonoBehaviour
 		if (AvailablePositionCount > 0)
 		{
 			_reservedPosition++;
-			Character component = character.GetComponent<Character>();
-			component.SomethingHappenToThisCharacter += SomethingHappenedToACharacterInTheShootingZone;
+			character.GetComponent<Character>().SomethingHappenToThisCharacter += SomethingHappenedToACharacterInTheShootingZone;
 		}
 		else
 		{
@@ -134,17 +133,17 @@ public abstract class DestinationZone : MonoBehaviour
 	{
 		if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_END_CLIMBING || eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HIT_WHEN_FROZEN)
 		{
-			Character component = character.GetComponent<Character>();
-			component.SomethingHappenToThisCharacter -= SomethingHappenedToACharacterInTheShootingZone;
-			if (component.shootProperties.shootSpot == -1)
+			Character characterComponent = character.GetComponent<Character>();
+			characterComponent.SomethingHappenToThisCharacter -= SomethingHappenedToACharacterInTheShootingZone;
+			if (characterComponent.shootProperties.shootSpot == -1)
 			{
 				_reservedPosition--;
 				return;
 			}
-			int shootSpot = component.shootProperties.shootSpot;
+			int shootSpot = characterComponent.shootProperties.shootSpot;
 			m_shootSpots[shootSpot].character = null;
 			_availableShootSpots.Add(shootSpot);
-			component.shootProperties.shootSpot = -1;
+			characterComponent.shootProperties.shootSpot = -1;
 		}
 	}
 
@@ -156,12 +155,12 @@ public abstract class DestinationZone : MonoBehaviour
 	{
 		IEnumerator<int> enumerator = _availableShootSpots.GetEnumerator();
 		enumerator.MoveNext();
-		int current = enumerator.Current;
-		Character component = character.GetComponent<Character>();
-		component.shootProperties.shootSpot = current;
-		_availableShootSpots.Remove(current);
-		ShootSpot shootSpot = m_shootSpots[current];
-		m_shootSpots[current].character = character;
+		int spotIndex = enumerator.Current;
+		Character characterComponent = character.GetComponent<Character>();
+		characterComponent.shootProperties.shootSpot = spotIndex;
+		_availableShootSpots.Remove(spotIndex);
+		ShootSpot shootSpot = m_shootSpots[spotIndex];
+		m_shootSpots[spotIndex].character = character;
 		return shootSpot.position;
 	}
 }

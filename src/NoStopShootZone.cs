@@ -27,8 +27,7 @@ public class NoStopShootZone : DestinationZone
 	{
 		if (_availableShootSpots.Count > 0)
 		{
-			Character component = character.GetComponent<Character>();
-			component.SomethingHappenToThisCharacter += SomethingHappenedToACharacterInTheShootingZone;
+			character.GetComponent<Character>().SomethingHappenToThisCharacter += SomethingHappenedToACharacterInTheShootingZone;
 			return BlockAnEmptyPosition(character);
 		}
 		ValbezoDebug.LogError("There is no available position in this shoot zone!");
@@ -41,12 +40,12 @@ public class NoStopShootZone : DestinationZone
 	/// </summary>
 	public void CharacterLeaveTheShootZone(GameObject character)
 	{
-		Character component = character.GetComponent<Character>();
-		component.SomethingHappenToThisCharacter -= SomethingHappenedToACharacterInTheShootingZone;
-		int noStopShootSpot = component.shootProperties.noStopShootSpot;
+		Character characterComponent = character.GetComponent<Character>();
+		characterComponent.SomethingHappenToThisCharacter -= SomethingHappenedToACharacterInTheShootingZone;
+		int noStopShootSpot = characterComponent.shootProperties.noStopShootSpot;
 		m_shootSpots[noStopShootSpot].character = null;
-		component.shootProperties.noStopShootSpot = -1;
-		component.shootProperties.noStopShootZone = null;
+		characterComponent.shootProperties.noStopShootSpot = -1;
+		characterComponent.shootProperties.noStopShootZone = null;
 		_availableShootSpots.Add(noStopShootSpot);
 	}
 
@@ -57,13 +56,13 @@ public class NoStopShootZone : DestinationZone
 	{
 		IEnumerator<int> enumerator = _availableShootSpots.GetEnumerator();
 		enumerator.MoveNext();
-		int current = enumerator.Current;
-		Character component = character.GetComponent<Character>();
-		component.shootProperties.noStopShootSpot = current;
-		component.shootProperties.noStopShootZone = this;
-		_availableShootSpots.Remove(current);
-		ShootSpot shootSpot = m_shootSpots[current];
-		m_shootSpots[current].character = character;
+		int spotIndex = enumerator.Current;
+		Character characterComponent = character.GetComponent<Character>();
+		characterComponent.shootProperties.noStopShootSpot = spotIndex;
+		characterComponent.shootProperties.noStopShootZone = this;
+		_availableShootSpots.Remove(spotIndex);
+		ShootSpot shootSpot = m_shootSpots[spotIndex];
+		m_shootSpots[spotIndex].character = character;
 		return shootSpot.position;
 	}
 

@@ -13,7 +13,6 @@ public class ClimberZone : DestinationZone
 	{
 		if (_availableShootSpots.Count > 0)
 		{
-			Character component = character.GetComponent<Character>();
 			_reservedPosition--;
 			return BlockAnEmptyPosition(character);
 		}

@@ -55,8 +55,7 @@ public class HittableTarget : Hittable
 	public void Activate()
 	{
 		_randomAnimationSpeed = Random.Range(0.7f, 1.3f);
-		Animation component = _objectWithAnimation.GetComponent<Animation>();
-		component.Play();
+		_objectWithAnimation.GetComponent<Animation>().Play();
 		_animating = true;
 		if (InGameScene.Paused)
 		{
@@ -101,9 +100,9 @@ public class HittableTarget : Hittable
 	{
 		if (_animating)
 		{
-			foreach (AnimationState item in _objectWithAnimation.GetComponent<Animation>())
+			foreach (AnimationState state in _objectWithAnimation.GetComponent<Animation>())
 			{
-				item.speed = 0f;
+				state.speed = 0f;
 			}
 		}
 	}
@@ -112,9 +111,9 @@ public class HittableTarget : Hittable
 	{
 		if (_animating)
 		{
-			foreach (AnimationState item in _objectWithAnimation.GetComponent<Animation>())
+			foreach (AnimationState state in _objectWithAnimation.GetComponent<Animation>())
 			{
-				item.speed = _randomAnimationSpeed;
+				state.speed = _randomAnimationSpeed;
 			}
 		}
 	}

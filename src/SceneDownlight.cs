@@ -319,9 +319,9 @@ public class SceneDownlight : MonoBehaviour
 			{
 				DisplayMeshFilter(mf);
 			}
-			foreach(SkinnedMeshRenderer mf in go.GetComponentsInChildren<SkinnedMeshRenderer>())
+			foreach(SkinnedMeshRenderer smr in go.GetComponentsInChildren<SkinnedMeshRenderer>())
 			{
-				DisplaySkinnedMesh(mf);
+				DisplaySkinnedMesh(smr);
 			}
 		}
 	}
@@ -376,21 +376,21 @@ public class SceneDownlight : MonoBehaviour
 	
 	private void DisplayMesh(Mesh mesh, Material mat, Matrix4x4 transformation)
 	{
-		Material mlitesthere;
+		Material highlightMaterial;
 		// Materials at queue 2450 or above get the textured pass, so their texture's alpha shapes
 		// the highlight. Color is reset to white here, so ColorHighLight does not apply to these.
 		if(mat.renderQueue >= 2450)
 		{
-			mlitesthere = _materialHighLightWithTexture;
+			highlightMaterial = _materialHighLightWithTexture;
 			_materialHighLightWithTexture.SetColor("_Color",Color.white);
 			_materialHighLightWithTexture.SetTexture ("_MainTex", mat.GetTexture("_MainTex"));
 		}else{
-			mlitesthere = _materialHighLight;
+			highlightMaterial = _materialHighLight;
 		}
 		
-	 	for (var i = 0; i < mlitesthere.passCount; ++i)
+	 	for (var i = 0; i < highlightMaterial.passCount; ++i)
 		{
-			mlitesthere.SetPass(i);
+			highlightMaterial.SetPass(i);
 			Graphics.DrawMeshNow(mesh, transformation);
 		}
 	}

@@ -30,8 +30,8 @@ class YetiCharacter : MonoBehaviour {
 
 		// Only box colliders are toggled, so other collider types stay active.
 		var boxColliders = GetComponentsInChildren<BoxCollider>();
-		foreach(var mr in boxColliders) {
-			mr.enabled = bActive;
+		foreach(var bc in boxColliders) {
+			bc.enabled = bActive;
 		}		
 	}
 }

@@ -438,7 +438,7 @@ public class ValbezoPath : MonoBehaviour
     {
         if (m_iter == null)
         {
-            m_splinecmp = (UniSplineComponent)GetComponent<UniSplineComponent>();
+            m_splinecmp = GetComponent<UniSplineComponent>();
             if (m_splinecmp == null)
             {
                 m_splinecmp = gameObject.AddComponent<UniSplineComponent>();
@@ -472,19 +472,19 @@ public class ValbezoPath : MonoBehaviour
                     {
                         m_iter.SetOffset(i * m_splinecmp.Spline.Length / m_SplineGizmoDef);
                         TestPos = m_iter.GetPosition();
-                        Vector3 pospppp = m_iter.GetTangent();
-                        pospppp.y = 0;
+                        Vector3 startTangent = m_iter.GetTangent();
+                        startTangent.y = 0;
                         // Rotating the flattened tangent 90 degrees about Y gives the horizontal
                         // side direction used to offset half the width to each side.
-                        Vector3 sideOffset = (Quaternion.Euler(0f, 90f, 0f) * pospppp.normalized).normalized;
+                        Vector3 sideOffset = (Quaternion.Euler(0f, 90f, 0f) * startTangent.normalized).normalized;
                         sideOffset.y = 0;
                         LeftStartPos = TestPos + sideOffset * m_SplineWidth / 2;
                         RightStartPos = TestPos - sideOffset * m_SplineWidth / 2;
                     }
                     m_iter.SetOffset((i + 1) * m_splinecmp.Spline.Length / m_SplineGizmoDef);
                     Vector3 LeftEndPos = m_iter.GetPosition();
-                    Vector3 endPos = m_iter.GetTangent();
-                    Vector3 CrtsideOffset = (Quaternion.Euler(0f, 90f, 0f) * endPos.normalized).normalized;
+                    Vector3 endTangent = m_iter.GetTangent();
+                    Vector3 CrtsideOffset = (Quaternion.Euler(0f, 90f, 0f) * endTangent.normalized).normalized;
                     LeftEndPos += CrtsideOffset * m_SplineWidth / 2;
                     Gizmos.DrawLine(LeftStartPos, LeftEndPos);
                     LeftStartPos = LeftEndPos;

@@ -240,7 +240,7 @@ namespace Valbezo {
 					}
 					
 					// The count is never zero because each vertex is within range of itself.
-					float count=(float)consideredVertice.Count;
+					float count=consideredVertice.Count;
 					Vector3 newVertice = weldedVertice/count;
 					Vector3 newNormal = (normal/count).normalized;
 					Vector3 newTangent = ((Vector3)(avgTangent/count)).normalized;

@@ -110,8 +110,7 @@ public class FXManager : MonoBehaviour
 		if (poolByPrefab.ContainsKey(prefab))
 		{
 			Pool fxPool = poolByPrefab[prefab];
-			GameObject fxInstance = fxPool.GetInstance();
-			return fxInstance;
+			return fxPool.GetInstance();
 		}
 		ValbezoDebug.LogError("This prefab ( " + prefab.name + " ) does NOT exists in the FXPool");
 		return null;
@@ -130,8 +129,7 @@ public class FXManager : MonoBehaviour
 		if (poolByPrefab.ContainsKey(prefab))
 		{
 			Pool fxPool = poolByPrefab[prefab];
-			GameObject fxInstance = fxPool.GetInstance();
-			return fxInstance;
+			return fxPool.GetInstance();
 		}
 		ValbezoDebug.LogError("No pool for this prefab...");
 		return null;

@@ -110,8 +110,8 @@ public class RangeFeedback : MonoBehaviour
 		_dotOrientationSampleDistance = _dotPrefab.transform.GetChild(0).transform.localScale.x * 0.5f;
 		// Dot count is the circumference divided by spacing, rounded up, e.g. radius 100 and
 		// spacing 10 gives ceil(62.83) = 63 dots.
-		int number = Mathf.CeilToInt(2.0f * radius * Mathf.PI / _dotSpacing) ;
-		float angleStep = 2.0f * Mathf.PI / number;
+		int dotCount = Mathf.CeilToInt(2.0f * radius * Mathf.PI / _dotSpacing) ;
+		float angleStep = 2.0f * Mathf.PI / dotCount;
 		Vector3 start = Bunker.Instance.GetStartPoint();
 		Vector3 positionBound1 = Terrain.activeTerrain.transform.position;
 		Vector3 size = Terrain.activeTerrain.terrainData.size;
@@ -119,7 +119,7 @@ public class RangeFeedback : MonoBehaviour
 		List<RangeDot> _dots = new List<RangeDot>();
 
 
-		for(int i = 0 ; i < number ; i++)
+		for(int i = 0 ; i < dotCount ; i++)
 		{
 			float angle = i * angleStep;
 			Vector3 position = start + new Vector3(radius * Mathf.Cos(angle), 0.0f, radius * Mathf.Sin(angle));

@@ -53,8 +53,7 @@ public class Yeti : Hittable {
 	private void Start ()
 	{
 		bool hasFinishedTutoWinFirst;
-		UserSettings userSettings = UserSettings.Instance;
-		bool found = userSettings.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
+		bool found = UserSettings.Instance.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
 		
 		// Until the first tutorial win is stored, the old yeti shows and menu state changes check
 		// the setting again.
@@ -68,11 +67,10 @@ public class Yeti : Hittable {
 		}
 	}
 
-	private void MenuYetiSwitchingState (MenuYeti.EState arg1, MenuYeti.EState arg2)
+	private void MenuYetiSwitchingState (MenuYeti.EState previousState, MenuYeti.EState newState)
 	{
 		bool hasFinishedTutoWinFirst;
-		UserSettings userSettings = UserSettings.Instance;
-		bool found = userSettings.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
+		bool found = UserSettings.Instance.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);
 
 		if (found && hasFinishedTutoWinFirst) {
 			_oldYeti.SetActive(false);
@@ -81,7 +79,7 @@ public class Yeti : Hittable {
 		}
 	}
 
-	private void ChangeLevelLife(GameItem item, int n, int b)
+	private void ChangeLevelLife(GameItem item, int oldCount, int newCount)
 	{
 		// Unsubscribe before moving on, so each bought level raises health once and only one item
 		// is watched at a time.

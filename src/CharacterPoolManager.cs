@@ -38,13 +38,13 @@ public class CharacterPoolManager : MonoBehaviour
 		/// </summary>
 		public void PoolInitializerFunction(GameObject go)
 		{
-			Character component = go.GetComponent<Character>();
-			if (component != null)
+			Character character = go.GetComponent<Character>();
+			if (character != null)
 			{
 				if (useSpeedOverride)
 				{
-					component.speedProperties = new SpeedProperties();
-					component.speedProperties.BaseSpeed = speedPropertiesOverride.BaseSpeed;
+					character.speedProperties = new SpeedProperties();
+					character.speedProperties.BaseSpeed = speedPropertiesOverride.BaseSpeed;
 				}
 			}
 			else
@@ -62,26 +62,26 @@ public class CharacterPoolManager : MonoBehaviour
 		public void PoolGetterFunction(GameObject go)
 		{
 			Pool.ActivateBasicFunction(go);
-			Character component = go.GetComponent<Character>();
-			if (component != null)
+			Character character = go.GetComponent<Character>();
+			if (character != null)
 			{
 				if (useLootOverride)
 				{
-					component.LootProperties = lootPropertiesOverride;
+					character.LootProperties = lootPropertiesOverride;
 				}
 				else
 				{
-					component.ResetLootProperties();
+					character.ResetLootProperties();
 				}
-				if (useStartHpOverride && startHpOverride < component.hitPointProperties.maxHitPoint && startHpOverride > 0)
+				if (useStartHpOverride && startHpOverride < character.hitPointProperties.maxHitPoint && startHpOverride > 0)
 				{
-					component.hitPointProperties.hitPoint = startHpOverride;
-					component.hitProperties.MatchState(component.hitPointProperties.HitPointRatio);
+					character.hitPointProperties.hitPoint = startHpOverride;
+					character.hitProperties.MatchState(character.hitPointProperties.HitPointRatio);
 				}
 				else
 				{
-					component.hitPointProperties.hitPoint = component.hitPointProperties.maxHitPoint;
-					component.hitProperties.MatchState(component.hitPointProperties.HitPointRatio);
+					character.hitPointProperties.hitPoint = character.hitPointProperties.maxHitPoint;
+					character.hitProperties.MatchState(character.hitPointProperties.HitPointRatio);
 				}
 			}
 			else
@@ -125,49 +125,48 @@ public class CharacterPoolManager : MonoBehaviour
 
 	private void Awake()
 	{
-		Wave.IncrementWaveHasStarted += (Action<Wave, WaveStatIncrement>)IncrementCharacterStats;
-		// num remembers the index of the last valid pool, which the fallback loop below uses.
-		int num = -1;
-		int num2 = 0;
+		Wave.IncrementWaveHasStarted += IncrementCharacterStats;
+		// lastValidPoolIndex remembers the index of the last valid pool, which the fallback loop
+		// below uses.
+		int lastValidPoolIndex = -1;
+		int poolIndex = 0;
 		foreach (Pool characterPool in _characterPools)
 		{
 			if (characterPool == null || characterPool.Prefab == null)
 			{
 				ValbezoDebug.LogError("[WaveManager] One of the character pool does not define a prefab.");
-				num2++;
+				poolIndex++;
 				continue;
 			}
-			num = num2;
+			lastValidPoolIndex = poolIndex;
 			Character.ECharacterType characterType = characterPool.Prefab.GetComponent<Character>().characterType;
 			ValbezoDebug.Log("[WaveManager] found a pool of " + characterType);
 			if (Pools.ContainsKey(characterType))
 			{
 				ValbezoDebug.LogError("[WaveManager] There is multiple character pool with the type " + characterType + ". The prefabs are : " + characterPool.Prefab.name + " and " + Pools[characterType].characterPool.Prefab.name + ". Ignoring the last one.");
 			}
-			CharacterPoolInfo value = new CharacterPoolInfo
+			CharacterPoolInfo poolInfo = new CharacterPoolInfo
 			{
 				characterPool = characterPool
 			};
 			// A later pool of the same type replaces the earlier entry here.
-			Pools[characterType] = value;
+			Pools[characterType] = poolInfo;
 			_poolsToStart.Add(characterType);
-			num2++;
+			poolIndex++;
 		}
 		// Gives every enum value an entry, so the indexers in GetPool and
 		// AddOverridableCharacterAttributes never miss a key.
-		Array values = Enum.GetValues(typeof(Character.ECharacterType));
-		Character.ECharacterType[] array = (Character.ECharacterType[])values;
-		foreach (Character.ECharacterType character_type in array)
+		foreach (Character.ECharacterType character_type in Enum.GetValues(typeof(Character.ECharacterType)))
 		{
 			if (!Pools.ContainsKey(character_type))
 			{
 				ValbezoDebug.LogWarning("[WaveManager] There is no pool associated with the character type " + character_type + ". defaulting to an existing pool.");
-				CharacterPoolInfo value2 = new CharacterPoolInfo
+				CharacterPoolInfo fallbackPoolInfo = new CharacterPoolInfo
 				{
-					characterPool = _characterPools[num],
+					characterPool = _characterPools[lastValidPoolIndex],
 					isGood = false
 				};
-				Pools[character_type] = value2;
+				Pools[character_type] = fallbackPoolInfo;
 			}
 		}
 	}
@@ -190,14 +189,14 @@ public class CharacterPoolManager : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		Wave.IncrementWaveHasStarted -= (Action<Wave, WaveStatIncrement>)IncrementCharacterStats;
+		Wave.IncrementWaveHasStarted -= IncrementCharacterStats;
 	}
 
 	private void StartThePools()
 	{
-		foreach (Character.ECharacterType item in _poolsToStart.Distinct())
+		foreach (Character.ECharacterType characterType in _poolsToStart.Distinct())
 		{
-			CharacterPoolInfo characterPoolInfo = Pools[item];
+			CharacterPoolInfo characterPoolInfo = Pools[characterType];
 			characterPoolInfo.characterPool.Start(base.gameObject, characterPoolInfo.overridableAttributes.PoolInitializerFunction, characterPoolInfo.overridableAttributes.PoolGetterFunction, DeactivateCharacter);
 		}
 	}
@@ -239,14 +238,14 @@ public class CharacterPoolManager : MonoBehaviour
 	private void IncrementCharacterStats(Wave sender, WaveStatIncrement increment)
 	{
 		ValbezoDebug.Log("[CharacterPoolManager] Stat increment : hp += " + increment.hpIncrement + ", speed += " + increment.speedIncrement);
-		foreach (Character.ECharacterType item in _poolsToStart.Distinct())
+		foreach (Character.ECharacterType characterType in _poolsToStart.Distinct())
 		{
-			CharacterPoolInfo characterPoolInfo = Pools[item];
+			CharacterPoolInfo characterPoolInfo = Pools[characterType];
 			characterPoolInfo.characterPool.ApplyOnAll(delegate(GameObject go)
 			{
-				Character component = go.GetComponent<Character>();
-				component.speedProperties.BaseSpeed += increment.speedIncrement;
-				component.hitPointProperties.maxHitPoint += increment.hpIncrement;
+				Character character = go.GetComponent<Character>();
+				character.speedProperties.BaseSpeed += increment.speedIncrement;
+				character.hitPointProperties.maxHitPoint += increment.hpIncrement;
 			});
 		}
 	}

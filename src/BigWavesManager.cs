@@ -32,10 +32,10 @@ public class BigWavesManager : MonoBehaviour
         MenuYeti.switchingStateEvent += MenuYetiSwitchingState;
 	}
 
-    private void MenuYetiSwitchingState(MenuYeti.EState arg1, MenuYeti.EState arg2)
+    private void MenuYetiSwitchingState(MenuYeti.EState previousState, MenuYeti.EState newState)
     {
         // Leaving the game for the menu removes every banner still shown.
-        if(arg1 == MenuYeti.EState.GOING_TO_MENU && arg2 == MenuYeti.EState.IN_MENU)
+        if(previousState == MenuYeti.EState.GOING_TO_MENU && newState == MenuYeti.EState.IN_MENU)
         {
             if( _currentLargeWaveDisplayed != null )
             {
@@ -57,7 +57,7 @@ public class BigWavesManager : MonoBehaviour
         }
     }
 
-    private void largeWaveHasStarted(Wave arg1, WaveManager.ELargeWaveType arg2)
+    private void largeWaveHasStarted(Wave sender, WaveManager.ELargeWaveType largeWaveType)
 	{
         if(_anchorTop == null)
         {
@@ -67,7 +67,7 @@ public class BigWavesManager : MonoBehaviour
 
         // One banner of each kind at a time: large-wave, cleared and power-up. A new one of the
         // same kind replaces the old one.
-        switch(arg2)
+        switch(largeWaveType)
         {
             case WaveManager.ELargeWaveType.E_CLEARED:
                 // Cleared needs a large-wave banner on screen and takes its place. Without one,
@@ -116,7 +116,7 @@ public class BigWavesManager : MonoBehaviour
                     
                     // A type with no prefab mapping gets null from PrefabFromLargeWaveType, which
                     // logs an error.
-                    _currentLargeWaveDisplayed = NGUITools.AddChild(_anchorTop.gameObject, PrefabFromLargeWaveType(arg2));
+                    _currentLargeWaveDisplayed = NGUITools.AddChild(_anchorTop.gameObject, PrefabFromLargeWaveType(largeWaveType));
                }
                break;
             

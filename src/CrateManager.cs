@@ -176,13 +176,13 @@ public class CrateManager : MonoBehaviour
 		activeCrates.Remove(crate);
 	}
 
-	void ACrateRewardHasBeenEarned(Crate arg1, CratePattern.ERewardType arg2, int arg3)
+	void ACrateRewardHasBeenEarned(Crate crate, CratePattern.ERewardType eReward, int rewardAmount)
 	{
 		// The indexer throws if the reward has no pool, but a crate only exists when its pool was
 		// found at spawn.
-		List<AudioClip> collectSound = poolByRewardType[arg2].collectSound;
+		List<AudioClip> collectSound = poolByRewardType[eReward].collectSound;
 		if(AudioManager.Instance != null && collectSound != null)
-			AudioManager.Instance.PlaySoundAtPos(collectSound, arg1.transform.position);
+			AudioManager.Instance.PlaySoundAtPos(collectSound, crate.transform.position);
 	}
 
 	private void ACrateHasDisappeared(Crate crate)

@@ -406,7 +406,7 @@ public class WaveManager : MonoBehaviour
 		_toBeAddedWaves.Clear();
 	}
 
-	private void YetiHitPointsChanged(Hittable obj)
+	private void YetiHitPointsChanged(Hittable yeti)
 	{
 		_YetiIsAlive = Yeti.Instance.IsAlive;
 	}
@@ -681,10 +681,10 @@ public class WaveManager : MonoBehaviour
 		// point, the point is chosen at random.
 		foreach(SpawnPoint.ESpawnPointType spawnPointType in spawnPointTypeOrder) {
 			List<SpawnPoint> availableSpawnPoints = new List<SpawnPoint>();
-			HashSet<SpawnPoint> availableSpawnPointsType = spawnPoints[spawnPointType];
-			foreach(SpawnPoint test in availableSpawnPointsType) {
-				if(test.SpawnPointState == SpawnPoint.ESpawnPointState.E_SPAWN_POINT_AVAILABLE) {
-					availableSpawnPoints.Add(test);
+			HashSet<SpawnPoint> spawnPointsOfType = spawnPoints[spawnPointType];
+			foreach(SpawnPoint spawnPoint in spawnPointsOfType) {
+				if(spawnPoint.SpawnPointState == SpawnPoint.ESpawnPointState.E_SPAWN_POINT_AVAILABLE) {
+					availableSpawnPoints.Add(spawnPoint);
 				}
 			}
 			
@@ -852,8 +852,8 @@ public class WaveManager : MonoBehaviour
 
 		// Zones and spawn points register in any order. Each side links the other to everything
 		// already registered.
-		foreach(HashSet<SpawnPoint> spawnPointTypes in spawnPoints.Values) {
-			foreach(SpawnPoint spawnPoint in spawnPointTypes) {
+		foreach(HashSet<SpawnPoint> spawnPointsOfType in spawnPoints.Values) {
+			foreach(SpawnPoint spawnPoint in spawnPointsOfType) {
 				spawnPoint.registerADestinationZone(dz);
 			}
 		}

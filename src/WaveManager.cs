@@ -122,7 +122,7 @@ public class WaveManager : MonoBehaviour
 	public float RatioOfEnemies {
 		get {
 			if(_totalNumberOfShootSpots > 0) {
-				return (float)activeEnemies.Count / (float)_totalNumberOfShootSpots;
+				return (float)activeEnemies.Count / _totalNumberOfShootSpots;
 			} else {
 				return 0f;
 			}
@@ -798,8 +798,7 @@ public class WaveManager : MonoBehaviour
 		int index = aCategory.IndexOf('/', aCategory.IndexOf('/', aCategory.IndexOf('/') + 1) + 1) + 1;
 
 		// recupere la liste de tout les patterns disponibles
-		UnityEngine.Object patternListFileOject = Resources.Load("Waves/WavePatterns/WavePatternList");
-		FileNameList patternListFile = (FileNameList)patternListFileOject;
+		FileNameList patternListFile = (FileNameList)Resources.Load("Waves/WavePatterns/WavePatternList");
 		if(patternListFile == null)
 			return;
 		foreach(string directoryPath in categoryList)
@@ -813,8 +812,7 @@ public class WaveManager : MonoBehaviour
 				string resourcePath = path.Replace("\\", "/");
 				// This strips the prefix so that the rest can be passed to Resources.Load.
 				resourcePath = resourcePath.Substring(index);
-				UnityEngine.Object resourceObject = Resources.Load(resourcePath);
-				WavePattern wavePattern = (WavePattern)resourceObject;
+				WavePattern wavePattern = (WavePattern)Resources.Load(resourcePath);
 				
 				List<Wave> waves = new List<Wave>();
 				

@@ -66,7 +66,7 @@ public class Character : Hittable {
     
     public WalkProperties walkProperties = new WalkProperties();
     public ShootProperties shootProperties = new ShootProperties();
-    [SerializeField] private LootProperties lootProperties = new LootProperties((CratePattern)null, 10f);
+    [SerializeField] private LootProperties lootProperties = new LootProperties(null, 10f);
     private LootProperties _overridenLootProperties;
     
     public HitProperties hitProperties = new HitProperties();
@@ -200,9 +200,9 @@ public class Character : Hittable {
                     break;
                 }
 
-                GameObject obj = ((Transform)e.Current).gameObject;
-                if ( obj.name == childAnimationName ){
-                    _child = obj;
+                GameObject childObject = ((Transform)e.Current).gameObject;
+                if ( childObject.name == childAnimationName ){
+                    _child = childObject;
                     break;
                 }
            }     
@@ -222,19 +222,18 @@ public class Character : Hittable {
     void OnEnable(){
         controller.Start(); 
 
-        WaveManager.MissionHasFinishedEvent += this.PartyOnPlayersDefeat;
+        WaveManager.MissionHasFinishedEvent += this.MissionHasFinished;
     }
 
     void OnDisable(){
-        WaveManager.MissionHasFinishedEvent -= this.PartyOnPlayersDefeat;
+        WaveManager.MissionHasFinishedEvent -= this.MissionHasFinished;
     }
 
     /// <summary>
-    /// Runs for either mission outcome despite the name. Dying characters keep their death
-    /// animation; otherwise the current type is stored so the end-game controller can refer back to
-    /// it.
+    /// Runs for either mission outcome. Dying characters keep their death animation; otherwise the
+    /// current type is stored so the end-game controller can refer back to it.
     /// </summary>
-    private void PartyOnPlayersDefeat( bool bVictory, WaveManager.MissionDescription missionDescription ){
+    private void MissionHasFinished( bool bVictory, WaveManager.MissionDescription missionDescription ){
         if( this.characterState == ECharacterState.E_CHARACTER_STATE_DYING ) return;
 
         CharacterControllerEndGame childController = ( CharacterControllerEndGame )this.controller.GetController( typeof( CharacterControllerEndGame ) );

@@ -227,8 +227,8 @@ public class CharacterControllerWalking : AbstractCharacterController
 
 			if (lGoThroughTeleporter)
 			{
-				CharacterControllerEnterTeleport ccwp = character.controller.GetController<CharacterControllerEnterTeleport>();
-				ccwp.SetTeleportPosition(wCurPos);
+				CharacterControllerEnterTeleport ccet = character.controller.GetController<CharacterControllerEnterTeleport>();
+				ccet.SetTeleportPosition(wCurPos);
 				character.controller.SetNextController<CharacterControllerEnterTeleport>();
 			}
 			else if (lGoThroughTunnel)
@@ -244,8 +244,8 @@ public class CharacterControllerWalking : AbstractCharacterController
 				// The walk-between controller is also set up before the ladder, with the gap
 				// between the old path's end and the new path's start.
 				ccwp.Init(GetPosition(), m_IterSpline.GetTangent(), (wCurPos - lKeepThisPositionWeAreGoingToCache).magnitude);
-				CharacterControllerClimbingLadder ccwp2 = character.controller.GetController<CharacterControllerClimbingLadder>();
-				ccwp2.LadderIsShort = lLadderIsShort;
+				CharacterControllerClimbingLadder cccl = character.controller.GetController<CharacterControllerClimbingLadder>();
+				cccl.LadderIsShort = lLadderIsShort;
 				character.controller.SetNextController<CharacterControllerClimbingLadder>();
 			}
 			else

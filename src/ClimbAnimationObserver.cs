@@ -41,9 +41,9 @@ public class ClimbAnimationObserver : MonoBehaviour {
         if (state != null)
         {
             float totalWeight = 0f;
-            foreach (AnimationState state2 in _characterAnimation)
+            foreach (AnimationState animationState in _characterAnimation)
             {
-                totalWeight += state2.weight;
+                totalWeight += animationState.weight;
             }
 
             // With Climb01 at weight 0.5 among weights totalling 1, the root offset is halved.

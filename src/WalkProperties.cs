@@ -130,7 +130,7 @@ public class WalkProperties
         _currentWalkAnimationName = WalkAnimationName;
 
         float localScale = character.transform.localScale.z;
-        float meterPerSecTemp = 30f;
+        float frameRate = 30f;
 
         // Looked up through the character's walkProperties, which is expected to be this instance.
         AnimationState animHolder = character.Child.animation[character.walkProperties.CurrentAnimationName];
@@ -138,13 +138,13 @@ public class WalkProperties
         if( animHolder != null )
         {
             // The clip's frame rate replaces the default of 30 frames per second.
-            meterPerSecTemp = animHolder.clip.frameRate;
+            frameRate = animHolder.clip.frameRate;
 
         }
 
         // Scale of 1 and 30 fps with 0.1875 per frame gives 1 / 5.625, about 0.178 playback speed
         // for each unit per second.
-        _timePerMeterFrame = 1f / (distancePerFrame * localScale * meterPerSecTemp);
+        _timePerMeterFrame = 1f / (distancePerFrame * localScale * frameRate);
     }
 #endregion
 

@@ -94,8 +94,8 @@ public class HitProperties{
 	
     float ElasticEaseOut( float t, float begin, float end, float duration, float amplitude, float period ){
         // Phase shift for the elastic curve; end must not exceed amplitude or Asin returns NaN.
-        float prop = period / ( 2f * Mathf.PI ) * Mathf.Asin( end / amplitude );
-        return amplitude * Mathf.Pow( 2f, -10f * t ) * Mathf.Sin( ( t * duration - prop ) * ( 2f * Mathf.PI ) / period ) + end + begin;
+        float phaseShift = period / ( 2f * Mathf.PI ) * Mathf.Asin( end / amplitude );
+        return amplitude * Mathf.Pow( 2f, -10f * t ) * Mathf.Sin( ( t * duration - phaseShift ) * ( 2f * Mathf.PI ) / period ) + end + begin;
     }
 	
 	/// <summary>

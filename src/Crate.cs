@@ -187,7 +187,7 @@ public class Crate : Hittable
 		SimpleFx fx = GetComponent<SimpleFx>();
 		if(fx != null)
 		{
-			fx.StartFx((GameObject obj) => { 
+			fx.StartFx((GameObject fxObject) => { 
 				if (ACrateDisapearedEvent != null)
 				{
 					ACrateDisapearedEvent(this);

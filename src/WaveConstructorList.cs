@@ -33,11 +33,11 @@ public class WavePatternEditor : UnityEditor.Editor {
 		Color previousContentColor = GUI.contentColor;
 		GUI.contentColor = Color.yellow;
 		List<WaveConstructor> waveList = ((WavePattern)target).waveList;
-		for(int tweakArrayIndex = 0; tweakArrayIndex < waveList.Count - 1; ++tweakArrayIndex)
+		for(int waveIndex = 0; waveIndex < waveList.Count - 1; ++waveIndex)
 		{
-			WaveConstructor waveConstructor = waveList[tweakArrayIndex];
+			WaveConstructor waveConstructor = waveList[waveIndex];
 			GUILayout.Space(25);
-			GUILayout.Label(string.Format("If wave {0} can't be completed within {1} seconds, wave {2} will occur", tweakArrayIndex, waveConstructor.waveTimer, tweakArrayIndex + 1));
+			GUILayout.Label(string.Format("If wave {0} can't be completed within {1} seconds, wave {2} will occur", waveIndex, waveConstructor.waveTimer, waveIndex + 1));
 		}
 		GUI.contentColor = previousContentColor;
 	}

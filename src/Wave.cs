@@ -292,9 +292,7 @@ public class Wave {
     }
 
     public static Wave DefaultWave() {
-        Wave wave = new Wave();
-
-        return wave;
+        return new Wave();
     }
 
     private void SomethingHappenedToACharacterOfThisWave(GameObject go, Character.ECharacterEventType eEventType) {

@@ -18,8 +18,7 @@ public class CharacterControllerBlownByWind : AbstractCharacterController{
         gameObject.collider.enabled = false;
 		
 		// Example: fromLeft gives (-1,0,1), facing 45 degrees between forward and left.
-		Vector3 vectorDir = Vector3.forward + ( _fromLeft ? Vector3.left : Vector3.right );
-		transform.forward = vectorDir;
+		transform.forward = Vector3.forward + ( _fromLeft ? Vector3.left : Vector3.right );
 		character.Child.animation.CrossFade( _animationName, 0.1f );
 		
 		if( _sounds != null ) AudioManager.Instance.PlaySoundAtPos( _sounds, transform.position );

@@ -122,7 +122,7 @@ public class WaveManager : MonoBehaviour
 	public float RatioOfEnemies {
 		get {
 			if(_totalNumberOfShootSpots > 0) {
-				return (float)activeEnemies.Count / (float)_totalNumberOfShootSpots;
+				return (float)activeEnemies.Count / _totalNumberOfShootSpots;
 			} else {
 				return 0f;
 			}
@@ -406,7 +406,7 @@ public class WaveManager : MonoBehaviour
 		_toBeAddedWaves.Clear();
 	}
 
-	private void YetiHitPointsChanged(Hittable obj)
+	private void YetiHitPointsChanged(Hittable yeti)
 	{
 		_YetiIsAlive = Yeti.Instance.IsAlive;
 	}
@@ -681,10 +681,10 @@ public class WaveManager : MonoBehaviour
 		// point, the point is chosen at random.
 		foreach(SpawnPoint.ESpawnPointType spawnPointType in spawnPointTypeOrder) {
 			List<SpawnPoint> availableSpawnPoints = new List<SpawnPoint>();
-			HashSet<SpawnPoint> availableSpawnPointsType = spawnPoints[spawnPointType];
-			foreach(SpawnPoint test in availableSpawnPointsType) {
-				if(test.SpawnPointState == SpawnPoint.ESpawnPointState.E_SPAWN_POINT_AVAILABLE) {
-					availableSpawnPoints.Add(test);
+			HashSet<SpawnPoint> spawnPointsOfType = spawnPoints[spawnPointType];
+			foreach(SpawnPoint spawnPoint in spawnPointsOfType) {
+				if(spawnPoint.SpawnPointState == SpawnPoint.ESpawnPointState.E_SPAWN_POINT_AVAILABLE) {
+					availableSpawnPoints.Add(spawnPoint);
 				}
 			}
 			
@@ -798,8 +798,7 @@ public class WaveManager : MonoBehaviour
 		int index = aCategory.IndexOf('/', aCategory.IndexOf('/', aCategory.IndexOf('/') + 1) + 1) + 1;
 
 		// recupere la liste de tout les patterns disponibles
-		UnityEngine.Object patternListFileOject = Resources.Load("Waves/WavePatterns/WavePatternList");
-		FileNameList patternListFile = (FileNameList)patternListFileOject;
+		FileNameList patternListFile = (FileNameList)Resources.Load("Waves/WavePatterns/WavePatternList");
 		if(patternListFile == null)
 			return;
 		foreach(string directoryPath in categoryList)
@@ -813,8 +812,7 @@ public class WaveManager : MonoBehaviour
 				string resourcePath = path.Replace("\\", "/");
 				// This strips the prefix so that the rest can be passed to Resources.Load.
 				resourcePath = resourcePath.Substring(index);
-				UnityEngine.Object resourceObject = Resources.Load(resourcePath);
-				WavePattern wavePattern = (WavePattern)resourceObject;
+				WavePattern wavePattern = (WavePattern)Resources.Load(resourcePath);
 				
 				List<Wave> waves = new List<Wave>();
 				
@@ -852,8 +850,8 @@ public class WaveManager : MonoBehaviour
 
 		// Zones and spawn points register in any order. Each side links the other to everything
 		// already registered.
-		foreach(HashSet<SpawnPoint> spawnPointTypes in spawnPoints.Values) {
-			foreach(SpawnPoint spawnPoint in spawnPointTypes) {
+		foreach(HashSet<SpawnPoint> spawnPointsOfType in spawnPoints.Values) {
+			foreach(SpawnPoint spawnPoint in spawnPointsOfType) {
 				spawnPoint.registerADestinationZone(dz);
 			}
 		}

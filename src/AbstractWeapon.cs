@@ -215,8 +215,8 @@ public abstract class AbstractWeapon : MonoBehaviour
     public static EWeapon GetWeaponByName(string name)
     {
         // Falls back to E_NONE when no weapon carries that exact base name.
-        int eWeapon = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.name == name);
-        return (EWeapon)(eWeapon < 0 ? (int)EWeapon.E_NONE : eWeapon);
+        int weaponIndex = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.name == name);
+        return (EWeapon)(weaponIndex < 0 ? (int)EWeapon.E_NONE : weaponIndex);
     }
 
     public static EWeapon GetWeaponByUpgradeName(string name)
@@ -224,8 +224,8 @@ public abstract class AbstractWeapon : MonoBehaviour
         AbstractWeapon.EUpgradeType upgradeType = AbstractWeapon.EUpgradeType.E_NONE;
         // The out value is overwritten on each weapon tested, but FindIndex stops at the first
         // match, so it holds that weapon's upgrade type.
-        int eWeapon = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.HasUpgrade(name, out upgradeType));
-        return (EWeapon)(eWeapon < 0 ? (int)EWeapon.E_NONE : eWeapon);
+        int weaponIndex = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.HasUpgrade(name, out upgradeType));
+        return (EWeapon)(weaponIndex < 0 ? (int)EWeapon.E_NONE : weaponIndex);
     }
 
     public static EUpgradeType GetUpgradeByUpgradeName(string name)
@@ -233,8 +233,8 @@ public abstract class AbstractWeapon : MonoBehaviour
         AbstractWeapon.EUpgradeType upgradeType = AbstractWeapon.EUpgradeType.E_NONE;
         // Returns E_NONE when no weapon has the upgrade; otherwise the out value left by the
         // matching weapon.
-        int eWeapon = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.HasUpgrade(name, out upgradeType));
-        return (eWeapon < 0 ? EUpgradeType.E_NONE : upgradeType);
+        int weaponIndex = Array.FindIndex(weaponInfoByWeaponType, (AbstractWeapon.WeaponInfo weaponInfo) => weaponInfo.HasUpgrade(name, out upgradeType));
+        return (weaponIndex < 0 ? EUpgradeType.E_NONE : upgradeType);
     }
     
     public virtual float LoadingDuration

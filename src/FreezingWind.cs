@@ -137,8 +137,7 @@ public class FreezingWind : AbstractWeapon
 	
 	private bool BeginEvent()
 	{
-		InGameCursor _cursor = InGameCursor.Instance;
-		_positionOnBegan = _cursor.PositionOnClosestGround;
+		_positionOnBegan = InGameCursor.Instance.PositionOnClosestGround;
 		_durationSlide = 0f;
 		return true;
 	}
@@ -256,8 +255,7 @@ public class FreezingWind : AbstractWeapon
 	/// </summary>
 	private bool CheckSlideHorizontal()
 	{
-		InGameCursor _cursor = InGameCursor.Instance;
-		_positionOnEnd = _cursor.PositionOnClosestGround;
+		_positionOnEnd = InGameCursor.Instance.PositionOnClosestGround;
 		
 		float widthDistanceSlide = System.Math.Abs(_positionOnBegan.x - _positionOnEnd.x);
 		

@@ -141,8 +141,7 @@ public class StalactiteRain : AbstractWeapon
     
     private bool BeginEvent()
     {
-        InGameCursor inputs = InGameCursor.Instance;
-        _screenPositionOnBegan = inputs.ScreenSpacePosition;
+        _screenPositionOnBegan = InGameCursor.Instance.ScreenSpacePosition;
         _durationSlide = 0.0f;
         return true;
     }
@@ -252,17 +251,16 @@ public class StalactiteRain : AbstractWeapon
 
     private Vector3 ChangePositionAtSky(Vector3 end)
     {
-        Vector3 endInViewport2 = CameraController.Instance.camera.WorldToViewportPoint(end);
+        Vector3 endInViewport = CameraController.Instance.camera.WorldToViewportPoint(end);
         // Keeps the viewport x and depth but moves to just above the top edge (1.1), so each spike
         // starts off-screen directly over its landing point.
-        endInViewport2.y = 1.1f;
-        return CameraController.Instance.camera.ViewportToWorldPoint(endInViewport2);
+        endInViewport.y = 1.1f;
+        return CameraController.Instance.camera.ViewportToWorldPoint(endInViewport);
     }
 
     private bool CheckSlideVertical()
     {
-        InGameCursor inputs = InGameCursor.Instance;
-        _screenPositionOnEnd = inputs.ScreenSpacePosition;
+        _screenPositionOnEnd = InGameCursor.Instance.ScreenSpacePosition;
         // Screen y grows upward, so a downward swipe gives a positive gap.
         float gapOnY = _screenPositionOnBegan.y - _screenPositionOnEnd.y;
         if (gapOnY > _minimalLengthOnSlide)

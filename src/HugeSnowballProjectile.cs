@@ -69,9 +69,9 @@ public class HugeSnowballProjectile : MonoBehaviour
 	{
 		if (_animation.isPlaying)
 		{
-			foreach (AnimationState item in _animation)
+			foreach (AnimationState state in _animation)
 			{
-				item.speed = 0f;
+				state.speed = 0f;
 			}
 		}
 	}
@@ -80,9 +80,9 @@ public class HugeSnowballProjectile : MonoBehaviour
 	{
 		if (_animation.isPlaying)
 		{
-			foreach (AnimationState item in _animation)
+			foreach (AnimationState state in _animation)
 			{
-				item.speed = 1f;
+				state.speed = 1f;
 			}
 		}		
 	}
@@ -265,9 +265,9 @@ public class HugeSnowballProjectile : MonoBehaviour
 		{
 			if(_continuousFx == null || !_continuousFx.Playing)
 			{
-				System.Action temp = _callback;
+				System.Action callback = _callback;
 				_callback = null;
-				temp();
+				callback();
 			}
 		}
 	}	

@@ -28,8 +28,8 @@ public class Rocket : MonoBehaviour {
 			if ( fx != null)
 			{
 				fx.transform.position = transform.position;
-				fx.GetComponent<SimpleFx>().StartFx(fx2 => {
-					fx2.GetComponent<AutoDisposablePooledObject>().AutoDispose();
+				fx.GetComponent<SimpleFx>().StartFx(finishedFx => {
+					finishedFx.GetComponent<AutoDisposablePooledObject>().AutoDispose();
 				});
 			}
 		}

@@ -105,15 +105,15 @@ public class SimpleProjectile : AbstractProjectileFx
         _fakeTransformTarget = null;
     }
 
-    void HandleHittableDiedEvent(Hittable obj)
+    void HandleHittableDiedEvent(Hittable deadHittable)
     {
-        obj.onHittableDiedEvent -= HandleHittableDiedEvent;
+        deadHittable.onHittableDiedEvent -= HandleHittableDiedEvent;
         _transformTarget = null;
         _hittable = null;
 
         // When the target dies the projectile keeps flying at its last known position in a
         // straight line.
-        _destPos = obj.transform.position;
+        _destPos = deadHittable.transform.position;
         _noTargetForward = (_destPos - transform.position).normalized;
     }
 

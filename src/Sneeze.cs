@@ -64,9 +64,9 @@ public class Sneeze : MonoBehaviour
         /// <summary>
         /// Callback given to the sneeze effect: it hides the effect object when the effect ends.
         /// </summary>
-        static Action<GameObject> em = delegate(GameObject obj)
+        static Action<GameObject> hideOnEnd = delegate(GameObject fx)
         {
-            obj.SetActive(false);
+            fx.SetActive(false);
         };
 
         [SerializeField]
@@ -204,7 +204,7 @@ public class Sneeze : MonoBehaviour
     {
         _sneeze.gameObject.SetActive(true);
         _sneezeAnimation.gameObject.SetActive(true);
-        _sneezeAnimation.StartFx(em);
+        _sneezeAnimation.StartFx(hideOnEnd);
         KillerWave();
     }
 
@@ -225,8 +225,8 @@ public class Sneeze : MonoBehaviour
     {
         float localIncrease = _radiusDetectionIncrease * Time.deltaTime;
         _sneeze.transform.localScale = _sneeze.transform.localScale + Vector3.one * localIncrease * 2;
-        float local = _sphere.renderer.material.GetFloat("_Coefficient");
-        _sphere.renderer.material.SetFloat("_Coefficient", local - 1 / ((_maximumRadius - _radiusDetectionBegin) / localIncrease));
+        float coefficient = _sphere.renderer.material.GetFloat("_Coefficient");
+        _sphere.renderer.material.SetFloat("_Coefficient", coefficient - 1 / ((_maximumRadius - _radiusDetectionBegin) / localIncrease));
     }
 	
 	/// <summary>

@@ -250,15 +250,15 @@ public class Snowball : AbstractWeapon
 		{
 			return;
 		}
-		InGameCursor ipc = InGameCursor.Instance;
+		InGameCursor cursor = InGameCursor.Instance;
 		
-		if(ipc.IsOnHittable)
+		if(cursor.IsOnHittable)
 		{
-			TryToShoot(ipc.ClosestHittable, ipc.PositionOnClosestGround, ipc.IsOnHittableGround);
+			TryToShoot(cursor.ClosestHittable, cursor.PositionOnClosestGround, cursor.IsOnHittableGround);
 		}
-		else if(ipc.IsOnGround)
+		else if(cursor.IsOnGround)
 		{
-			TryToShoot(null, ipc.PositionOnClosestGround, ipc.IsOnHittableGround);
+			TryToShoot(null, cursor.PositionOnClosestGround, cursor.IsOnHittableGround);
 		}
 	}
 

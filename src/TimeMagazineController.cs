@@ -57,8 +57,8 @@ public class TimeMagazineController : AbstractMagazine
             // _localTimer is 0.5 s; progress starts at 0.75 and reaches 1 when the timer ends.
             float weightAlreadyReloaded = _localTimer / reloadTime;
             float weightCurrentlyReloaded = 1f - weightAlreadyReloaded;
-            float value = weightCurrentlyReloaded + weightAlreadyReloaded * magazineReloadCooldown.timerRatio;
-            CooldownProgressEvent(value);
+            float progress = weightCurrentlyReloaded + weightAlreadyReloaded * magazineReloadCooldown.timerRatio;
+            CooldownProgressEvent(progress);
         }
     }
     
@@ -67,8 +67,8 @@ public class TimeMagazineController : AbstractMagazine
     {
         // Reload duration is proportional to the missing shells: 3 of 4 missing with reloadTime 2
         // s gives 1.5 s.
-        float remainingBullets = (magazineProperties.maxShells - magazineProperties.currentNbShells);
-        _localTimer = (remainingBullets * reloadTime) / magazineProperties.maxShells;
+        float missingShells = (magazineProperties.maxShells - magazineProperties.currentNbShells);
+        _localTimer = (missingShells * reloadTime) / magazineProperties.maxShells;
 
         magazineReloadCooldown.TimerDuration = _localTimer;
         magazineReloadCooldown.Init();

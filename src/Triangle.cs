@@ -97,8 +97,7 @@ public class Triangle : MonoBehaviour
         _detector = GetComponentInChildren<ContinuousTriggerAreaDetection>();
         _detector.GetComponent<SphereCollider>().radius = _radiusDetectionBegin;
         _wave.transform.localScale = new Vector3(_radiusDetectionBegin * 2, _radiusDetectionBegin * 2, _radiusDetectionBegin * 2);
-        TriangleSoundWave sphere = _wave.GetComponent<TriangleSoundWave>();
-        _sphere = sphere.GetSphere();
+        _sphere = _wave.GetComponent<TriangleSoundWave>().GetSphere();
         _sphere.renderer.material.SetFloat("_Coefficient", 1.0f);
         _wave.SetActive(false);
         
@@ -239,11 +238,11 @@ public class Triangle : MonoBehaviour
     private void IncreaseWave()
     {
         // Growth of the radius this frame. The scale, being a diameter, grows twice as much.
-        float newScale = _radiusDetectionIncrease * Time.deltaTime;
-        _wave.transform.localScale += Vector3.one * newScale * 2.0f;
+        float radiusIncrease = _radiusDetectionIncrease * Time.deltaTime;
+        _wave.transform.localScale += Vector3.one * radiusIncrease * 2.0f;
         float coefficient = _sphere.renderer.material.GetFloat("_Coefficient");
         // Lowers the coefficient in proportion to this frame's share of the total radius growth.
         // Example: with the defaults, a growth of 0.4*dt over 27 units takes about 0.0148*dt off.
-        _sphere.renderer.material.SetFloat("_Coefficient", coefficient - 1f / ((_maximumRadius - _radiusDetectionBegin) / newScale));
+        _sphere.renderer.material.SetFloat("_Coefficient", coefficient - 1f / ((_maximumRadius - _radiusDetectionBegin) / radiusIncrease));
     }
 }

@@ -25,13 +25,13 @@ public class TrailDecal : TrailFeedback
     private void Awake()
     {
         // Dot
-        GameObject tmp = GameObject.Instantiate(this._dotDecalPool.Prefab) as GameObject;
+        GameObject sampleDot = GameObject.Instantiate(this._dotDecalPool.Prefab) as GameObject;
         // All dots share one copied material, so SetColor tints them together without changing the
         // prefab asset.
-        _sharedDotMaterial = GameObject.Instantiate(tmp.GetComponentInChildren<MeshRenderer>().material) as Material;
-        _dotSize = tmp.GetComponentInChildren<MeshRenderer>().transform.localScale.x;
+        _sharedDotMaterial = GameObject.Instantiate(sampleDot.GetComponentInChildren<MeshRenderer>().material) as Material;
+        _dotSize = sampleDot.GetComponentInChildren<MeshRenderer>().transform.localScale.x;
         _dotDecalPool.Start(this.gameObject, this.InitDot, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
-        Destroy(tmp);
+        Destroy(sampleDot);
 
         // Arrow
         _arrowMaterial = GameObject.Instantiate(_arrowDecal.GetComponentInChildren<MeshRenderer>().material) as Material;
@@ -50,15 +50,15 @@ public class TrailDecal : TrailFeedback
     /// </summary>
     public override Vector4 Move(Vector3 startPosition, Vector3 endPosition, float maxLength)
     {
-        Vector3 tmp;
+        Vector3 startToEnd;
 
         // Small hack for a one more step forward
         if (endPosition == startPosition)
-            tmp = 0.01f * Vector3.forward;
+            startToEnd = 0.01f * Vector3.forward;
         else
-            tmp = endPosition - startPosition;
+            startToEnd = endPosition - startPosition;
 
-        float length = tmp.magnitude;
+        float length = startToEnd.magnitude;
         float DOT_SIZE = _dotSize;
 
         // Dot count rounds to the nearest dot: with dot size 1 and length 2.6, (2.6 + 0.5) / 1
@@ -68,7 +68,7 @@ public class TrailDecal : TrailFeedback
 
         // Direction is flattened after normalising, so its horizontal length is below 1 when the
         // endpoints differ in height.
-        Vector3 direction = tmp / length;
+        Vector3 direction = startToEnd / length;
         direction.y = 0f;
 
         Vector3 arrowPosition;
@@ -77,7 +77,7 @@ public class TrailDecal : TrailFeedback
         if (length >= maxLength)
         {
             length = maxLength;
-            arrowPosition = startPosition + direction * (float)(nbDot) * DOT_SIZE;
+            arrowPosition = startPosition + direction * nbDot * DOT_SIZE;
             arrowPosition.y = Terrain.activeTerrain.SampleHeight(arrowPosition) + Terrain.activeTerrain.transform.position.y;
         }
         else

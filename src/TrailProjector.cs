@@ -19,13 +19,11 @@ public class TrailProjector : TrailFeedback
     {
         // Materials are copied so colour changes affect only this trail.
         _dotProjector = _dotProjectorObject.GetComponentInChildren<Projector>();
-        Material tmp = GameObject.Instantiate(_dotProjector.material) as Material;
-        _dotProjector.material = tmp;
+        _dotProjector.material = GameObject.Instantiate(_dotProjector.material) as Material;
 
 
         _arrowProjector = _arrowProjectorObject.GetComponentInChildren<Projector>();
-        Material tmp2 = GameObject.Instantiate(_arrowProjector.material) as Material;
-        _arrowProjector.material = tmp2;
+        _arrowProjector.material = GameObject.Instantiate(_arrowProjector.material) as Material;
     }
 
     public override void SetColor(Color color)
@@ -37,29 +35,29 @@ public class TrailProjector : TrailFeedback
 
     public override Vector4 Move(Vector3 startPosition, Vector3 endPosition, float maxLength)
     {
-        Vector3 tmp;
+        Vector3 startToEnd;
 
         // Small hack for a one more step forward
         if (endPosition == startPosition)
-            tmp = 0.01f * Vector3.forward;
+            startToEnd = 0.01f * Vector3.forward;
         else
-            tmp = endPosition - startPosition;
+            startToEnd = endPosition - startPosition;
 
-        float length = tmp.magnitude;
+        float length = startToEnd.magnitude;
         // A projector's orthographic size is half its height, so one dot spans twice that.
         float DOT_SIZE = _dotProjector.orthographicSize * 2;
 
         float nbDotFloat = (Mathf.Clamp(length, 0f, maxLength) + DOT_SIZE * 0.5f) / DOT_SIZE;
         int nbDot = Mathf.FloorToInt(nbDotFloat);
 
-        Vector3 direction = tmp / length;
+        Vector3 direction = startToEnd / length;
         direction.y = 0f;
 
         Vector3 arrowPosition;
         if (length >= maxLength)
         {
             length = maxLength;
-            arrowPosition = startPosition + direction * (float)(nbDot) * DOT_SIZE;
+            arrowPosition = startPosition + direction * nbDot * DOT_SIZE;
             arrowPosition.y = Terrain.activeTerrain.SampleHeight(arrowPosition) + Terrain.activeTerrain.transform.position.y;
         }
         else
@@ -70,15 +68,15 @@ public class TrailProjector : TrailFeedback
         nbDot = Mathf.Max(1, nbDot);
         // Stretches the projector to nbDot dots wide and tiles the texture the same number of
         // times: with 4 dots, aspect 4 and tiling 4.
-        _dotProjector.aspectRatio = (float)nbDot;
-        _dotProjector.material.SetFloat("_XTiling", (float)nbDot);
+        _dotProjector.aspectRatio = nbDot;
+        _dotProjector.material.SetFloat("_XTiling", nbDot);
 
         Vector3 endNoY = endPosition;
         endNoY.y = startPosition.y;
 
         // Centred midway between the first and last dot centres so the stretched projector covers
         // exactly nbDot dots.
-        _dotProjectorObject.transform.position = Middle(startPosition, startPosition + direction * (float)(nbDot - 1) * DOT_SIZE);
+        _dotProjectorObject.transform.position = Middle(startPosition, startPosition + direction * (nbDot - 1) * DOT_SIZE);
         _dotProjectorObject.transform.LookAt(endNoY);
         _arrowProjectorObject.transform.LookAt(startPosition);
 

@@ -54,16 +54,16 @@ public class WeaponInstantiator : MonoBehaviour
   }
 
   /// <summary>
-  /// arg2 is the state being entered. Weapons are built when heading into a game and destroyed when
-  /// returning to the menu.
+  /// newState is the state being entered. Weapons are built when heading into a game and destroyed
+  /// when returning to the menu.
   /// </summary>
-  private void MenuYetiSwitchingStateEvent(MenuYeti.EState arg1, MenuYeti.EState arg2)
+  private void MenuYetiSwitchingStateEvent(MenuYeti.EState oldState, MenuYeti.EState newState)
   {
-    if (arg2 == MenuYeti.EState.IN_MENU)
+    if (newState == MenuYeti.EState.IN_MENU)
     {
       DestroyWeapons();
     }
-    else if (arg2 == MenuYeti.EState.GOING_TO_GAME)
+    else if (newState == MenuYeti.EState.GOING_TO_GAME)
     {
       InstantiateWeapons();
     }
@@ -73,9 +73,9 @@ public class WeaponInstantiator : MonoBehaviour
   {
     // Audio sources are detached before the weapons are destroyed so that sounds still playing are
     // not destroyed with them.
-    AudioSource[] componentsInChildren = this.GetComponentsInChildren<AudioSource>();
-    for (int index = 0; index < componentsInChildren.Length; ++index)
-      componentsInChildren[index].transform.parent = null;
+    AudioSource[] audioSources = this.GetComponentsInChildren<AudioSource>();
+    for (int index = 0; index < audioSources.Length; ++index)
+      audioSources[index].transform.parent = null;
     foreach (GameObject instantiatedWeapon in this._instantiatedWeapons)
       UnityEngine.Object.Destroy(instantiatedWeapon);
     this._instantiatedWeapons.Clear();
@@ -112,27 +112,27 @@ public class WeaponInstantiator : MonoBehaviour
     {
       // WeaponToPrefab returns null for a weapon it does not map, and that would fail here; each
       // weapon that is kept must have a prefab assigned.
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedTapWeapon));
-      this._instantiatedWeapons.Add(gameObject);
-      gameObject.transform.parent = this.transform;
+      GameObject weaponObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedTapWeapon));
+      this._instantiatedWeapons.Add(weaponObject);
+      weaponObject.transform.parent = this.transform;
     }
     if (equippedLongPressWeapon != AbstractWeapon.EWeapon.E_NONE)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedLongPressWeapon));
-      this._instantiatedWeapons.Add(gameObject);
-      gameObject.transform.parent = this.transform;
+      GameObject weaponObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedLongPressWeapon));
+      this._instantiatedWeapons.Add(weaponObject);
+      weaponObject.transform.parent = this.transform;
     }
     if (equippedSlideVerticalWeapon != AbstractWeapon.EWeapon.E_NONE)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedSlideVerticalWeapon));
-      this._instantiatedWeapons.Add(gameObject);
-      gameObject.transform.parent = this.transform;
+      GameObject weaponObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedSlideVerticalWeapon));
+      this._instantiatedWeapons.Add(weaponObject);
+      weaponObject.transform.parent = this.transform;
     }
     if (equippedSlideHorizontalWeapon != AbstractWeapon.EWeapon.E_NONE)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedSlideHorizontalWeapon));
-      this._instantiatedWeapons.Add(gameObject);
-      gameObject.transform.parent = this.transform;
+      GameObject weaponObject = UnityEngine.Object.Instantiate<GameObject>(this.WeaponToPrefab(equippedSlideHorizontalWeapon));
+      this._instantiatedWeapons.Add(weaponObject);
+      weaponObject.transform.parent = this.transform;
     }
     // The slots are published after the type check, so other code sees E_NONE for any slot that
     // was rejected.

@@ -86,7 +86,7 @@ public class Triangle : MonoBehaviour
 
 
 
-    private void InitWind()
+    private void InitWave()
     {
         _triangleAnimation = Instantiate(_triangleAnimationPrefab) as GameObject;
         _triangleAnimation.transform.parent = transform;
@@ -115,7 +115,7 @@ public class Triangle : MonoBehaviour
 
     void Start()
     {
-        InitWind();
+        InitWave();
         InGameScene.StartExitInGameSceneEvent += OnStartExitScene;
         _triangleRegisteredOnExitScene = true;
     }

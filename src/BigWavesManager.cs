@@ -32,10 +32,10 @@ public class BigWavesManager : MonoBehaviour
         MenuYeti.switchingStateEvent += MenuYetiSwitchingState;
 	}
 
-    private void MenuYetiSwitchingState(MenuYeti.EState previousState, MenuYeti.EState newState)
+    private void MenuYetiSwitchingState(MenuYeti.EState oldState, MenuYeti.EState newState)
     {
         // Leaving the game for the menu removes every banner still shown.
-        if(previousState == MenuYeti.EState.GOING_TO_MENU && newState == MenuYeti.EState.IN_MENU)
+        if(oldState == MenuYeti.EState.GOING_TO_MENU && newState == MenuYeti.EState.IN_MENU)
         {
             if( _currentLargeWaveDisplayed != null )
             {

@@ -67,7 +67,7 @@ public class Yeti : Hittable {
 		}
 	}
 
-	private void MenuYetiSwitchingState (MenuYeti.EState previousState, MenuYeti.EState newState)
+	private void MenuYetiSwitchingState (MenuYeti.EState oldState, MenuYeti.EState newState)
 	{
 		bool hasFinishedTutoWinFirst;
 		bool found = UserSettings.Instance.GetStoredValue (EEnvDict.E_SETTINGS, "hasFinishedTutoWinFirst", out hasFinishedTutoWinFirst);

@@ -100,46 +100,46 @@ public class CreditsMenu : MonoBehaviour
 
   private void CreateElement(string sType, string sValue)
   {
-    UILabel uiLabels = NGUITools.AddWidget<UILabel>(_creditsPanel.gameObject);
-    uiLabels.font = _font;
+    UILabel label = NGUITools.AddWidget<UILabel>(_creditsPanel.gameObject);
+    label.font = _font;
 
     // Unknown type strings still create a label but keep default color and scale, advancing _yPos
     // by that default scale.
     if (sType.Equals("Name"))
     {
-      uiLabels.color = _nameColor;
-      uiLabels.transform.localScale = new Vector3(_fontSizeName, _fontSizeName, 1);
+      label.color = _nameColor;
+      label.transform.localScale = new Vector3(_fontSizeName, _fontSizeName, 1);
     }
 
     if (sType.Equals("Title"))
     {
-      uiLabels.color = _titleColor;
-      uiLabels.transform.localScale = new Vector3(_fontSizeTitle, _fontSizeTitle, 1);
+      label.color = _titleColor;
+      label.transform.localScale = new Vector3(_fontSizeTitle, _fontSizeTitle, 1);
     }
 
     if (sType.Equals("SubTitle"))
     {
-      uiLabels.color = _subTitleColor;
-      uiLabels.transform.localScale = new Vector3(_fontSizeSubTitle, _fontSizeSubTitle, 1);
+      label.color = _subTitleColor;
+      label.transform.localScale = new Vector3(_fontSizeSubTitle, _fontSizeSubTitle, 1);
     }
 
     if (sType.Equals("LegalMention"))
     {
-      uiLabels.color = _legalMentionColor;
-      uiLabels.transform.localScale = new Vector3(_fontSizeLegalMention, _fontSizeLegalMention, 1);
+      label.color = _legalMentionColor;
+      label.transform.localScale = new Vector3(_fontSizeLegalMention, _fontSizeLegalMention, 1);
     }
     
 
-    uiLabels.text = sValue;
-    uiLabels.transform.localPosition = new Vector3(0, _yPos, -1);
-    uiLabels.effectColor = Color.black;
-    uiLabels.effectDistance = new Vector2(2, 2);
-    uiLabels.effectStyle = UILabel.Effect.Shadow;
+    label.text = sValue;
+    label.transform.localPosition = new Vector3(0, _yPos, -1);
+    label.effectColor = Color.black;
+    label.effectDistance = new Vector2(2, 2);
+    label.effectStyle = UILabel.Effect.Shadow;
     // Each label moves the next one down by its own scale, which equals its font size, so lines
     // never overlap.
-    _yPos = _yPos - uiLabels.transform.localScale.y;
+    _yPos = _yPos - label.transform.localScale.y;
 
-    _creditsPanel.AddWidget(uiLabels);
+    _creditsPanel.AddWidget(label);
   }
 
   private void LoadConfigXml()

@@ -105,10 +105,10 @@ public class MainMenuYetiScreen : MonoBehaviour {
         {
             _hasAlreadySeenMainScreen = true;
 
-			bool bSplashScreenActivated;
+			bool bSplashFirstStart;
             // Interstitials are enabled only once a stored false flag is read; on a first start,
             // when nothing is stored, the Google popup is queued instead.
-            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "SplashFirstStart", out bSplashScreenActivated) && !bSplashScreenActivated)
+            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "SplashFirstStart", out bSplashFirstStart) && !bSplashFirstStart)
             {
 				InterstitialManager.ActivateInterstitials = true;
             }
@@ -514,10 +514,9 @@ public class MainMenuYetiScreen : MonoBehaviour {
 		}
 		
         MenuYeti.Instance.GoToGame();
-        UISprite[] ssprite = _mainMenu.GetComponents<UISprite>();
-        foreach (UISprite sss in ssprite)
+        foreach (UISprite sprite in _mainMenu.GetComponents<UISprite>())
         {
-            sss.enabled = false;
+            sprite.enabled = false;
         }
         NavigationManager.SetActiveState(_mainMenu.transform, false);
     }
@@ -541,8 +540,8 @@ public class MainMenuYetiScreen : MonoBehaviour {
         int height = uiRoot.activeHeight;
         Vector3 arrivalPosition = new Vector3(0f, 0f, 0f);
         Vector3 initPosition = new Vector3(0f, 0f, 0f);
-        Vector3 _destinationOldPos = new Vector3(0f, 0f, 0f);
-        Vector3 _sourceOldPos = new Vector3(0f, 0f, 0f);
+        Vector3 mainMenuInitPosition = new Vector3(0f, 0f, 0f);
+        Vector3 mainMenuArrivalPosition = new Vector3(0f, 0f, 0f);
 
         // Takes the first camera found for the aspect; it must match the UI's width and height
         // ratio.
@@ -550,7 +549,7 @@ public class MainMenuYetiScreen : MonoBehaviour {
         float aspect = mainCamera.aspect;
 
         initPosition.Set(height * aspect, 0, 0);
-        _sourceOldPos.Set(-height * aspect, 0, 0);
+        mainMenuArrivalPosition.Set(-height * aspect, 0, 0);
 
         float localDuration = 0.5f;
         UITweener.Method methodTween = UITweener.Method.EaseOut;
@@ -560,25 +559,25 @@ public class MainMenuYetiScreen : MonoBehaviour {
 
         // to
 
-        UITweener aniWidgListTo = dest.gameObject.AddComponent<TweenPosition>();
-        aniWidgListTo.duration = localDuration;
-        (aniWidgListTo as TweenPosition).from = initPosition;
-        (aniWidgListTo as TweenPosition).to = arrivalPosition;
-        aniWidgListTo.eventReceiver = base.gameObject;
+        UITweener destTween = dest.gameObject.AddComponent<TweenPosition>();
+        destTween.duration = localDuration;
+        (destTween as TweenPosition).from = initPosition;
+        (destTween as TweenPosition).to = arrivalPosition;
+        destTween.eventReceiver = base.gameObject;
         // The main menu is hidden only when the incoming panel's tween finishes.
-        aniWidgListTo.callWhenFinished = "FinishTransition";
-        aniWidgListTo.Play(true);
-        aniWidgListTo.method = methodTween;
+        destTween.callWhenFinished = "FinishTransition";
+        destTween.Play(true);
+        destTween.method = methodTween;
 
         // from
 
-        UITweener aniWidgListFrom = _mainMenu.gameObject.AddComponent<TweenPosition>();
-        aniWidgListFrom.duration = localDuration;
-        (aniWidgListFrom as TweenPosition).from = _destinationOldPos;
-        (aniWidgListFrom as TweenPosition).to = _sourceOldPos;
-        aniWidgListFrom.Play(true);
+        UITweener mainMenuTween = _mainMenu.gameObject.AddComponent<TweenPosition>();
+        mainMenuTween.duration = localDuration;
+        (mainMenuTween as TweenPosition).from = mainMenuInitPosition;
+        (mainMenuTween as TweenPosition).to = mainMenuArrivalPosition;
+        mainMenuTween.Play(true);
 
-        aniWidgListFrom.method = methodTween;
+        mainMenuTween.method = methodTween;
     }
     
     void OnShop()

@@ -103,11 +103,11 @@ public class FacebookPanelYetiScreen : MonoBehaviour
 	#region Bonus
 	private void GiveBonusMoneyOnce(string page)
 	{
-		int temp;
+		int givenFlag;
 
 		// The flag key is the page id plus "Given"; once stored, that page never pays again, even
 		// after logout.
-		if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, page+"Given", out temp))
+		if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, page+"Given", out givenFlag))
 		{
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give (GivenBonusDollar);
 

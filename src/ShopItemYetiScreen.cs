@@ -57,8 +57,7 @@ public class ShopItemYetiScreen : MonoBehaviour
     {
         // True if at least one tagged entry would still be listed after the same filter
         // onSwitchMiddle applies.
-        List<ShopEntry> list = Shop.Instance.GetShopEntriesWithTag(_appear).ToList();
-        return list.Any(shopEntry => !ShouldBeRemoved(shopEntry));
+        return Shop.Instance.GetShopEntriesWithTag(_appear).ToList().Any(shopEntry => !ShouldBeRemoved(shopEntry));
     }
 
     private void Update()
@@ -112,19 +111,19 @@ public class ShopItemYetiScreen : MonoBehaviour
     {
         // An owned, non-consumable entry at upgrade "6" is always kept, so the maxed level still
         // shows.
-        bool isDependent = shopEntry.HasTag("Upgrade") && shopEntry.GetTagValue("Upgrade") == "6" && shopEntry.NonConsumableAndOwned;
-        if (isDependent) return false;
+        bool isOwnedMaxLevel = shopEntry.HasTag("Upgrade") && shopEntry.GetTagValue("Upgrade") == "6" && shopEntry.NonConsumableAndOwned;
+        if (isOwnedMaxLevel) return false;
 
         // Starts true so that an entry with no non-gameplay dependencies counts as unlocked; any
         // unsatisfied one clears it.
-        bool isLocked = true;
+        bool isUnlocked = true;
         foreach (var dep in shopEntry.Dependencies)
         {
             if (!dep.IsGameplayDependency)
-                isLocked = isLocked && dep.IsDependencySatisfied();
+                isUnlocked = isUnlocked && dep.IsDependencySatisfied();
         }
         // Kept only when not owned and every non-gameplay dependency is satisfied.
-        return shopEntry.NonConsumableAndOwned || !isLocked;
+        return shopEntry.NonConsumableAndOwned || !isUnlocked;
     }
 
     protected void DisplayAvailability(PromoItem promoItem, ShopEntry shopEntry)
@@ -134,7 +133,7 @@ public class ShopItemYetiScreen : MonoBehaviour
 
         // Here true means every gameplay dependency is satisfied; the offer link shows only when
         // this is false and the shop tutorial is finished.
-        bool isLocked = shopEntry.Dependencies.All(dependen => !dependen.IsGameplayDependency || dependen.IsDependencySatisfied());
+        bool isUnlocked = shopEntry.Dependencies.All(dep => !dep.IsGameplayDependency || dep.IsDependencySatisfied());
 
         foreach (Transform childForLock in promoItem.transform)
         {
@@ -144,7 +143,7 @@ public class ShopItemYetiScreen : MonoBehaviour
                 {
                     if (child.name == "LinkOffer")
                     {
-                        NGUITools.SetActive(child.gameObject, !isLocked && finishTutoShop);
+                        NGUITools.SetActive(child.gameObject, !isUnlocked && finishTutoShop);
                         foreach (Transform link in child.transform)
                         {
                             if (link.name == "Button_Offers")
@@ -155,16 +154,16 @@ public class ShopItemYetiScreen : MonoBehaviour
                     }
                     else if (child.name == "Label_Desc" && child.GetComponent<UILabelValbezo>() != null)
                     {
-						if ( !isLocked )
+						if ( !isUnlocked )
 						{
 							// Rewrites the description with a level number only when a gameplay
 							// dependency on "playerLevelIndex" sits inside an OrDependency.
-							OrDependency levelDependency = ((OrDependency) shopEntry.FindDependency(obj => obj.GetType().IsDerivedFromType<OrDependency>()));
+							OrDependency levelDependency = ((OrDependency) shopEntry.FindDependency(dep => dep.GetType().IsDerivedFromType<OrDependency>()));
 							
 							GameplayDependency levelSubDep = null;
 							if (levelDependency != null)
 							{
-								levelSubDep = ((GameplayDependency) levelDependency.SubDependencies.Find(obj => obj.GetType().IsDerivedFromType<GameplayDependency>() && ((GameplayDependency)obj).SaveKey == "playerLevelIndex"));
+								levelSubDep = ((GameplayDependency) levelDependency.SubDependencies.Find(subDep => subDep.GetType().IsDerivedFromType<GameplayDependency>() && ((GameplayDependency)subDep).SaveKey == "playerLevelIndex"));
 
 								if (levelSubDep != null)
 								{
@@ -183,7 +182,7 @@ public class ShopItemYetiScreen : MonoBehaviour
             }
             else if (childForLock.name == "Sprite_Lock" && childForLock.GetComponent<UISprite>() != null)
             {
-                childForLock.GetComponent<UISprite>().enabled = !isLocked;
+                childForLock.GetComponent<UISprite>().enabled = !isUnlocked;
             }
             else
             {
@@ -214,8 +213,7 @@ public class ShopItemYetiScreen : MonoBehaviour
 
     public void EnableAllTween(bool enable)
     {
-        EnablePromoItem[] tabTween = GetComponentsInChildren<EnablePromoItem>();
-        foreach (EnablePromoItem itemTween in tabTween)
+        foreach (EnablePromoItem itemTween in GetComponentsInChildren<EnablePromoItem>())
         {
             // When re-enabling, the selected item keeps its tween off so it stays open.
             if (!(enable && itemTween == _currentItem))
@@ -293,9 +291,9 @@ public class ShopItemYetiScreen : MonoBehaviour
 				// Six levels fill the bar: upgrade 4 gives (4 - 1) / 6 = 0.5. Level 0 gives a
 				// negative amount.
 				if ( !dependencyMaxLevel ) 
-					 ( ( UISprite ) childForLock.GetComponent<UIFilledSprite>() ).fillAmount = ( upgrade - 1 ) / 6.0f;
+					 childForLock.GetComponent<UIFilledSprite>().fillAmount = ( upgrade - 1 ) / 6.0f;
 				else
-				 ( ( UISprite ) childForLock.GetComponent<UIFilledSprite>() ).fillAmount =1.0f;
+				 childForLock.GetComponent<UIFilledSprite>().fillAmount =1.0f;
 			}
             else
             {

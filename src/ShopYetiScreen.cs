@@ -168,17 +168,17 @@ public class ShopYetiScreen : MonoBehaviour
     private void MovePanelShop(UIPanel dest)
     {
         UIRoot root = ((UIRoot)GameObject.FindObjectOfType(typeof( UIRoot ) ) );
-        float height = ( float ) root.activeHeight;
+        float height = root.activeHeight;
         Vector3 from = new Vector3(0, 0, 0);
         Vector3 to = new Vector3(0, 0, 0);
-        Vector3 tempFrom = new Vector3(0, 0, 0);
-        Vector3 tempTo = new Vector3(0, 0, 0 );
+        Vector3 shopFrom = new Vector3(0, 0, 0);
+        Vector3 shopTo = new Vector3(0, 0, 0 );
 
 
         // Width in UI units is height times the aspect ratio, e.g. 640 × 1.5 = 960.
-        float width = Camera.allCameras[0].aspect;
-        from.Set( height* width, 0, 0 );
-        tempTo.Set( -height*width, 0, 0 );
+        float aspect = Camera.allCameras[0].aspect;
+        from.Set( height* aspect, 0, 0 );
+        shopTo.Set( -height*aspect, 0, 0 );
         float duration = 0.500f;
         UITweener.Method method = UITweener.Method.EaseOut;
         // Set works on a copy of localPosition, so the destination's position does not change
@@ -194,12 +194,12 @@ public class ShopYetiScreen : MonoBehaviour
         tween.Play( true );
         tween.method = method;
 
-        UITweener temp = _shopPanel.gameObject.AddComponent<TweenPosition>();
-        temp.duration = duration;
-        ( ( TweenPosition ) temp ).from = tempFrom;
-        ( ( TweenPosition ) temp ).to = tempTo;
-        temp.Play( true );
-        temp.method = method;
+        UITweener shopTween = _shopPanel.gameObject.AddComponent<TweenPosition>();
+        shopTween.duration = duration;
+        ( ( TweenPosition ) shopTween ).from = shopFrom;
+        ( ( TweenPosition ) shopTween ).to = shopTo;
+        shopTween.Play( true );
+        shopTween.method = method;
     }
 
     /**
@@ -359,21 +359,21 @@ public class ShopYetiScreen : MonoBehaviour
 
     }
 
-    private void OnSwitchShop(int state)
+    private void OnSwitchShop(int nextPanel)
     {
         // Out-of-range indices from swipes past either end are ignored, as are the current tab and
         // any request while a switch is running.
-        if(_currentPanel != state && state > -1 && state < 4 && !NavigationManager.IsSwitching)
+        if(_currentPanel != nextPanel && nextPanel > -1 && nextPanel < 4 && !NavigationManager.IsSwitching)
         {
-            _spriteButton[state].enabled = true;
-            _buttonNameLabel[state].color = _colorEnableButtons[state];
-            buttons[state].enabled = false;
+            _spriteButton[nextPanel].enabled = true;
+            _buttonNameLabel[nextPanel].color = _colorEnableButtons[nextPanel];
+            buttons[nextPanel].enabled = false;
 
             _spriteButton[_currentPanel].enabled = false;
             _buttonNameLabel[_currentPanel].color = _colorDisableButtons;
             buttons[_currentPanel].enabled = true;
 
-            EnablePanels( state );
+            EnablePanels( nextPanel );
         }
     }
 

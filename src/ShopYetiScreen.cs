@@ -157,7 +157,7 @@ public class ShopYetiScreen : MonoBehaviour
         shop[_currentPanel].GetComponent<StaticClippingDuringTransitions>().Desactivate = false;
 
         // Resets all four tab highlights once the shop has left the screen.
-        for(int i = 0; i < 4; ++i)
+        for(int i = 0; i < shop.Length; ++i)
         {
             _spriteButton[i].enabled = false;
             _buttonNameLabel[i].color = _colorDisableButtons;
@@ -291,7 +291,7 @@ public class ShopYetiScreen : MonoBehaviour
         _buttonNameLabel[0].color = _colorEnableButtons[0];
         _spriteButton[0].enabled = true;
         // Index 0 is the powers tab, so only its highlight stays on and only its button stays off.
-        for(int i = 1; i < 4; ++i)
+        for(int i = 1; i < shop.Length; ++i)
         {
             _spriteButton[i].enabled = false;
             buttons[i].enabled = true;
@@ -363,7 +363,7 @@ public class ShopYetiScreen : MonoBehaviour
     {
         // Out-of-range indices from swipes past either end are ignored, as are the current tab and
         // any request while a switch is running.
-        if(_currentPanel != nextPanel && nextPanel > -1 && nextPanel < 4 && !NavigationManager.IsSwitching)
+        if(_currentPanel != nextPanel && nextPanel > -1 && nextPanel < shop.Length && !NavigationManager.IsSwitching)
         {
             _spriteButton[nextPanel].enabled = true;
             _buttonNameLabel[nextPanel].color = _colorEnableButtons[nextPanel];

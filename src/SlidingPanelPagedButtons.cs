@@ -91,13 +91,13 @@ public class SlidingPanelPagedButtons : MonoBehaviour
 	void Update()
 	{
 		// Find the current page position
-		float iDotNum = (-transform.localPosition.x + this._StartPos.x) / _uiGrid.cellWidth;
+		float fPageIndex = (-transform.localPosition.x + this._StartPos.x) / _uiGrid.cellWidth;
 
 		for( int i = 0; i < _buttonList.Count; i++)
 		{
 			// fActiveCoeff is 1 at dot i's page; the clamp turns it into a tent from 0 to 1 and
 			// back to 0.
-			float fActiveCoeff = iDotNum - i + 1;
+			float fActiveCoeff = fPageIndex - i + 1;
 			float fCoeff = Mathf.Clamp01( fActiveCoeff > 1.0f ? ( 2.0f - fActiveCoeff) : fActiveCoeff);
 
 			_buttonList[i].spriteName = _spriteName;
@@ -161,9 +161,9 @@ public class SlidingPanelPagedButtons : MonoBehaviour
 	public void Refresh()
 	{
 		// Kill all
-		foreach(UISprite scroll in _buttonList)
+		foreach(UISprite dot in _buttonList)
 		{
-			GameObject.Destroy(scroll.gameObject);
+			GameObject.Destroy(dot.gameObject);
 		}
 		_buttonList.Clear();
 

@@ -64,8 +64,8 @@ public class StaticClippingDuringTransitions : MonoBehaviour
         {
             // Shifts the clip opposite to the panel's offset, e.g. a move of 100 on x subtracts
             // 100 from the clip's x.
-            Vector3 temp = transform.localPosition - initial;
-            Panel.clipRange = initialClip - new Vector4( temp.x, temp.y, 0, 0 );
+            Vector3 offset = transform.localPosition - initial;
+            Panel.clipRange = initialClip - new Vector4( offset.x, offset.y, 0, 0 );
 
             var clipping = GetComponentsInChildren<UIPanelWithinSlidingPanelClippingController>();
             foreach(var clip in clipping)

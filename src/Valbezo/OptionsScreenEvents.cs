@@ -186,7 +186,7 @@ namespace Valbezo
                 UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", value);
             }
 
-            UpdateScreenControlsprite(value);
+            UpdateScreenControlLabel(value);
 
             read = UserSettings.Instance.GetStoredValue(EEnvDict.E_SETTINGS, "AndroidNotification", out _androidNotificationState);
             if (!read)
@@ -234,22 +234,22 @@ namespace Valbezo
                 if (value == "Left")
                 {
                     UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Right");
-                    UpdateScreenControlsprite("Right");
+                    UpdateScreenControlLabel("Right");
                 }
                 else
                 {
                     UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Left");
-                    UpdateScreenControlsprite("Left");
+                    UpdateScreenControlLabel("Left");
                 }
             }
             else
             {
                 UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS, "ScreenControl", "Left");
-                UpdateScreenControlsprite("Left");
+                UpdateScreenControlLabel("Left");
             }
         }
 
-        private void UpdateScreenControlsprite(string newvalue)
+        private void UpdateScreenControlLabel(string newvalue)
         {
             if (HUDOrientControlText != null)
             {

@@ -118,30 +118,30 @@ namespace Valbezo
                 {
                     Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(data.Amount);
 
-                    int value;
-                    int valueForCoins;
+                    int totalFreeTransactions;
+                    int totalFreeCoins;
 
-                    if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfFreeTransactions", out value))
+                    if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfFreeTransactions", out totalFreeTransactions))
                     {
-                        value = 0;
+                        totalFreeTransactions = 0;
                     }
-                    if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", out valueForCoins))
+                    if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", out totalFreeCoins))
                     {
-                        valueForCoins = 0;
+                        totalFreeCoins = 0;
                     }
 
-                    value++;
-                    valueForCoins += data.Amount;
+                    totalFreeTransactions++;
+                    totalFreeCoins += data.Amount;
 
-                    UserSettings.Instance.SetStoredValue(EEnvDict.Game, "totalNumberOfFreeTransactions", value);
-                    UserSettings.Instance.SetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", valueForCoins);
+                    UserSettings.Instance.SetStoredValue(EEnvDict.Game, "totalNumberOfFreeTransactions", totalFreeTransactions);
+                    UserSettings.Instance.SetStoredValue(EEnvDict.Game, "totalNumberOfCoinsEarnedInFreeTransactions", totalFreeCoins);
 
                     var infos = new Dictionary<string, string>();
                     infos.Add("CoinsEarned", data.Amount.ToString());
                     AnalitycsObserver.AddGameplayInfos(ref infos);
 
-                    infos.Add("TotalNumberOfFreeTransactions", value.ToString());
-                    infos.Add("TotalNumberOfCoinsEarnedInFreeTransactions", valueForCoins.ToString());
+                    infos.Add("TotalNumberOfFreeTransactions", totalFreeTransactions.ToString());
+                    infos.Add("TotalNumberOfCoinsEarnedInFreeTransactions", totalFreeCoins.ToString());
 
                     Analytics.instance.LogEvent("iapFreeCoinOfferPurchase", infos);
 

@@ -50,19 +50,19 @@ public class DebugConsoleUtils : MonoBehaviour {
 		string newLang = args[0].ToString();
 
 		if (newLang == "eng") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)10, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eEN, true);
 		} else if (newLang == "fre") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)14, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eFR, true);
 		} else if (newLang == "ita") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)21, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eIT, true);
 		} else if (newLang == "ger") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)15, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eDE, true);
 		} else if (newLang == "spa") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)34, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eES, true);
 		} else if (newLang == "bre") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)28, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eBR, true);
 		} else if (newLang == "rus") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)30, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eRU, true);
 		}
 	}
 

@@ -140,13 +140,13 @@ public class DebugConsoleUtils : MonoBehaviour {
 	}
 
 	public void RemoveUIPanel(params object[] args) {
-		string levelName = args[0].ToString();
+		string panelName = args[0].ToString();
 		// Only disables the UIPanel component whose name matches exactly; the GameObject stays
 		// active.
-		UnityEngine.Object[] fullArray = FindObjectsOfType(typeof(UIPanel));
-		foreach(UIPanel item in fullArray) {
-			if(item.name == levelName) {
-				item.enabled = false;
+		UnityEngine.Object[] panels = FindObjectsOfType(typeof(UIPanel));
+		foreach(UIPanel panel in panels) {
+			if(panel.name == panelName) {
+				panel.enabled = false;
 			}
 		}
 	}
@@ -253,11 +253,11 @@ public class DebugConsoleUtils : MonoBehaviour {
 		{
 			// The first call hides the first renderer whose name contains "Mountain" and returns.
 			// When none is active, the object stored last time, if any, is shown again.
-			UnityEngine.Object[] fullArray = FindObjectsOfType(typeof(MeshRenderer));
-			foreach(MeshRenderer item in fullArray) {
-				if(item.name.Contains("Mountain")) {
-					_Montain = item.gameObject;
-					item.gameObject.SetActive(false);
+			UnityEngine.Object[] meshRenderers = FindObjectsOfType(typeof(MeshRenderer));
+			foreach(MeshRenderer meshRenderer in meshRenderers) {
+				if(meshRenderer.name.Contains("Mountain")) {
+					_Montain = meshRenderer.gameObject;
+					meshRenderer.gameObject.SetActive(false);
 					return;
 				}
 			}

@@ -26,8 +26,8 @@ public class DebugConsoleCheats : MonoBehaviour
     public void Achievement(object[] args)
     {
         String stat = args[0] as String;
-        long? val = args[1] as long?;
-        ValbezoDebug.Log("Achievement: " + stat + " " + val);
+        long? value = args[1] as long?;
+        ValbezoDebug.Log("Achievement: " + stat + " " + value);
     }
 
     public void GoToLevel(object[] args)
@@ -86,10 +86,10 @@ public class DebugConsoleCheats : MonoBehaviour
         GameItem goldItem = shop.GetGameItem(moneyName);
         // The amount must arrive as a long; the cast to int overflows silently above int range.
         long? moneyNbr =  (args[0]) as long?;
-        int gfj =(int) moneyNbr.Value;
+        int amount =(int) moneyNbr.Value;
         
         
-        bool result = goldItem.Give(gfj);
+        bool result = goldItem.Give(amount);
         ValbezoDebug.Log("Shop.FreeMoney() returned: " + result + " for "+moneyNbr.Value);
     }
 

@@ -57,15 +57,15 @@ public class InGameYetiScreen : MonoBehaviour
 		Valbezo.Shop.Instance.GetGameItem("Triangle").OwnedCountHasChanged += TriangleOwnedCountHasChanged;
 	}
 	
-	void TriangleOwnedCountHasChanged (Valbezo.GameItem arg1, int arg2, int arg3)
+	void TriangleOwnedCountHasChanged (Valbezo.GameItem item, int oldCount, int newCount)
 	{
 		// The third argument is the new owned count.
-		DisplayNbPower(_triangleLabel, arg3);
+		DisplayNbPower(_triangleLabel, newCount);
 	}
 	
-	void SneezeOwnedCountHasChanged (Valbezo.GameItem arg1, int arg2, int arg3)
+	void SneezeOwnedCountHasChanged (Valbezo.GameItem item, int oldCount, int newCount)
 	{
-		DisplayNbPower(_sneezeLabel, arg3);
+		DisplayNbPower(_sneezeLabel, newCount);
 	}
 	
 	public void EnableArrowSprite(bool state)
@@ -110,8 +110,8 @@ public class InGameYetiScreen : MonoBehaviour
 		int nb = 0;
 		foreach (CratePattern.ERewardType type in System.Enum.GetValues(typeof(CratePattern.ERewardType)))
 		{
-			int tmp = 0;
-			if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, type.ToString() + "earned", out tmp))
+			int earnedFlag = 0;
+			if (Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_ENV_USER_PREFERENCES, type.ToString() + "earned", out earnedFlag))
 			{
 				++nb;
 			}
@@ -198,7 +198,7 @@ public class InGameYetiScreen : MonoBehaviour
 		FinishDismiss();
 	}
 	
-	void ChangeNbPoints(int pointsEarned, int _currentMultiplicator, Hittable deadHittable)
+	void ChangeNbPoints(int pointsEarned, int currentMultiplicator, Hittable deadHittable)
 	{
 		_pointsLabel.text = ScoreManager.Instance.NbPoints.ToString();
 	}

@@ -149,7 +149,7 @@ public class TutoYetiBoth : MonoBehaviour
         Shop.Instance.GetGameItem("StalactiteLevel1").OwnedCountHasChanged += StalactiteHasBeenOwned;
     }
 
-    private void StalactiteHasBeenOwned(GameItem shop, int a, int b)
+    private void StalactiteHasBeenOwned(GameItem item, int oldCount, int newCount)
     {
         _registeredOnStalactite = false;
         Shop.Instance.GetGameItem("StalactiteLevel1").OwnedCountHasChanged -= StalactiteHasBeenOwned;

@@ -249,7 +249,7 @@ public class TutoYetiMontain2 : TutoManager {
     /// Any change of the triangle owned count counts as the super power being used; both triangle
     /// flags are closed together so the go-to hint cannot return.
     /// </summary>
-    private void TriangleHasBeenPlayed(GameItem shop, int a, int b) {
+    private void TriangleHasBeenPlayed(GameItem item, int oldCount, int newCount) {
         
         _registeredTriangleBuy = false;
         Shop.Instance.GetGameItem("Triangle").OwnedCountHasChanged -=

@@ -442,18 +442,18 @@ public class TutoYetiMontain2 : TutoManager {
     /// the finished-flag check then normally blocks it.
     /// </summary>
     private void ANewCharacterHasAppeared(Character.ECharacterType eCharacterType) {
-        string number = String.Empty;
+        string analyticsStep = String.Empty;
         if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_FAST_CLIMBER) {
             _tutoName = "FastClimber";
-            number = "12_YellowClimbers";
+            analyticsStep = "12_YellowClimbers";
         }
         if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_GUNNER) {
             _tutoName = "Gunner";
-            number = "13_RedClimbers";
+            analyticsStep = "13_RedClimbers";
         }
         if (eCharacterType == Character.ECharacterType.E_CHAR_TYPE_TELEPORTER) {
             _tutoName = "Teleporter";
-            number = "14_BlueClimbers";
+            analyticsStep = "14_BlueClimbers";
         }
 
         // FinishTuto runs now, before the delayed popup, so the hint is marked seen even if the
@@ -466,7 +466,7 @@ public class TutoYetiMontain2 : TutoManager {
             AnalitycsObserver.AddGameplayInfos(ref dic);
 
             //Send to analytics progression tutorial
-            Analytics.instance.LogEvent("progressTutorialFinished" + number, dic);
+            Analytics.instance.LogEvent("progressTutorialFinished" + analyticsStep, dic);
         }
     }
 

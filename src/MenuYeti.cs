@@ -329,7 +329,7 @@ public class MenuYeti : MonoBehaviour
             yeti.Heal(yeti.hitPointProperties.maxHitPoint);
 
         // select a level as current level
-        int missionSetIndex = (int)MissionsManager.CurrentMissionSetIndex;
+        int missionSetIndex = MissionsManager.CurrentMissionSetIndex;
         // An index past the end is logged, then ignored. Selection falls through to the normal
         // rules below.
         if (_forcedDebugLevelIndex >= 0 && _forcedDebugLevelIndex >= _forcedDebugLevelPrefabs.Count)
@@ -411,15 +411,15 @@ public class MenuYeti : MonoBehaviour
         }
     }
 
-    private void ZoomedCharacterDied(Hittable obj)
+    private void ZoomedCharacterDied(Hittable climber)
     {
-        obj.onHittableDiedEvent -= ZoomedCharacterDied;
+        climber.onHittableDiedEvent -= ZoomedCharacterDied;
         _waitingUnZooming = true;
         _zoomWaitingTimer = 0.0f;
         _zoomedClimber = null;
         // The death position is kept so the unzoom can ease back from where the climber died after
         // the reference is cleared.
-        _lastClimberPosition = obj.transform.position;
+        _lastClimberPosition = climber.transform.position;
     }
 
     void ProcessZoom()

@@ -90,8 +90,7 @@ public class StaticGameData
 	private static Dictionary<string, MapInfo> InitMapInfoByMapName(MapInfo[] tMapInfos)
 	{
 		Dictionary<string, MapInfo> dictionary = new Dictionary<string, MapInfo>();
-		MapInfo[] array = tMapInfos;
-		foreach (MapInfo mapInfo in array)
+		foreach (MapInfo mapInfo in tMapInfos)
 		{
 			dictionary.Add(mapInfo.mapName, mapInfo);
 		}

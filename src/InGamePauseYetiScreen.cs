@@ -394,7 +394,7 @@ public class InGamePauseYetiScreen : MonoBehaviour, IMissionsView {
 
         // Collapses each row vertically to 1% height; the content is swapped only once every row
         // has finished.
-        for (int labelIndex = 0; labelIndex < 3; labelIndex++)
+        for (int labelIndex = 0; labelIndex < _missionsItem.Length; labelIndex++)
         {
             TweenScale tween = GetOrAddComponent<TweenScale>(_missionsItem[labelIndex]);
             tween.Reset();
@@ -423,7 +423,7 @@ public class InGamePauseYetiScreen : MonoBehaviour, IMissionsView {
         _displayPrices = false;
         RefreshMissions(newMissionsInfo, progress);
 
-        for (int labelIndex = 0; labelIndex < 3; labelIndex++)
+        for (int labelIndex = 0; labelIndex < _missionsItem.Length; labelIndex++)
         {
             TweenScale tween = GetOrAddComponent<TweenScale>(_missionsItem[labelIndex]);
             tween.Reset();

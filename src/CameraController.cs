@@ -497,6 +497,6 @@ public class CameraController : MonoBehaviour, IShackableCameraController
         transform.localPosition += vFxsDisplacement;
 
         // Finished effects are removed only after their last offset has been applied.
-        _activeCameraFxs.RemoveAll(obj => obj.IsFinished);
+        _activeCameraFxs.RemoveAll(fx => fx.IsFinished);
     }
 }

@@ -93,7 +93,7 @@ public abstract class TutoManager : MonoBehaviour
             float dt = Time.deltaTime;
             // RemoveAll drops each action as soon as it fires, so every Wait callback runs exactly
             // once.
-            _waitingActions.RemoveAll(delegate(WaitingAction obj) { return obj.Update(dt); });
+            _waitingActions.RemoveAll(delegate(WaitingAction waitingAction) { return waitingAction.Update(dt); });
         }
         this.ExtraUpdate();
     }

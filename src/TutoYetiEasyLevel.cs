@@ -269,9 +269,9 @@ public class TutoYetiEasyLevel : TutoManager
 
     private void KilledAllActiveEnnemies()
     {
-        foreach (GameObject gameObject in WaveManager.Instance.ActiveEnnemies)
+        foreach (GameObject enemy in WaveManager.Instance.ActiveEnnemies)
         {
-            gameObject.GetComponent<Character>().controller.SetNextController<CharacterControllerYetiDeath>();
+            enemy.GetComponent<Character>().controller.SetNextController<CharacterControllerYetiDeath>();
         }
         Wait(_timeBeforePopupWinFirst, ReallyDisplayPopupWin);
     }

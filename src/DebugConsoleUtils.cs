@@ -50,19 +50,19 @@ public class DebugConsoleUtils : MonoBehaviour {
 		string newLang = args[0].ToString();
 
 		if (newLang == "eng") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)10, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eEN, true);
 		} else if (newLang == "fre") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)14, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eFR, true);
 		} else if (newLang == "ita") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)21, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eIT, true);
 		} else if (newLang == "ger") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)15, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eDE, true);
 		} else if (newLang == "spa") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)34, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eES, true);
 		} else if (newLang == "bre") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)28, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eBR, true);
 		} else if (newLang == "rus") {
-			ValbezoLocManager.ForceCurrentLanguage((ValbezoLocManager.AvailableLanguages)30, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.eRU, true);
 		}
 	}
 
@@ -140,13 +140,13 @@ public class DebugConsoleUtils : MonoBehaviour {
 	}
 
 	public void RemoveUIPanel(params object[] args) {
-		string levelName = args[0].ToString();
+		string panelName = args[0].ToString();
 		// Only disables the UIPanel component whose name matches exactly; the GameObject stays
 		// active.
-		UnityEngine.Object[] fullArray = FindObjectsOfType(typeof(UIPanel));
-		foreach(UIPanel item in fullArray) {
-			if(item.name == levelName) {
-				item.enabled = false;
+		UnityEngine.Object[] panels = FindObjectsOfType(typeof(UIPanel));
+		foreach(UIPanel panel in panels) {
+			if(panel.name == panelName) {
+				panel.enabled = false;
 			}
 		}
 	}
@@ -253,11 +253,11 @@ public class DebugConsoleUtils : MonoBehaviour {
 		{
 			// The first call hides the first renderer whose name contains "Mountain" and returns.
 			// When none is active, the object stored last time, if any, is shown again.
-			UnityEngine.Object[] fullArray = FindObjectsOfType(typeof(MeshRenderer));
-			foreach(MeshRenderer item in fullArray) {
-				if(item.name.Contains("Mountain")) {
-					_Montain = item.gameObject;
-					item.gameObject.SetActive(false);
+			UnityEngine.Object[] meshRenderers = FindObjectsOfType(typeof(MeshRenderer));
+			foreach(MeshRenderer meshRenderer in meshRenderers) {
+				if(meshRenderer.name.Contains("Mountain")) {
+					_Montain = meshRenderer.gameObject;
+					meshRenderer.gameObject.SetActive(false);
 					return;
 				}
 			}

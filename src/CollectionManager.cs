@@ -203,8 +203,8 @@ public class CollectionManager : MonoBehaviour {
 
     public static bool HasCompletedAllCollections {
         get {
-            return Array.TrueForAll(Collections, (CollectionInfo obj) => {
-                return obj.IsFinished;
+            return Array.TrueForAll(Collections, (CollectionInfo collection) => {
+                return collection.IsFinished;
             });
         }
     }
@@ -220,7 +220,7 @@ public class CollectionManager : MonoBehaviour {
         _instance = this;
     }
 
-    void RewardHasBeenEarned(Crate arg1, CratePattern.ERewardType eRewardType, int arg3) {
+    void RewardHasBeenEarned(Crate sender, CratePattern.ERewardType eRewardType, int rewardAmount) {
         if (eRewardType == CratePattern.ERewardType.REWARD_TYPE_COLLECTIBLE) {
             // The flag records where the current item came from, and it must be set before
             // GiveOneCollectionItem reads it.
@@ -235,32 +235,32 @@ public class CollectionManager : MonoBehaviour {
     }
 
     void CheckAchievement8() {
-        int nCollectionsBought = 0;
-        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", out nCollectionsBought);
-        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", nCollectionsBought + 1);
+        int nCollectionsEarned = 0;
+        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", out nCollectionsEarned);
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_LOCAL, "CollectionsEarned", nCollectionsEarned + 1);
         // The stored counter is incremented on every item given. A missing key counts from 0.
-        if (nCollectionsBought + 1 >= StaticGameData.achievement08boxer) {
+        if (nCollectionsEarned + 1 >= StaticGameData.achievement08boxer) {
             Valbezo.UserGameCenterYeti.Instance.UnlockAchievements(Valbezo.EAchievementsYeti.E_ACHIEVEMENT_08);
         }
     }
 
     void CheckAchievement6() {
-        int nNumOfCollectionsDone = 0;
+        int nNumOfCollectionsStarted = 0;
         foreach (CollectionInfo collection in Collections) {
             if (collection.CurrentNumber >= 1) {
-                nNumOfCollectionsDone++;
+                nNumOfCollectionsStarted++;
             }
         }
         // Unlocked once every collection holds at least one item.
-        if (nNumOfCollectionsDone == Collections.Length) {
+        if (nNumOfCollectionsStarted == Collections.Length) {
             Valbezo.UserGameCenterYeti.Instance.UnlockAchievements(Valbezo.EAchievementsYeti.E_ACHIEVEMENT_06);
         }
     }
 
     private CollectionInfo GiveOneCollectionItem() {
         float totalProba = 0;
-        foreach (CollectionInfo item in Collections) {
-            totalProba += item.IsFinished ? 0 : item.Probability;
+        foreach (CollectionInfo collection in Collections) {
+            totalProba += collection.IsFinished ? 0 : collection.Probability;
         }
         if (totalProba <= 0) {
             ValbezoDebug.LogError("[CollectionManager] Attempting to give a collection item but all the collections are completed.");
@@ -308,10 +308,10 @@ public class CollectionManager : MonoBehaviour {
         return Collections[itemIndex];
     }
 
-    public CollectionInfo GetCollectionInfoByName(string collection) {
+    public CollectionInfo GetCollectionInfoByName(string collectionName) {
         // An unknown name gives FindIndex -1, and indexing with it throws
         // IndexOutOfRangeException.
-        return Collections[Array.FindIndex(Collections, (CollectionInfo collec) => collec.Name.Equals(collection))];
+        return Collections[Array.FindIndex(Collections, (CollectionInfo collec) => collec.Name.Equals(collectionName))];
     }
 
     private bool _isCrate = false;

@@ -107,13 +107,13 @@ public class DailyGiftManager
 			long lastDate = 0;
 			if (long.TryParse(storedDateInString, out lastDate))
 			{	
-				DateTime lastDateCame = DateTime.Now;
-				DateTime todayDate = DateTime.FromBinary(lastDate);
+				DateTime todayDate = DateTime.Now;
+				DateTime lastDateCame = DateTime.FromBinary(lastDate);
 
 				// The first argument is the stored visit time and the second is now. The
 				// consecutive check must run after this one because it reads _sameDay.
-				IsSameDay(todayDate, lastDateCame);
-				IsConsecutiveDay(todayDate, lastDateCame);
+				IsSameDay(lastDateCame, todayDate);
+				IsConsecutiveDay(lastDateCame, todayDate);
 			}
 		}
 

@@ -11,7 +11,7 @@ public class Lottery : MonoBehaviour {
 
     public ItemWinnable ReceiveLottery()
     {
-		float temp = 0.0f;
+		float totalProbability = 0.0f;
 		
 		foreach(ItemWinnable item in _lotteryItems)
 		{
@@ -19,25 +19,25 @@ public class Lottery : MonoBehaviour {
 			// no weight.
 			if(item.Type != ItemWinnable.ItemWinnableType.E_COLLECTION || !CollectionManager.HasCompletedAllCollections)
 			{
-				temp += item.Probability;
+				totalProbability += item.Probability;
 			}
 		}
 		
 		// An empty array also reaches this check, with a total of zero.
-		if( temp <= 0.0f )
+		if( totalProbability <= 0.0f )
 		{
 			// only unavailable collection items in the lottery!
 			ValbezoDebug.LogError("[Lottery] Attempting to give collections item but all the collections are completed.");
 			return null;
 		}
 		
-		float random = Random.Range(0.0f, temp);
+		float random = Random.Range(0.0f, totalProbability);
 		int index = -1;
 		float accu = 0;
 		// Walks the cumulative weights until they pass the roll, e.g. weights 1, 3 and a roll of
 		// 2.5 stop on the second item. Excluded items add nothing, so the roll never lands on
 		// them. The roll may equal the total, so the walk also stops once the total is reached.
-		while(accu <= random && accu < temp)
+		while(accu <= random && accu < totalProbability)
 		{
 			++index;
 			if(_lotteryItems[index].Type != ItemWinnable.ItemWinnableType.E_COLLECTION || !CollectionManager.HasCompletedAllCollections)

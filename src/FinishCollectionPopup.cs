@@ -32,13 +32,13 @@ public class FinishCollectionPopup : AbstractValbezoPopup
 			return;
 		}
 		
-		CollectionItem currentCoPromoItem = null;
+		CollectionItem collectionItem = null;
 		// A fresh item is added on each show; ExitPopup destroys all of them.
-		currentCoPromoItem = NGUITools.AddChild(this.gameObject, _collectionItemItemPrefab.gameObject).GetComponent<CollectionItem>();
-		currentCoPromoItem.transform.localPosition = new Vector3(0,0,0);
-		currentCoPromoItem.transform.localScale = Vector3.one;
-		currentCoPromoItem.Init(collectionName);
-		currentCoPromoItem.PlayRewardAnimation();
+		collectionItem = NGUITools.AddChild(this.gameObject, _collectionItemItemPrefab.gameObject).GetComponent<CollectionItem>();
+		collectionItem.transform.localPosition = new Vector3(0,0,0);
+		collectionItem.transform.localScale = Vector3.one;
+		collectionItem.Init(collectionName);
+		collectionItem.PlayRewardAnimation();
 	}
 	
 	private void OnBuySuperPower(ShopEntry item, int oldCount, int newCount)

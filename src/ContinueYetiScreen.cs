@@ -17,7 +17,7 @@ public class ContinueYetiScreen : MonoBehaviour
 	
 	[SerializeField]
 	private UIFilledSprite _filledSprite;
-	private GameItem shop;
+	private GameItem _continueItem;
 	
 	private bool _continueHasBeenUsed = false;
 	private bool _hasSurrended = false;
@@ -34,7 +34,7 @@ public class ContinueYetiScreen : MonoBehaviour
 		WaveManager.RescueTeamHasFinishedEvent += TimerContinueHasFinishedEvent;
 		WaveManager.Instance.LaunchTimerContinue();
 		
-		shop = Shop.Instance.GetGameItem("Continue");
+		_continueItem = Shop.Instance.GetGameItem("Continue");
 		CountContinues();
 		
 		_filledSprite.fillAmount = 0.0f;
@@ -96,7 +96,7 @@ public class ContinueYetiScreen : MonoBehaviour
 			if(labels[i].name.Equals("Label_NbContinues"))
 			{
 				UILabel label = labels[i];
-				label.text = ValbezoLocManager.GetLocalisation("ContinueMenu_TotalOwned").Replace("@Number@", shop.OwnedCount.ToString());
+				label.text = ValbezoLocManager.GetLocalisation("ContinueMenu_TotalOwned").Replace("@Number@", _continueItem.OwnedCount.ToString());
 			}
 			else
 			if(labels[i].name.Equals("Label_NbContinuesNeed"))
@@ -119,7 +119,7 @@ public class ContinueYetiScreen : MonoBehaviour
 		// If enough are owned, they are spent here. Otherwise the timer stops and the buy popup
 		// takes over, with args in the order it reads: needed as a string, in-game panel, result
 		// screen.
-		if(shop.OwnedCount >= _nbContinueNeeded)
+		if(_continueItem.OwnedCount >= _nbContinueNeeded)
 		{
 			Continue();
 		}
@@ -134,7 +134,7 @@ public class ContinueYetiScreen : MonoBehaviour
 	private void Continue()
 	{
 		_continueHasBeenUsed = true;
-		shop.SetOwnedCount(shop.OwnedCount - _nbContinueNeeded);
+		_continueItem.SetOwnedCount(_continueItem.OwnedCount - _nbContinueNeeded);
 		
 		WaveManager.Instance.Continue();
 		

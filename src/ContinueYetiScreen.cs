@@ -95,8 +95,7 @@ public class ContinueYetiScreen : MonoBehaviour
 		{
 			if(labels[i].name.Equals("Label_NbContinues"))
 			{
-				UILabel label = labels[i];
-				label.text = ValbezoLocManager.GetLocalisation("ContinueMenu_TotalOwned").Replace("@Number@", _continueItem.OwnedCount.ToString());
+				labels[i].text = ValbezoLocManager.GetLocalisation("ContinueMenu_TotalOwned").Replace("@Number@", _continueItem.OwnedCount.ToString());
 			}
 			else
 			if(labels[i].name.Equals("Label_NbContinuesNeed"))
@@ -104,8 +103,7 @@ public class ContinueYetiScreen : MonoBehaviour
 				// The needed count is refreshed only when this label exists; otherwise the earlier
 				// value stays.
 				_nbContinueNeeded = WaveManager.Instance.NbContinueshasNeeded;
-				UILabel label = labels[i];
-				label.text = ValbezoLocManager.GetLocalisation("ContinueMenu_NeededToContinue").Replace("@Number@", _nbContinueNeeded.ToString());
+				labels[i].text = ValbezoLocManager.GetLocalisation("ContinueMenu_NeededToContinue").Replace("@Number@", _nbContinueNeeded.ToString());
 			}
 			else
 			{

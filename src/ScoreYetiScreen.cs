@@ -72,8 +72,8 @@ public class ScoreYetiScreen : MonoBehaviour
     [SerializeField]
     private AudioClip _scoreSoundFinish;
 
-    private bool _hasSubsribed;
-    private bool _hasSubsribed2;
+    private bool _hasSubscribedFinishCollection;
+    private bool _hasSubscribedCountingScore;
     private bool _hasSubsribedlevelup;
     private bool _hasSubscribed;
     private bool _tutoShopOn;
@@ -374,19 +374,19 @@ public class ScoreYetiScreen : MonoBehaviour
             // Collection popups wait until every queued popup, including the missions one, has
             // closed.
             NotificationsManager.AllPopupAreFinished += DisplayFinishCollection;
-            _hasSubsribed = true;
+            _hasSubscribedFinishCollection = true;
         }
 
         // With no missions popup the chain goes on at once.
-        if (_hasSubsribed == false)
+        if (_hasSubscribedFinishCollection == false)
             DisplayFinishCollection();
     }
 
     private void DisplayFinishCollection()
     {
-        if (_hasSubsribed == true)
+        if (_hasSubscribedFinishCollection == true)
         {
-            _hasSubsribed = false;
+            _hasSubscribedFinishCollection = false;
             NotificationsManager.AllPopupAreFinished -= DisplayFinishCollection;
         }
 
@@ -398,7 +398,7 @@ public class ScoreYetiScreen : MonoBehaviour
         if (CollectionManager.Instance.CollectionFinishedDuringGame.Count > 0)
         {
             NotificationsManager.AllPopupAreFinished += StartCountingScore;
-            _hasSubsribed2 = true;
+            _hasSubscribedCountingScore = true;
         }
 
         // With no finished collections the count starts at once; otherwise it waits for the popups
@@ -454,9 +454,9 @@ public class ScoreYetiScreen : MonoBehaviour
 
     private void StartCountingScore()
     {
-        if (_hasSubsribed2 == true)
+        if (_hasSubscribedCountingScore == true)
         {
-            _hasSubsribed2 = false;
+            _hasSubscribedCountingScore = false;
             NotificationsManager.AllPopupAreFinished -= StartCountingScore;
         }
 

@@ -323,17 +323,17 @@ public class ScoreYetiScreen : MonoBehaviour
         // set the start and end position
         Vector3 startPos = new Vector3(0, 0, 0);
         Vector3 finishPos = new Vector3(0, 0, 0);
-        Vector3 startTutoPos = new Vector3(0, 0, 0);
-        Vector3 finishTutoPos = new Vector3(0, 0, 0);
+        Vector3 startScorePos = new Vector3(0, 0, 0);
+        Vector3 finishScorePos = new Vector3(0, 0, 0);
 
         // Width is estimated from the UIRoot height times the first camera's aspect. Example: 640
         // × 1.5 gives 960 units.
         float aspectRatio = Camera.allCameras[0].aspect;
 
         startPos.Set(screenHeight * aspectRatio, 0, 0);
-        finishTutoPos.Set(-screenHeight * aspectRatio, 0, 0);
+        finishScorePos.Set(-screenHeight * aspectRatio, 0, 0);
 
-        float scale = 0.5f;
+        float duration = 0.5f;
 
         UITweener.Method method = UITweener.Method.EaseOut;
 
@@ -341,7 +341,7 @@ public class ScoreYetiScreen : MonoBehaviour
         dest.transform.localPosition.Set(0, -screenHeight, 0);
 
         UITweener t = dest.gameObject.AddComponent<TweenPosition>();
-        t.duration = scale;
+        t.duration = duration;
         (t as TweenPosition).from = startPos;
         (t as TweenPosition).to = finishPos;
         // NGUI calls FinishTransition by name on this GameObject when the tween ends.
@@ -353,12 +353,12 @@ public class ScoreYetiScreen : MonoBehaviour
 
         // The score panel slides out to the left while the target panel slides in from the right,
         // both over the same duration.
-        UITweener tutoT = _displayScore.gameObject.AddComponent<TweenPosition>();
-        tutoT.duration = scale;
-        (tutoT as TweenPosition).from = startTutoPos;
-        (tutoT as TweenPosition).to = finishTutoPos;
-        tutoT.Play(true);
-        tutoT.method = method;
+        UITweener scoreTween = _displayScore.gameObject.AddComponent<TweenPosition>();
+        scoreTween.duration = duration;
+        (scoreTween as TweenPosition).from = startScorePos;
+        (scoreTween as TweenPosition).to = finishScorePos;
+        scoreTween.Play(true);
+        scoreTween.method = method;
     }
 
     private void FinishTransition()

@@ -508,15 +508,15 @@ public class ScoreYetiScreen : MonoBehaviour
         }
         else
         {
-            TextCounter counterB = _deathLabel.GetComponent<TextCounter>();
-            counterB.EndTextCounting += StartCountingTimeSpent;
+            TextCounter counter = _deathLabel.GetComponent<TextCounter>();
+            counter.EndTextCounting += StartCountingTimeSpent;
 
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
             float numberToDisplay = ScoreManager.Instance.NbKilledThisMission;
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);
-            counterB.StartCounting(0, ScoreManager.Instance.NbKilledThisMission, incrementInvertSpeed, nbDigitsMax);
+            counter.StartCounting(0, ScoreManager.Instance.NbKilledThisMission, incrementInvertSpeed, nbDigitsMax);
 
             _registeredOnCountingDeath = true;
         }
@@ -579,21 +579,21 @@ public class ScoreYetiScreen : MonoBehaviour
         }
         else
         {
-            TextCounter counterA = _goldLabel.GetComponent<TextCounter>();
-            TextCounter counterB = _goldTotalLabel.GetComponent<TextCounter>();
+            TextCounter goldCounter = _goldLabel.GetComponent<TextCounter>();
+            TextCounter goldTotalCounter = _goldTotalLabel.GetComponent<TextCounter>();
             // Only the total counter drives the next step; both counters share the same duration
             // and finish together.
-            counterB.EndTextCounting += StartCountingXp;
+            goldTotalCounter.EndTextCounting += StartCountingXp;
 
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
             float numberToDisplay = ScoreManager.Instance.NbDollarsEarnedThisMission;
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);
-            counterA.StartCounting(0, ScoreManager.Instance.NbDollarsEarnedThisMission, incrementInvertSpeed, nbDigitsMax);
+            goldCounter.StartCounting(0, ScoreManager.Instance.NbDollarsEarnedThisMission, incrementInvertSpeed, nbDigitsMax);
             // The total counts up from its value before this mission's gold, which assumes
             // CurrentMoney already includes NbDollarsEarnedThisMission.
-            counterB.StartCounting(Valbezo.Shop.Instance.CurrentMoney - ScoreManager.Instance.NbDollarsEarnedThisMission, Valbezo.Shop.Instance.CurrentMoney, incrementInvertSpeed, nbDigitsMax);
+            goldTotalCounter.StartCounting(Valbezo.Shop.Instance.CurrentMoney - ScoreManager.Instance.NbDollarsEarnedThisMission, Valbezo.Shop.Instance.CurrentMoney, incrementInvertSpeed, nbDigitsMax);
             _registeredOnCountingGold = true;
         }
     }

@@ -742,13 +742,13 @@ public class ScoreYetiScreen : MonoBehaviour
         return string.Empty;
     }
 
-    private bool HasShownOneRateThisApp(string name, int nb, bool displayPopup)
+    private bool HasShownOneRateThisApp(string name, int scoreThreshold, bool displayPopup)
     {
         bool hasShown = false;
         bool hasAccepted = false;
         // A tier applies when rating is enabled, neither this tier's flag nor an acceptance flag
         // has ever been stored, and the score is strictly above the threshold.
-        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > nb)
+        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > scoreThreshold)
         {
             if (displayPopup)
             {

@@ -476,7 +476,7 @@ public class ScoreYetiScreen : MonoBehaviour
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
-            float numberToDisplay = (float)ScoreManager.Instance.NbPoints;
+            float numberToDisplay = ScoreManager.Instance.NbPoints;
             // Duration grows with the value at 0.07 s per unit, capped at _countingTime, with 0.1
             // s when the value is zero. Example: 20 points gives 1.4 s, and 500 points gives 2 s.
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);

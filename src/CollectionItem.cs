@@ -156,7 +156,7 @@ public class CollectionItem : MonoBehaviour
 		Vector3 start = new Vector3(0.01f, 0.01f, 1.0f);
 
 		float duration = 1.0f;
-		float lastOrder = 1.2f;
+		float delayBetweenParents = 1.2f;
 		float delayScale = 0.0f;
 		
 		float delayItem = 1.0f;
@@ -199,7 +199,7 @@ public class CollectionItem : MonoBehaviour
 				
 				// Staggers parents by 1.2 s: parent 0 at 0 s with its lock at 1 s, parent 1 at 1.2
 				// s with its lock at 2.2 s, and parent 2 at 2.4 s with its lock at 3.4 s.
-				delayScale = delayScale + lastOrder;
+				delayScale = delayScale + delayBetweenParents;
 				index++;
 			}
 		}

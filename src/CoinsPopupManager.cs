@@ -102,7 +102,7 @@ public class CoinsPopupManager : MonoBehaviour
 
 
   /// <summary>
-  /// Both arguments are ignored by the shown code; the no-argument overload passes 0 and 0.
+  /// Both arguments are ignored; the no-argument overload passes 0 and 0.
   /// </summary>
   public static void DisplayCoinsPopup(int itemPrice, int differenceWithCurrentMoney)
   {

@@ -72,8 +72,8 @@ public class ScoreYetiScreen : MonoBehaviour
     [SerializeField]
     private AudioClip _scoreSoundFinish;
 
-    private bool _hasSubsribed;
-    private bool _hasSubsribed2;
+    private bool _hasSubscribedFinishCollection;
+    private bool _hasSubscribedCountingScore;
     private bool _hasSubsribedlevelup;
     private bool _hasSubscribed;
     private bool _tutoShopOn;
@@ -323,17 +323,17 @@ public class ScoreYetiScreen : MonoBehaviour
         // set the start and end position
         Vector3 startPos = new Vector3(0, 0, 0);
         Vector3 finishPos = new Vector3(0, 0, 0);
-        Vector3 startTutoPos = new Vector3(0, 0, 0);
-        Vector3 finishTutoPos = new Vector3(0, 0, 0);
+        Vector3 startScorePos = new Vector3(0, 0, 0);
+        Vector3 finishScorePos = new Vector3(0, 0, 0);
 
         // Width is estimated from the UIRoot height times the first camera's aspect. Example: 640
         // × 1.5 gives 960 units.
         float aspectRatio = Camera.allCameras[0].aspect;
 
         startPos.Set(screenHeight * aspectRatio, 0, 0);
-        finishTutoPos.Set(-screenHeight * aspectRatio, 0, 0);
+        finishScorePos.Set(-screenHeight * aspectRatio, 0, 0);
 
-        float scale = 0.5f;
+        float duration = 0.5f;
 
         UITweener.Method method = UITweener.Method.EaseOut;
 
@@ -341,7 +341,7 @@ public class ScoreYetiScreen : MonoBehaviour
         dest.transform.localPosition.Set(0, -screenHeight, 0);
 
         UITweener t = dest.gameObject.AddComponent<TweenPosition>();
-        t.duration = scale;
+        t.duration = duration;
         (t as TweenPosition).from = startPos;
         (t as TweenPosition).to = finishPos;
         // NGUI calls FinishTransition by name on this GameObject when the tween ends.
@@ -353,12 +353,12 @@ public class ScoreYetiScreen : MonoBehaviour
 
         // The score panel slides out to the left while the target panel slides in from the right,
         // both over the same duration.
-        UITweener tutoT = _displayScore.gameObject.AddComponent<TweenPosition>();
-        tutoT.duration = scale;
-        (tutoT as TweenPosition).from = startTutoPos;
-        (tutoT as TweenPosition).to = finishTutoPos;
-        tutoT.Play(true);
-        tutoT.method = method;
+        UITweener scoreTween = _displayScore.gameObject.AddComponent<TweenPosition>();
+        scoreTween.duration = duration;
+        (scoreTween as TweenPosition).from = startScorePos;
+        (scoreTween as TweenPosition).to = finishScorePos;
+        scoreTween.Play(true);
+        scoreTween.method = method;
     }
 
     private void FinishTransition()
@@ -374,19 +374,19 @@ public class ScoreYetiScreen : MonoBehaviour
             // Collection popups wait until every queued popup, including the missions one, has
             // closed.
             NotificationsManager.AllPopupAreFinished += DisplayFinishCollection;
-            _hasSubsribed = true;
+            _hasSubscribedFinishCollection = true;
         }
 
         // With no missions popup the chain goes on at once.
-        if (_hasSubsribed == false)
+        if (_hasSubscribedFinishCollection == false)
             DisplayFinishCollection();
     }
 
     private void DisplayFinishCollection()
     {
-        if (_hasSubsribed == true)
+        if (_hasSubscribedFinishCollection == true)
         {
-            _hasSubsribed = false;
+            _hasSubscribedFinishCollection = false;
             NotificationsManager.AllPopupAreFinished -= DisplayFinishCollection;
         }
 
@@ -398,7 +398,7 @@ public class ScoreYetiScreen : MonoBehaviour
         if (CollectionManager.Instance.CollectionFinishedDuringGame.Count > 0)
         {
             NotificationsManager.AllPopupAreFinished += StartCountingScore;
-            _hasSubsribed2 = true;
+            _hasSubscribedCountingScore = true;
         }
 
         // With no finished collections the count starts at once; otherwise it waits for the popups
@@ -454,9 +454,9 @@ public class ScoreYetiScreen : MonoBehaviour
 
     private void StartCountingScore()
     {
-        if (_hasSubsribed2 == true)
+        if (_hasSubscribedCountingScore == true)
         {
-            _hasSubsribed2 = false;
+            _hasSubscribedCountingScore = false;
             NotificationsManager.AllPopupAreFinished -= StartCountingScore;
         }
 
@@ -476,7 +476,7 @@ public class ScoreYetiScreen : MonoBehaviour
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
-            float numberToDisplay = (float)ScoreManager.Instance.NbPoints;
+            float numberToDisplay = ScoreManager.Instance.NbPoints;
             // Duration grows with the value at 0.07 s per unit, capped at _countingTime, with 0.1
             // s when the value is zero. Example: 20 points gives 1.4 s, and 500 points gives 2 s.
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);
@@ -508,15 +508,15 @@ public class ScoreYetiScreen : MonoBehaviour
         }
         else
         {
-            TextCounter counterB = _deathLabel.GetComponent<TextCounter>();
-            counterB.EndTextCounting += StartCountingTimeSpent;
+            TextCounter counter = _deathLabel.GetComponent<TextCounter>();
+            counter.EndTextCounting += StartCountingTimeSpent;
 
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
             float numberToDisplay = ScoreManager.Instance.NbKilledThisMission;
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);
-            counterB.StartCounting(0, ScoreManager.Instance.NbKilledThisMission, incrementInvertSpeed, nbDigitsMax);
+            counter.StartCounting(0, ScoreManager.Instance.NbKilledThisMission, incrementInvertSpeed, nbDigitsMax);
 
             _registeredOnCountingDeath = true;
         }
@@ -579,21 +579,21 @@ public class ScoreYetiScreen : MonoBehaviour
         }
         else
         {
-            TextCounter counterA = _goldLabel.GetComponent<TextCounter>();
-            TextCounter counterB = _goldTotalLabel.GetComponent<TextCounter>();
+            TextCounter goldCounter = _goldLabel.GetComponent<TextCounter>();
+            TextCounter goldTotalCounter = _goldTotalLabel.GetComponent<TextCounter>();
             // Only the total counter drives the next step; both counters share the same duration
             // and finish together.
-            counterB.EndTextCounting += StartCountingXp;
+            goldTotalCounter.EndTextCounting += StartCountingXp;
 
             PlayLoopSound();
 
             int nbDigitsMax = int.MaxValue;
             float numberToDisplay = ScoreManager.Instance.NbDollarsEarnedThisMission;
             float incrementInvertSpeed = numberToDisplay == 0f ? 0.1f : Mathf.Min(_minIncrementInvertSpeedSpeed * numberToDisplay, _countingTime);
-            counterA.StartCounting(0, ScoreManager.Instance.NbDollarsEarnedThisMission, incrementInvertSpeed, nbDigitsMax);
+            goldCounter.StartCounting(0, ScoreManager.Instance.NbDollarsEarnedThisMission, incrementInvertSpeed, nbDigitsMax);
             // The total counts up from its value before this mission's gold, which assumes
             // CurrentMoney already includes NbDollarsEarnedThisMission.
-            counterB.StartCounting(Valbezo.Shop.Instance.CurrentMoney - ScoreManager.Instance.NbDollarsEarnedThisMission, Valbezo.Shop.Instance.CurrentMoney, incrementInvertSpeed, nbDigitsMax);
+            goldTotalCounter.StartCounting(Valbezo.Shop.Instance.CurrentMoney - ScoreManager.Instance.NbDollarsEarnedThisMission, Valbezo.Shop.Instance.CurrentMoney, incrementInvertSpeed, nbDigitsMax);
             _registeredOnCountingGold = true;
         }
     }
@@ -742,13 +742,13 @@ public class ScoreYetiScreen : MonoBehaviour
         return string.Empty;
     }
 
-    private bool HasShownOneRateThisApp(string name, int nb, bool displayPopup)
+    private bool HasShownOneRateThisApp(string name, int scoreThreshold, bool displayPopup)
     {
         bool hasShown = false;
         bool hasAccepted = false;
         // A tier applies when rating is enabled, neither this tier's flag nor an acceptance flag
         // has ever been stored, and the score is strictly above the threshold.
-        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > nb)
+        if (Valbezo.RateThisApp.Instance.IsEnable() && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, name, out hasShown) == false && Valbezo.Game.UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "AcceptedRateThisApp", out hasAccepted) == false && ScoreManager.Instance.NbPoints > scoreThreshold)
         {
             if (displayPopup)
             {

@@ -8,16 +8,16 @@ public class AchievementItem : MonoBehaviour
 	private string _numAchievement = string.Empty;
 
 	/// <summary>
-	/// num is 1-based. For example, 3 gives title key AchievementMenu_Title3, description key
+	/// achievementNumber is 1-based. For example, 3 gives title key AchievementMenu_Title3, description key
 	/// Achievement_03_Title_After_Desc once unlocked, and sprite Achievement_3.
 	/// </summary>
-	public void Init(int num)
+	public void Init(int achievementNumber)
 	{
-		_numAchievement = num.ToString();
+		_numAchievement = achievementNumber.ToString();
 		
 		ULocalizationTag tag;
 		
-		bool unlocked = Valbezo.UserGameCenter.Instance.IsAchievementUnlocked(num - 1);
+		bool unlocked = Valbezo.UserGameCenter.Instance.IsAchievementUnlocked(achievementNumber - 1);
 		
 		UILabel[] labels = this.GetComponentsInChildren<UILabel>();
 		foreach(UILabel label in labels)

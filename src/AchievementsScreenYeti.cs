@@ -12,10 +12,10 @@ public class AchievementsScreenYeti : MonoBehaviour {
 	/// </summary>
 	private void onSwitchFinishExit()
 	{
-        AchievementItem[] collectionObjects = GetComponentsInChildren<AchievementItem>();
-        foreach (AchievementItem collectionItem in collectionObjects)
+        AchievementItem[] achievementItems = GetComponentsInChildren<AchievementItem>();
+        foreach (AchievementItem achievementItem in achievementItems)
         {
-            Destroy(collectionItem.gameObject);
+            Destroy(achievementItem.gameObject);
         }
 
 	}

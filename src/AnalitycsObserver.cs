@@ -31,20 +31,20 @@ public class AnalitycsObserver : MonoBehaviour {
             // as a flag on the per-product event.
             if (NumberOfIAPBought == 0) {
                 eventParam.Add("FirstPurchase", "true");
-                Dictionary<string, string> eventParam1 = new Dictionary<string, string>();
-                AddGameplayInfos(ref eventParam1);
-                eventParam1.Add("NameOfIAPBought", shopEntry.Name);
-                Analytics.instance.LogEvent("iapUniquePayingUser", eventParam1);
+                Dictionary<string, string> uniquePayingUserEventParam = new Dictionary<string, string>();
+                AddGameplayInfos(ref uniquePayingUserEventParam);
+                uniquePayingUserEventParam.Add("NameOfIAPBought", shopEntry.Name);
+                Analytics.instance.LogEvent("iapUniquePayingUser", uniquePayingUserEventParam);
             }
 
             eventName = "iapPurchase" + shopEntry.Name;
             // The counter is increased before the totals event is logged, so the first purchase
             // reports a total of 1.
             ++NumberOfIAPBought;
-            Dictionary<string, string> eventParam2 = new Dictionary<string, string>();
-            AddGameplayInfos(ref eventParam2);
-            eventParam2.Add("TotalNumberOfIAPPurchases", NumberOfIAPBought.ToString());
-            Analytics.instance.LogEvent("iapPurchaseAny", eventParam2);
+            Dictionary<string, string> purchaseAnyEventParam = new Dictionary<string, string>();
+            AddGameplayInfos(ref purchaseAnyEventParam);
+            purchaseAnyEventParam.Add("TotalNumberOfIAPPurchases", NumberOfIAPBought.ToString());
+            Analytics.instance.LogEvent("iapPurchaseAny", purchaseAnyEventParam);
         } else if (shopEntry.IsShopItem && shopEntry.Name.StartsWith("Mission")) {
             eventParam.Add("MissionIndex", ((int)MissionsManager.IndexFromShopItemName(shopEntry.Name)).ToString());
             eventName = "contentItemPurchaseMissionSet" + MissionsManager.MissionSetFromShopItemName(shopEntry.Name);

@@ -226,12 +226,12 @@ public class InGameAnalyticsSpy : MonoBehaviour
 		}
 	}
 
-	void OnHittableDied(Hittable obj)
+	void OnHittableDied(Hittable deadHittable)
 	{
 		// Only Character deaths are counted; other hittables are ignored.
-		if(Valbezo.Extensions.ValbezoExtensions.IsDerivedFromType<Character>(obj.GetType()))
+		if(Valbezo.Extensions.ValbezoExtensions.IsDerivedFromType<Character>(deadHittable.GetType()))
 		{
-			Character.ECharacterType characterType = ((Character)obj).characterType;
+			Character.ECharacterType characterType = ((Character)deadHittable).characterType;
 			if(_characterTypeToSpiedValuesIndex.ContainsKey(characterType))
 			{
 				_spiedValues[_characterTypeToSpiedValuesIndex[characterType]].IncrementValue();

@@ -62,7 +62,7 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	GameObject CreateLeaderboardItem(Vector3 position, string username, string rank, string rating)
 	{
 		// Create the leaderboard item
-		GameObject leaderboardItem = (GameObject)Instantiate(_LeaderboardsMenuPrefab, _UIGrid.transform.position, Quaternion.identity);
+		GameObject leaderboardItem = Instantiate(_LeaderboardsMenuPrefab, _UIGrid.transform.position, Quaternion.identity);
 		leaderboardItem.transform.parent = _UIGrid.transform;
 		leaderboardItem.transform.localPosition = position;
 		leaderboardItem.transform.localScale = Vector3.one;
@@ -94,12 +94,11 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 		return leaderboardItem;
 	}
 	
-	void ShowLoading(bool b)
+	void ShowLoading(bool visible)
 	{
-		_loading.SetActive(b);
+		_loading.SetActive(visible);
 		// Hides the item by pushing it far left, and moves it back when shown.
-		Vector3 pos = new Vector3(b ? 0 : -10000, _loading.transform.localPosition.y, 0);
-		_loading.transform.localPosition = pos;
+		_loading.transform.localPosition = new Vector3(visible ? 0 : -10000, _loading.transform.localPosition.y, 0);
 	}
 	
 	private void LoadMoreDatas()

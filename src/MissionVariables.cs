@@ -98,11 +98,11 @@ public class MissionVariables : MonoBehaviour
 
 		// With no usable saved value, the first owned weapon in the order GetWeaponsByType returns
 		// is chosen; E_NONE if none is owned.
-		foreach(AbstractWeapon.EWeapon eAvailableType in AbstractWeapon.GetWeaponsByType(eWeaponType))
+		foreach(AbstractWeapon.EWeapon eAvailableWeapon in AbstractWeapon.GetWeaponsByType(eWeaponType))
 		{
-			if(AbstractWeapon.IsWeaponOwned(eAvailableType))
+			if(AbstractWeapon.IsWeaponOwned(eAvailableWeapon))
 			{
-				return eAvailableType;
+				return eAvailableWeapon;
 			}
 		}
 

@@ -468,7 +468,7 @@ public class MissionsManager : MonoBehaviour
 			}
 		}
 
-		private void CrateRewardHasBeenEarned(Crate arg1, CratePattern.ERewardType eRewardType, int arg3)
+		private void CrateRewardHasBeenEarned(Crate sender, CratePattern.ERewardType eRewardType, int amount)
 		{
 			if (eRewardType == lootParam)
 			{
@@ -519,7 +519,7 @@ public class MissionsManager : MonoBehaviour
 			}
 		}
 
-		private void ItemHasBeenUsed(GameItem arg1, int oldCount, int newCount)
+		private void ItemHasBeenUsed(GameItem gameItem, int oldCount, int newCount)
 		{
 			// Only decreases count as use; gaining items or coins never advances the mission.
 			// Dropping from 10 to 7 adds 3.
@@ -713,12 +713,12 @@ public class MissionsManager : MonoBehaviour
 		}
 		// Spend-coins missions listen outside levels as well, because coins are spent in the shop;
 		// every other type is only loaded while a level runs.
-		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+		foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 		{
-			MissionInfo currentMission = GetCurrentMission(value);
+			MissionInfo currentMission = GetCurrentMission(eIndex);
 			if (currentMission.missionType == EMissionType.SPEND_COINS && !currentMission.achieved)
 			{
-				currentMission.Load(value);
+				currentMission.Load(eIndex);
 				currentMission.achievedEvent += AchieveMissionInCurrentSet;
 			}
 		}
@@ -729,18 +729,18 @@ public class MissionsManager : MonoBehaviour
 		if (!_isInLevel)
 		{
 			_isInLevel = true;
-			foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+			foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 			{
-				MissionInfo currentMission = GetCurrentMission(value);
+				MissionInfo currentMission = GetCurrentMission(eIndex);
 				// A spend-coins mission that reached its target without raising its event is
 				// completed here at level start instead of being loaded again.
-				if (currentMission.missionType == EMissionType.SPEND_COINS && currentMission.CurrentIntParam >= currentMission.param && !GetCurrentMission(value).achieved)
+				if (currentMission.missionType == EMissionType.SPEND_COINS && currentMission.CurrentIntParam >= currentMission.param && !GetCurrentMission(eIndex).achieved)
 				{
-					AchieveMissionInCurrentSet(value);
+					AchieveMissionInCurrentSet(eIndex);
 				}
 				else if (currentMission.missionType != EMissionType.SPEND_COINS && !currentMission.achieved)
 				{
-					currentMission.Load(value);
+					currentMission.Load(eIndex);
 					currentMission.achievedEvent += AchieveMissionInCurrentSet;
 				}
 			}
@@ -752,12 +752,12 @@ public class MissionsManager : MonoBehaviour
 		if (_isInLevel)
 		{
 			_isInLevel = false;
-			foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+			foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 			{
-				MissionInfo currentMission = GetCurrentMission(value);
+				MissionInfo currentMission = GetCurrentMission(eIndex);
 				if (currentMission.missionType != EMissionType.SPEND_COINS)
 				{
-					currentMission.Unload(value);
+					currentMission.Unload(eIndex);
 					currentMission.achievedEvent -= AchieveMissionInCurrentSet;
 				}
 			}
@@ -768,10 +768,10 @@ public class MissionsManager : MonoBehaviour
 	{
 		// Missions are laid out flat, three per set: set 2, INDEX_1 maps to list position 2 * 3 +
 		// 1 = 7. Returns null once the sets in the list are exhausted.
-		int num = CurrentMissionSetIndex * 3 + MissionIndex(eIndex);
-		if (num < _missions.Count)
+		int missionPosition = CurrentMissionSetIndex * 3 + MissionIndex(eIndex);
+		if (missionPosition < _missions.Count)
 		{
-			return _missions[num];
+			return _missions[missionPosition];
 		}
 		return null;
 	}
@@ -843,10 +843,10 @@ public class MissionsManager : MonoBehaviour
 		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 0, -1);
 		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 1, -1);
 		UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + 2, -1);
-		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+		foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 		{
-			MissionInfo.CleanUserSettings(value);
-			MissionInfo currentMission = GetCurrentMission(value);
+			MissionInfo.CleanUserSettings(eIndex);
+			MissionInfo currentMission = GetCurrentMission(eIndex);
 			if (currentMission == null)
 			{
 				// Stops at the end of the mission list; the analytics event is then never logged
@@ -855,35 +855,35 @@ public class MissionsManager : MonoBehaviour
 			}
 			if (currentMission.missionType == EMissionType.SPEND_COINS && !currentMission.achieved)
 			{
-				currentMission.Load(value);
+				currentMission.Load(eIndex);
 				currentMission.achievedEvent += AchieveMissionInCurrentSet;
 			}
 			else
 			{
-				currentMission.InitAsCurrent(value);
+				currentMission.InitAsCurrent(eIndex);
 			}
 		}
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary.Add("PlayerLevel", ScoreManager.GetCurrentLevel().ToString());
+		Dictionary<string, string> eventParam = new Dictionary<string, string>();
+		eventParam.Add("PlayerLevel", ScoreManager.GetCurrentLevel().ToString());
 		// The event name carries the new set index, so completing set 0 logs
 		// "progressMissionSet1".
-		Analytics.instance.LogEvent("progressMissionSet" + CurrentMissionSetIndex, dictionary);
+		Analytics.instance.LogEvent("progressMissionSet" + CurrentMissionSetIndex, eventParam);
 	}
 
 	public bool ShouldDisplayPopup()
 	{
-		int num = Enum.GetValues(typeof(EMissionIndex)).Length;
+		int missionsPerSet = Enum.GetValues(typeof(EMissionIndex)).Length;
 		// Popup is due when a new achievement is waiting to be shown, or when all three current
 		// missions are achieved and a further set remains (the bound RefreshViewIfAny switches on).
-		bool flag = CurrentMissionSetIndex + 1 < _missions.Count / num;
-		bool flag2 = false;
-		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+		bool shouldSwitchSet = CurrentMissionSetIndex + 1 < _missions.Count / missionsPerSet;
+		bool hasAchievementToDisplay = false;
+		foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 		{
-			MissionInfo currentMission = GetCurrentMission(value);
-			flag2 = flag2 || (currentMission.achieved && !currentMission.achievedHasBeenDisplayed);
-			flag = flag && currentMission.achieved;
+			MissionInfo currentMission = GetCurrentMission(eIndex);
+			hasAchievementToDisplay = hasAchievementToDisplay || (currentMission.achieved && !currentMission.achievedHasBeenDisplayed);
+			shouldSwitchSet = shouldSwitchSet && currentMission.achieved;
 		}
-		return flag || flag2;
+		return shouldSwitchSet || hasAchievementToDisplay;
 	}
 
 	public static EMissionIndex IndexFromShopItemName(string shopItemName)
@@ -947,45 +947,45 @@ public class MissionsManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = Enum.GetValues(typeof(EMissionIndex)).Length;
+		int missionsPerSet = Enum.GetValues(typeof(EMissionIndex)).Length;
 		// A set switch is only offered when a further set exists after the current one.
-		bool flag = CurrentMissionSetIndex + 1 < _missions.Count / num;
-		KeyValuePair<EMissionIndex, MissionInfoForMissionView>[] array = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>[num];
-		int num2 = 0;
-		foreach (EMissionIndex value in Enum.GetValues(typeof(EMissionIndex)))
+		bool shouldSwitchSet = CurrentMissionSetIndex + 1 < _missions.Count / missionsPerSet;
+		KeyValuePair<EMissionIndex, MissionInfoForMissionView>[] missionsInfo = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>[missionsPerSet];
+		int achievedShownCount = 0;
+		foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 		{
-			MissionInfo currentMission = GetCurrentMission(value);
-			array[MissionIndex(value)] = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>(value, new MissionInfoForMissionView(currentMission));
-			flag = flag && currentMission.achieved;
+			MissionInfo currentMission = GetCurrentMission(eIndex);
+			missionsInfo[MissionIndex(eIndex)] = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>(eIndex, new MissionInfoForMissionView(currentMission));
+			shouldSwitchSet = shouldSwitchSet && currentMission.achieved;
 			// Counts missions already achieved and shown; a missing mission counts as done. The
 			// ratio is the fill shown before new wins animate.
-			num2 += ((currentMission == null || (currentMission.achieved && currentMission.achievedHasBeenDisplayed)) ? 1 : 0);
+			achievedShownCount += ((currentMission == null || (currentMission.achieved && currentMission.achievedHasBeenDisplayed)) ? 1 : 0);
 		}
-		_currentView.RefreshMissions(array, (float)num2 / (float)num);
-		foreach (EMissionIndex value2 in Enum.GetValues(typeof(EMissionIndex)))
+		_currentView.RefreshMissions(missionsInfo, (float)achievedShownCount / (float)missionsPerSet);
+		foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 		{
-			MissionInfo currentMission2 = GetCurrentMission(value2);
+			MissionInfo currentMission = GetCurrentMission(eIndex);
 			// Each new win advances the fill one step and is marked shown in memory and storage,
 			// so it animates only once.
-			if (currentMission2.achieved && !currentMission2.achievedHasBeenDisplayed)
+			if (currentMission.achieved && !currentMission.achievedHasBeenDisplayed)
 			{
-				num2++;
-				_currentView.WinMission(value2, (float)num2 / (float)num);
-				currentMission2.achievedHasBeenDisplayed = true;
-				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + MissionIndex(value2), 42);
+				achievedShownCount++;
+				_currentView.WinMission(eIndex, (float)achievedShownCount / (float)missionsPerSet);
+				currentMission.achievedHasBeenDisplayed = true;
+				UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "missionAtIndex" + MissionIndex(eIndex), 42);
 			}
 		}
 		// Only views that can switch sets trigger set completion, so a fully achieved set waits
 		// until such a view is branched.
-		if (flag && _currentView.GetType().IsDerivedFromType<IMissionViewWithSwitchingSetCapabilities>() && CurrentMissionSetIndex < _missions.Count / 3)
+		if (shouldSwitchSet && _currentView.GetType().IsDerivedFromType<IMissionViewWithSwitchingSetCapabilities>() && CurrentMissionSetIndex < _missions.Count / 3)
 		{
 			AchieveMissionSet();
-			KeyValuePair<EMissionIndex, MissionInfoForMissionView>[] array2 = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>[num];
-			foreach (EMissionIndex value3 in Enum.GetValues(typeof(EMissionIndex)))
+			KeyValuePair<EMissionIndex, MissionInfoForMissionView>[] nextSetMissionsInfo = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>[missionsPerSet];
+			foreach (EMissionIndex eIndex in Enum.GetValues(typeof(EMissionIndex)))
 			{
-				array2[MissionIndex(value3)] = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>(value3, new MissionInfoForMissionView(GetCurrentMission(value3)));
+				nextSetMissionsInfo[MissionIndex(eIndex)] = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>(eIndex, new MissionInfoForMissionView(GetCurrentMission(eIndex)));
 			}
-			((IMissionViewWithSwitchingSetCapabilities)_currentView).SwitchMissionSet(array2, 0f);
+			((IMissionViewWithSwitchingSetCapabilities)_currentView).SwitchMissionSet(nextSetMissionsInfo, 0f);
 		}
 	}
 
@@ -998,10 +998,10 @@ public class MissionsManager : MonoBehaviour
 	{
 		if (_floatingTextMissionsPrefab != null)
 		{
-			Transform transform = UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform;
+			Transform anchorTransform = UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform;
 			// The key uses the enum name, e.g. "Notification_MissionCompleted_INDEX_1".
 			string localisation = ValbezoLocManager.GetLocalisation("Notification_MissionCompleted_" + eindex.ToString());
-			NotificationsManager.AskForFloatingText(_floatingTextMissionsPrefab, transform, localisation);
+			NotificationsManager.AskForFloatingText(_floatingTextMissionsPrefab, anchorTransform, localisation);
 		}
 	}
 }

@@ -915,8 +915,7 @@ public class MissionsManager : MonoBehaviour
 		int result = 0;
 		// Reads everything after the first "Set"; if "Set" is missing IndexOf gives -1 and the
 		// text from position 2 on is parsed.
-		string s = shopItemName.Substring(shopItemName.IndexOf("Set") + 3);
-		if (int.TryParse(s, out result))
+		if (int.TryParse(shopItemName.Substring(shopItemName.IndexOf("Set") + 3), out result))
 		{
 			return result;
 		}
@@ -977,7 +976,7 @@ public class MissionsManager : MonoBehaviour
 		}
 		// Only views that can switch sets trigger set completion, so a fully achieved set waits
 		// until such a view is branched.
-		if (shouldSwitchSet && _currentView.GetType().IsDerivedFromType<IMissionViewWithSwitchingSetCapabilities>() && CurrentMissionSetIndex < _missions.Count / 3)
+		if (shouldSwitchSet && _currentView.GetType().IsDerivedFromType<IMissionViewWithSwitchingSetCapabilities>() && CurrentMissionSetIndex < _missions.Count / missionsPerSet)
 		{
 			AchieveMissionSet();
 			KeyValuePair<EMissionIndex, MissionInfoForMissionView>[] nextSetMissionsInfo = new KeyValuePair<EMissionIndex, MissionInfoForMissionView>[missionsPerSet];

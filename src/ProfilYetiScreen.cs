@@ -63,17 +63,17 @@ public class ProfilYetiScreen : MonoBehaviour {
 
 		UIRoot mRoot 			= (UIRoot)FindObjectOfType(typeof(UIRoot));
 		int scale				= mRoot.activeHeight;
-		Vector3 from			= new Vector3(0.0f, 0.0f, 0.0f);
-		Vector3 to 				= new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 menuFrom		= new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 menuTo 			= new Vector3(0.0f, 0.0f, 0.0f);
 		
-		Vector3 from2 			= new Vector3(0.0f, 0.0f, 0.0f);
-		Vector3 to2 			= new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 profilFrom 		= new Vector3(0.0f, 0.0f, 0.0f);
+		Vector3 profilTo 		= new Vector3(0.0f, 0.0f, 0.0f);
 
 		float aspect 			= Camera.allCameras[0].aspect;
 		// The main menu starts one screen width to the right and the profile slides one width to
 		// the left; with activeHeight 640 and aspect 1.5 that is x 960 to 0 and 0 to -960.
-		from.Set(scale * aspect, 0 , 0.0f);
-		to2.Set	(-scale * aspect, 0.0f , 0.0f);
+		menuFrom.Set(scale * aspect, 0 , 0.0f);
+		profilTo.Set	(-scale * aspect, 0.0f , 0.0f);
 		
 		float time				= 0.5f;
 		
@@ -82,8 +82,8 @@ public class ProfilYetiScreen : MonoBehaviour {
 		_mainMenu.transform.localPosition = new Vector3(0,-scale,0); // in order to avoid clipping
 		TweenPosition tweenBack		= _mainMenu.gameObject.AddComponent<TweenPosition>();
 		tweenBack.duration 			= time;
-		tweenBack.from 				= from;
-		tweenBack.to 				= to;
+		tweenBack.from 				= menuFrom;
+		tweenBack.to 				= menuTo;
 		// FinishTransition is reached only by name through this receiver, so renaming it silently
 		// stops the profile panel from being hidden.
 		tweenBack.eventReceiver 	= gameObject;
@@ -94,8 +94,8 @@ public class ProfilYetiScreen : MonoBehaviour {
 		
 		TweenPosition tweenPanel	= _profilPanel.gameObject.AddComponent<TweenPosition>();
 		tweenPanel.duration 		= time;
-		tweenPanel.from 			= from2;
-		tweenPanel.to 				= to2;
+		tweenPanel.from 			= profilFrom;
+		tweenPanel.to 				= profilTo;
 		
 		tweenPanel.Play (true);
 		tweenPanel.method = method;

@@ -271,12 +271,12 @@ public class ScoreManager : MonoBehaviour
     {
         get
         {
-            int playerLevelIndex = 0;
-            if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "numberOfGamesPlayed", out playerLevelIndex))
+            int gamesPlayed = 0;
+            if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "numberOfGamesPlayed", out gamesPlayed))
             {
                 return 0;
             }
-            return playerLevelIndex;
+            return gamesPlayed;
         }
         set
         {
@@ -333,14 +333,14 @@ public class ScoreManager : MonoBehaviour
             int charactersKilledCounter;
             // The key looks like "total<type>Killed". The counter starts at 1 if nothing has been
             // stored yet.
-            string storedValue = "total" + currentCharacter.characterType.ToString() + "Killed";
-            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, storedValue, out charactersKilledCounter))
+            string key = "total" + currentCharacter.characterType.ToString() + "Killed";
+            if (UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, key, out charactersKilledCounter))
             {
-                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, storedValue, charactersKilledCounter + 1);
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, key, charactersKilledCounter + 1);
             }
             else
             {
-                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, storedValue, 1);
+                UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, key, 1);
             }
             _nbKilledThisMission++;
         }
@@ -543,8 +543,8 @@ public class ScoreManager : MonoBehaviour
     /// </summary>
     private void CheckHighScore(WaveManager.MissionDescription missionDescription)
     {
-        var missionIndex = missionDescription.missionType == WaveManager.EMission.E_MISSION_TUTO ? WaveManager.EMission.E_MISSION_EASY : missionDescription.missionType;
-        var key = missionIndex.ToString() + "HighScore";
+        var mission = missionDescription.missionType == WaveManager.EMission.E_MISSION_TUTO ? WaveManager.EMission.E_MISSION_EASY : missionDescription.missionType;
+        var key = mission.ToString() + "HighScore";
         int bonusToBeGiven = 0;
         bool canGetHighScore = UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, key,
                                     out _highScoreInThisMission);
@@ -577,11 +577,11 @@ public class ScoreManager : MonoBehaviour
     {
         // A missing key leaves each total at its initial 0, so the first mission simply stores
         // this mission's values.
-        float deathMobTime = 0f;
-        UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TotalTimePlayed", out deathMobTime);
-        deathMobTime += _missionTime;
+        float timePlayed = 0f;
+        UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TotalTimePlayed", out timePlayed);
+        timePlayed += _missionTime;
         UserSettings.Instance.SetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TotalTimePlayed",
-                                             deathMobTime);
+                                             timePlayed);
         int overallScore = 0;
         UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "TotalScore",
                                              out overallScore);
@@ -620,8 +620,8 @@ public class ScoreManager : MonoBehaviour
     /// </summary>
     private int GiveMoneyInBonus(int nbPoints, WaveManager.EMission eMission)
     {
-        float money = eMission == WaveManager.EMission.E_MISSION_HARD ? StaticGameData.scoreToDollarBonusFactorHard : StaticGameData.scoreToDollarBonusFactorEasy;
-        this._nbBonusDollars = Mathf.FloorToInt(nbPoints * money);
+        float bonusFactor = eMission == WaveManager.EMission.E_MISSION_HARD ? StaticGameData.scoreToDollarBonusFactorHard : StaticGameData.scoreToDollarBonusFactorEasy;
+        this._nbBonusDollars = Mathf.FloorToInt(nbPoints * bonusFactor);
         Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(_nbBonusDollars);
         int moneyEarnsInBonus;
         if (!UserSettings.Instance.GetStoredValue(EEnvDict.E_ENV_USER_PREFERENCES, "MoneyEarnsInBonus", out moneyEarnsInBonus))
@@ -709,30 +709,30 @@ public class ScoreManager : MonoBehaviour
     {
         var currentTotalXp = TotalXp;
         ScoreManager.LevelInfo currentPlayerLevel = GetCurrentLevelInfo();
-        var remainder = 0;
+        var creditedXp = 0;
         // The stored total is the experience within the current level. At the last level nothing
         // is credited and the total stays unchanged.
         if (currentPlayerLevel.nextLevelXp <= currentTotalXp + amount)
         {
             if (LevelIndex >= StaticGameData.levels.Length - 1)
             {
-                remainder = 0;
+                creditedXp = 0;
             }
             else
             {
                 // Without clamping, the overflow carries into the new level. For example, a total
                 // of 90 plus 50 against a threshold of 100 leaves 40 and returns 50.
-                remainder = clampAtNextLevel ? currentPlayerLevel.nextLevelXp - currentTotalXp : amount;
+                creditedXp = clampAtNextLevel ? currentPlayerLevel.nextLevelXp - currentTotalXp : amount;
                 TotalXp = clampAtNextLevel ? 0 : amount + currentTotalXp - currentPlayerLevel.nextLevelXp;
                 LevelIndex = Mathf.Min(StaticGameData.levels.Length - 1, LevelIndex + 1);
             }
         }
         else
         {
-            remainder = amount;
+            creditedXp = amount;
             TotalXp = amount + currentTotalXp;
         }
-        return remainder;
+        return creditedXp;
     }
 
     public static ScoreManager.LevelInfo GetCurrentLevelInfo()

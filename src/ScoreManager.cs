@@ -464,12 +464,10 @@ public class ScoreManager : MonoBehaviour
     void EndMission(bool bVictory, WaveManager.MissionDescription missionDescription)
     {
         ValbezoDebug.Log("[ScoreManager] EndMission()");
-        var everythingFromSessionEnds = 0;
         // Set first, so the getters stop logging errors and OnDisable won't report the game a
         // second time.
         _hasProcessEndMission = true;
         bool hasWinForTheFirstTime = false;
-        var sScore = LoadingSceneManager.CurrentLevelName;
         GamesPlayed++;
         if (bVictory)
         {
@@ -635,10 +633,9 @@ public class ScoreManager : MonoBehaviour
     private void ProcessXp()
     {
         _previousLevelInfo = GetCurrentLevelInfo();
-        var xpToTimeFactor = StaticGameData.timeToXpFactor;
         // Experience comes from mission time. For example, 90 seconds at a factor of 2 gives 180
         // xp.
-        _nbXpEarned = Mathf.FloorToInt(_missionTime*xpToTimeFactor);
+        _nbXpEarned = Mathf.FloorToInt(_missionTime*StaticGameData.timeToXpFactor);
         // With clamping, the stored experience resets to 0 on promotion and any overflow is lost.
         // The returned amount is what was actually credited.
         _nbXpEarned = GiveXp(_nbXpEarned, true);

@@ -64,25 +64,25 @@ public class StatistiqueItemYetiScreen : MonoBehaviour
 			return;
 		}
 
-		foreach (var statItem in StaticGameData.Statistiques) 
+		foreach (var statKey in StaticGameData.Statistiques) 
 		{
-			StatistiqueItem go = null;
+			StatistiqueItem item = null;
 			
-			go = NGUITools.AddChild(_gridPannel.gameObject, _statsItemPrefab.gameObject).GetComponent<StatistiqueItem>();
+			item = NGUITools.AddChild(_gridPannel.gameObject, _statsItemPrefab.gameObject).GetComponent<StatistiqueItem>();
 			
-			go.transform.localPosition = new Vector3(0,0,0);
-			go.transform.localScale = Vector3.one;
+			item.transform.localPosition = new Vector3(0,0,0);
+			item.transform.localScale = Vector3.one;
 			
-			go.Init(statItem);
+			item.Init(statKey);
 			
-			statsItem.Add(go);
+			statsItem.Add(item);
 		}
 		
 		// New rows must be bound to the draggable panel, or they will not scroll it.
-		UIDraggablePanel panelContent = GetComponentInChildren<UIDraggablePanel>();
+		UIDraggablePanel draggablePanel = GetComponentInChildren<UIDraggablePanel>();
 		foreach(UIDragPanelContents dragContent in GetComponentsInChildren<UIDragPanelContents>())
 		{
-			dragContent.draggablePanel = panelContent;
+			dragContent.draggablePanel = draggablePanel;
 		}
 		
 		// Repositioning runs after all children exist so the grid lays out every row.

@@ -35,7 +35,7 @@ public class StatsFormater : MonoBehaviour
     public void Init()
     {
         int value = 0;
-        string val = string.Empty;
+        string text = string.Empty;
         float time = 0f;
 
         switch (_format)
@@ -79,15 +79,15 @@ public class StatsFormater : MonoBehaviour
                 break;
 
             case EFormat.E_TEXT:
-                val = string.Empty;
+                text = string.Empty;
 
-                if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, _saveEntry, out val))
+                if (!UserSettings.Instance.GetStoredValue(EEnvDict.Game, _saveEntry, out text))
                 {
                     GetComponent<UILabel>().text = string.Empty;
                     return;
                 }
 
-                GetComponent<UILabel>().text = val;
+                GetComponent<UILabel>().text = text;
                 break;
 
             case EFormat.E_TIME:

@@ -22,8 +22,8 @@ public class TextCounter : MonoBehaviour {
 		/// </summary>
 		public string Format (int iValue)
 		{
-			string zero = (iValue % 60 < 10) ? "0" + (iValue % 60).ToString() : (iValue % 60).ToString();
-			return (iValue/60).ToString () + ":" + zero;
+			string seconds = (iValue % 60 < 10) ? "0" + (iValue % 60).ToString() : (iValue % 60).ToString();
+			return (iValue/60).ToString () + ":" + seconds;
 		}
 		#endregion
 

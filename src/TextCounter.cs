@@ -79,7 +79,7 @@ public class TextCounter : MonoBehaviour {
 	{
 		_formatter = formatter;
 		_to = iTo ;
-		_current = (float) iFrom;
+		_current = iFrom;
 		_roll = true;
 		_counterLabel.text = (_formatter == null) ? iFrom.ToString () :  _formatter.Format(iFrom);
 		_threshold = threshold;
@@ -93,7 +93,7 @@ public class TextCounter : MonoBehaviour {
 	/// </summary>
 	public void FinishCounting()
 	{
-		_current = (float)_to;
+		_current = _to;
 	}
 
 	void Update()
@@ -110,7 +110,7 @@ public class TextCounter : MonoBehaviour {
 			if( _current > _threshold )
 				_counterLabel.color = Color.green;
 
-			if( _current >= (float)_to )
+			if( _current >= _to )
 			{
 				_counterLabel.text = (_formatter == null) ? _to.ToString() : _formatter.Format(_to);
 				_roll = false;

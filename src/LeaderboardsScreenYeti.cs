@@ -62,7 +62,7 @@ public class LeaderboardsScreenYeti : MonoBehaviour
 	GameObject CreateLeaderboardItem(Vector3 position, string username, string rank, string rating)
 	{
 		// Create the leaderboard item
-		GameObject leaderboardItem = Instantiate(_LeaderboardsMenuPrefab, _UIGrid.transform.position, Quaternion.identity);
+		GameObject leaderboardItem = (GameObject)Instantiate(_LeaderboardsMenuPrefab, _UIGrid.transform.position, Quaternion.identity);
 		leaderboardItem.transform.parent = _UIGrid.transform;
 		leaderboardItem.transform.localPosition = position;
 		leaderboardItem.transform.localScale = Vector3.one;

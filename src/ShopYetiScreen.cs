@@ -346,8 +346,8 @@ public class ShopYetiScreen : MonoBehaviour
         CheckDesactivateStaticClip();
         if(!NavigationManager.IsSwitching)
         {
-            // Moving to a higher index slides to the next panel and to a lower one to the previous; a switch already
-            // running ignores the request.
+            // Moving to a higher index slides to the next panel and to a lower one to the previous;
+            // a switch already running ignores the request.
             if(_currentPanel <= nextPanel)
                 NavigationManager.LaunchSwitchStatic( shop[_currentPanel], shop[nextPanel], ETransitionType.ETT_ANIM_PANEL_NEXT_MIDDLE );
             else
